@@ -1,0 +1,110 @@
+using System;
+using System.Text;
+using System.Collections.Generic;
+
+namespace Talrora.Net
+{
+    /// <summary>
+    /// 課金【店舗デコレーション】
+    /// </summary>
+    public class ReqPaymentDecoration : ReqApiBase 
+    {
+        /// <summary>
+        /// Paid decoration change carrying both the new and the previous decoration_id, sent
+        /// asynchronously.
+        /// </summary>
+        public ReqPaymentDecoration() : base() { }
+        /// <summary>
+        /// Using Connect.【プロパティ】 
+        /// </summary>
+        public override string ApiName
+        {
+            get { return "payment_decoration"; }
+        }
+        /// <summary>
+        /// Using Connect.【プロパティ】通信时同步或异步 
+        /// </summary>
+        public override bool IsSync
+        {
+            get { return false; }
+        }
+        /// <summary>
+        /// アイテムID
+        /// </summary>
+        public uint item_template_id { get; set; }
+        /// <summary>
+        /// 装飾ID
+        /// </summary>
+        public uint decoration_id { get; set; }
+        /// <summary>
+        /// 変更前の装飾ID
+        /// </summary>
+        public uint old_decoration_id { get; set; }
+        /// <summary>
+        /// タイムスタンプ
+        /// </summary>
+        public uint time { get; set; }
+        /// <summary>
+        /// Both decoration IDs are checked but not compared, so equal old and new values pass.
+        /// </summary>
+        public override bool IsValid()
+        {
+            if (!base.IsValid()) { return false; }
+            if (!IsValid_uint(this.item_template_id, true, 0, uint.MaxValue)) { return false; }
+            if (!IsValid_uint(this.decoration_id, true, 0, uint.MaxValue)) { return false; }
+            if (!IsValid_uint(this.old_decoration_id, true, 0, uint.MaxValue)) { return false; }
+            if (!IsValid_uint(this.time, true, 0, uint.MaxValue)) { return false; }
+            return true;
+        }
+        /// <summary>
+        /// Using Connect.【 】 】参数文字列作成
+        /// </summary>
+        /// <returns>参数文字列</returns>
+        public override string ToPostData()
+        {
+            // ﾊﾟﾗﾒｰﾀ文字列置換実行 ----------
+            StringBuilder sb = new StringBuilder();
+            sb.Append(base.ToPostData());
+            if (sb.Length > 0) { sb.Append("&"); }
+            sb.Append("item_template_id=" + this.item_template_id);
+            // decoration_id comes before old_decoration_id here and in Pack, and the server
+            // receives them by name in this string.
+            sb.Append("&decoration_id=" + this.decoration_id);
+            sb.Append("&old_decoration_id=" + this.old_decoration_id);
+            sb.Append("&time=" + this.time);
+            
+            return sb.ToString();
+        }
+        /// <summary>
+        /// Using Connect
+        /// クラスに保持されたデータを、サーバー送信向けのobject[]に変換します
+        /// </summary>
+        /// <returns>Using object[]</returns>
+        public override object[] Pack()
+        {
+            List<object> list = new List<object>();
+            list.AddRange(base.Pack());
+            list.Add(this.item_template_id);
+            list.Add(this.decoration_id);
+            list.Add(this.old_decoration_id);
+            list.Add(this.time);
+            
+            return list.ToArray();
+        }
+        /// <summary>
+        /// Using Connect
+        /// サーバーから取得したobject[]データを、クラスに保持するデータに変換します
+        /// </summary>
+        /// <param name="obj">サーバーから取得したobject[]データ</param>
+        /// <param name="count">評価開始indexと、次indexを指定したい場合は refパラメータとして使える</param>
+        public override void Unpack(object[] obj, ref int count)
+        {
+            base.Unpack(obj, ref count);
+            this.item_template_id = Convert.ToUInt32(obj[count++]);
+            // Read in the same order Pack wrote them: new ID first, then old.
+            this.decoration_id = Convert.ToUInt32(obj[count++]);
+            this.old_decoration_id = Convert.ToUInt32(obj[count++]);
+            this.time = Convert.ToUInt32(obj[count++]);
+        }
+    }
+}

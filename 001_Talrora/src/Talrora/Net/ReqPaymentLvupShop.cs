@@ -1,0 +1,101 @@
+using System;
+using System.Text;
+using System.Collections.Generic;
+
+namespace Talrora.Net
+{
+    /// <summary>
+    /// 課金【店舗レベルアップ】
+    /// </summary>
+    public class ReqPaymentLvupShop : ReqApiBase 
+    {
+        /// <summary>
+        /// Paid shop level-up, sent asynchronously. It has the same fields and order as the free
+        /// shop level-up.
+        /// </summary>
+        public ReqPaymentLvupShop() : base() { }
+        /// <summary>
+        /// Using Connect.【プロパティ】 
+        /// </summary>
+        public override string ApiName
+        {
+            get { return "payment_lvup_shop"; }
+        }
+        /// <summary>
+        /// Using Connect.【プロパティ】通信时同步或异步 
+        /// </summary>
+        public override bool IsSync
+        {
+            get { return false; }
+        }
+        /// <summary>
+        /// 使用するアイテムID
+        /// </summary>
+        public uint item_template_id { get; set; }
+        /// <summary>
+        /// 設置場所
+        /// </summary>
+        public int item_index_x_y { get; set; }
+        /// <summary>
+        /// タイムスタンプ
+        /// </summary>
+        public uint time { get; set; }
+        /// <summary>
+        /// Full-range checks on item, index and time.
+        /// </summary>
+        public override bool IsValid()
+        {
+            if (!base.IsValid()) { return false; }
+            if (!IsValid_uint(this.item_template_id, true, 0, uint.MaxValue)) { return false; }
+            if (!IsValid_int(this.item_index_x_y, true, int.MinValue, int.MaxValue)) { return false; }
+            if (!IsValid_uint(this.time, true, 0, uint.MaxValue)) { return false; }
+            return true;
+        }
+        /// <summary>
+        /// Using Connect.【 】 】参数文字列作成
+        /// </summary>
+        /// <returns>参数文字列</returns>
+        public override string ToPostData()
+        {
+            // ﾊﾟﾗﾒｰﾀ文字列置換実行 ----------
+            StringBuilder sb = new StringBuilder();
+            sb.Append(base.ToPostData());
+            if (sb.Length > 0) { sb.Append("&"); }
+            // Numeric values are appended unescaped; a negative index keeps its minus sign.
+            sb.Append("item_template_id=" + this.item_template_id);
+            sb.Append("&item_index_x_y=" + this.item_index_x_y);
+            sb.Append("&time=" + this.time);
+            
+            return sb.ToString();
+        }
+        /// <summary>
+        /// Using Connect
+        /// クラスに保持されたデータを、サーバー送信向けのobject[]に変換します
+        /// </summary>
+        /// <returns>Using object[]</returns>
+        public override object[] Pack()
+        {
+            List<object> list = new List<object>();
+            list.AddRange(base.Pack());
+            list.Add(this.item_template_id);
+            list.Add(this.item_index_x_y);
+            list.Add(this.time);
+            
+            return list.ToArray();
+        }
+        /// <summary>
+        /// Using Connect
+        /// サーバーから取得したobject[]データを、クラスに保持するデータに変換します
+        /// </summary>
+        /// <param name="obj">サーバーから取得したobject[]データ</param>
+        /// <param name="count">評価開始indexと、次indexを指定したい場合は refパラメータとして使える</param>
+        public override void Unpack(object[] obj, ref int count)
+        {
+            base.Unpack(obj, ref count);
+            // A null slot yields 0; a value outside the target type's range throws.
+            this.item_template_id = Convert.ToUInt32(obj[count++]);
+            this.item_index_x_y = Convert.ToInt32(obj[count++]);
+            this.time = Convert.ToUInt32(obj[count++]);
+        }
+    }
+}
