@@ -65,6 +65,7 @@ public static class MapObjectPutList
 		GrowFlower,         // フラワー育成
         BlowFlower,         // フラワー咲いた
         DeadFlower,         // フラワー枯れた
+        rebuild, repair, hiduke_repair, // only tested by PutMenuController's sell button; nothing sets them
 	}
 
 	public static List<Item> items { get; private set; }

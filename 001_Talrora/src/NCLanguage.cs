@@ -6,4 +6,5 @@ public enum NCLanguage
 	/// </summary>
 	English,
 	Japanese,
+	Korean,
 }

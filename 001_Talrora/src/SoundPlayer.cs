@@ -29,6 +29,9 @@ public class SoundPlayer : MonoBehaviour {
 
         CONSTRUCTION,           // 建築中
         COMPLETION,             // 建築完了
+        SE_WEED_PUT,            // 種を植える
+        SE_clear,               // 枯れた花の処分
+        SYS_015,                // 魔法のじょうろ
 
 
     };

@@ -342,7 +342,7 @@ public class TALRORAFacebook
 					parameters.Add( de.Key.ToString(), de.Value.ToString() );
 				}
 			}
-			yield return StartCoroutine( facebookPlugin.SendHttpRequest( "me/friends", parameters, Facebook.HttpRequestType.GET ) );
+			yield return StartCoroutine( facebookPlugin.SendHttpRequest( "me/friends", parameters, Facebook.HTTP_REQUEST_TYPE_GET ) );
 			if ( facebookPlugin.isError() == true )
 			{
 				bError = true;
@@ -405,7 +405,7 @@ public class TALRORAFacebook
 		resAccountInfo = null;
 
 		Hashtable parameters = new Hashtable();
-		yield return StartCoroutine( facebookPlugin.SendHttpRequest( id, parameters, Facebook.HttpRequestType.GET ) );
+		yield return StartCoroutine( facebookPlugin.SendHttpRequest( id, parameters, Facebook.HTTP_REQUEST_TYPE_GET ) );
 		if ( facebookPlugin.isError() == true )
 		{
 			bError = true;
@@ -716,7 +716,7 @@ public class TALRORAFacebook
 		Hashtable parameters = new Hashtable();
 		parameters[ "message"] = message;
 
-		yield return StartCoroutine( facebookPlugin.SendHttpRequest( "me/feed", parameters, Facebook.HttpRequestType.POST ) );
+		yield return StartCoroutine( facebookPlugin.SendHttpRequest( "me/feed", parameters, Facebook.HTTP_REQUEST_TYPE_POST ) );
 		// On failure the error is recorded and the coroutine stops. Req then still calls the
 		// delegate and ends.
 		if ( facebookPlugin.isError() == true )
@@ -737,7 +737,7 @@ public class TALRORAFacebook
 		byte[] uploadImage = File.ReadAllBytes( filePath );
 		parameters["upload_image.png"] = uploadImage;
 
-		yield return StartCoroutine( facebookPlugin.SendHttpRequest( "me/photos", parameters, Facebook.HttpRequestType.POST, true ) );
+		yield return StartCoroutine( facebookPlugin.SendHttpRequest( "me/photos", parameters, Facebook.HTTP_REQUEST_TYPE_POST, true ) );
 		if ( facebookPlugin.isError() == true )
 		{
 			bError = true;
@@ -757,7 +757,7 @@ public class TALRORAFacebook
 		parameters["caption"] = caption;
 		parameters["description"] = description;
 
-		yield return StartCoroutine( facebookPlugin.SendHttpRequest( "me/feed", parameters, Facebook.HttpRequestType.POST ) );
+		yield return StartCoroutine( facebookPlugin.SendHttpRequest( "me/feed", parameters, Facebook.HTTP_REQUEST_TYPE_POST ) );
 		if ( facebookPlugin.isError() == true )
 		{
 			bError = true;

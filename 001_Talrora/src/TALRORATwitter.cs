@@ -1,14 +1,14 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-#if UNITY_IOS
+#if UNITY_IOS || UNITY_ANDROID
 using Talrora;
 using Talrora.Net;
 #endif
 
 public class TALRORATwitter : MonoBehaviour
 {
-   #if UNITY_IOS 
+   #if UNITY_IOS || UNITY_ANDROID 
 	private bool bError = false;
 
 	public enum ConnectingStatus

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using MsgPack;
+using Talrora.Net;
 
 public class TalroraRequestManager : MonoBehaviour
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using Talrora.Net;
 
 public class BuildingScene : MonoBehaviour {
     public GameObject windowPrefab = null;
@@ -31,10 +32,10 @@ public class BuildingScene : MonoBehaviour {
             Effect.instance.Play(Effect.Type.Open, objList[index].transform.localPosition);
             objList[index].BuildCompletion();
             objList[index].AddBuildXP();
-            SoundPlayer.PlaySE( SoundPlayer.SE.Open_Decoration );
+            SoundPlayer.PlaySE( SoundPlayer.SE.COMPLETION );
 
             // コンストラクト終了req
-            Talrora.Net.ReqEndSetObject req = (Talrora.Net.ReqEndSetObject)Talrora.Net.TalroraNetCommand.EndSetObject.ToRequest();
+            Talrora.Net.ReqEndSetObject req = (Talrora.Net.ReqEndSetObject)Talrora.Net.TalroraNetCommand.REQ_END_SET_OBJECT.ToRequest();
             req.item_template_id = (uint)objList[index].id;
             req.item_index_x_y = objList[index].itemIndex;
             req.time = (uint)MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime(); /*時間*/

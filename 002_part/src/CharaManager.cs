@@ -50,7 +50,7 @@ public class CharaManager : MonoBehaviour
 		List<uint> loadNoAppeareds = new List<uint>();
 
 		// ここで味方のオブジェクトを作っておく
-		list = charaTm.GetItems(Talrora.Net.CharacterKind.FRIEND);
+		list = charaTm.GetItems(Talrora.Net.CharacterKind.Kitty);
 		// The helper and the rival are placed only when exactly one template of that kind exists.
 		if (1 == list.Count)
 		{
@@ -59,7 +59,7 @@ public class CharaManager : MonoBehaviour
 		}
 
 		// 敵も作っておく
-		list = charaTm.GetItems(Talrora.Net.CharacterKind.ENEMY);
+		list = charaTm.GetItems(Talrora.Net.CharacterKind.NaviCat);
 		if (1 == list.Count)
 		{
 			StartCoroutine(StartChara(list[0], 1310721));
@@ -87,7 +87,7 @@ public class CharaManager : MonoBehaviour
 		} else
 		{
 			targetID = 1081344;
-			if ((Talrora.Net.CharacterKind.FRIEND) == item.Kind)
+			if ((Talrora.Net.CharacterKind.Kitty) == item.Kind)
 			{
 				entrance = "LP00";
 			} else
@@ -181,7 +181,7 @@ public class CharaManager : MonoBehaviour
 	public void WateringKitty(MapObject obj)
 	{
 		// Every FRIEND is cast to CharacterObjectKitty here, so each must be that subtype.
-		CharacterObject[] wateringCharas = charas.Where(p =>p.Item.Kind==Talrora.Net.CharacterKind.FRIEND).ToArray();
+		CharacterObject[] wateringCharas = charas.Where(p =>p.Item.Kind==Talrora.Net.CharacterKind.Kitty).ToArray();
 		foreach (CharacterObjectKitty chara in wateringCharas)
 		{
 			chara.StartWatering (obj);
@@ -240,7 +240,7 @@ public class CharaManager : MonoBehaviour
 		List<Talrora.Net.tm_character_list_list> list;
 
 		// モンスター回収（ここ通る予定なのはモンスターのみ）
-		list = charaTm.GetItems(Talrora.Net.CharacterKind.MONSTER);
+		list = charaTm.GetItems(Talrora.Net.CharacterKind.Guest);
 		List<Talrora.Net.tm_character_list_list> targetList = new List<Talrora.Net.tm_character_list_list>();
 		foreach (var it in list)
 		{

@@ -459,7 +459,7 @@ public class CharacterObject : MonoBehaviour {
         charaData.bBalloon = false;
 
         // SE
-        SoundPlayer.PlaySE(SoundPlayer.SE.BUBBLE);
+        SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
 
         // メインメニューを起動
         MainMenuController.GoSubWindowCharacter(this);
@@ -474,7 +474,7 @@ public class CharacterObject : MonoBehaviour {
         {
             // The request carries the server time of the tap; money, XP and the effect are applied
             // locally without waiting for a reply.
-            var req = (ReqCharacterTapBonus)TalroraNetCommand.CHARACTER_TAP_BONUS.ToRequest();
+            var req = (ReqCharacterTapBonus)TalroraNetCommand.REQ_CHARACTER_TAP_BONUS.ToRequest();
             req.bonus_id = (uint)bonus.bonus_id;
             req.time = (uint)MCSystem.GetUnixTimeServerTime();
             req.Connect();

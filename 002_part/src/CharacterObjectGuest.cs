@@ -110,7 +110,7 @@ public class CharacterObjectGuest : CharacterObject {
         int count = 0;
 
         // ショップを探しに行く場合
-        MapObject[] objs = Map.GetMapObjectFromType(MapObjectInfo.Type.SHOP);
+        MapObject[] objs = Map.GetMapObjectFromType(MapObjectInfo.Type.Shop);
         // With fewer shops than visits made, the visitor wanders to a random cell instead.
         if (currentInShopCount < objs.Length)
         {
@@ -126,7 +126,7 @@ public class CharacterObjectGuest : CharacterObject {
                     continue;
 
                 // ステートが長くないか
-                if (obj.state != MapObjectPutList.State.LONG)
+                if (obj.state != MapObjectPutList.State.ShopSale)
                     continue;
 
                 if (obj.modelGo == null)
@@ -250,7 +250,7 @@ public class CharacterObjectGuest : CharacterObject {
         if (targetShop == null)
             return false;
 
-        if (targetShop.state != MapObjectPutList.State.LONG && targetShop.state != MapObjectPutList.State.INSHOP)
+        if (targetShop.state != MapObjectPutList.State.ShopSale && targetShop.state != MapObjectPutList.State.ShopSales)
             return false;
         
         // Exact comparison works because targetPos was copied from GetEntrancePosition in Idle.

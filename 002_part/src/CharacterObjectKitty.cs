@@ -138,7 +138,7 @@ public class CharacterObjectKitty : CharacterObject
             yield return null;
         }
 
-        fieldObjects = Map.GetMapObjectFromTypeAndState(MapObjectInfo.Type.FIELD, MapObjectPutList.State.FIELD);
+        fieldObjects = Map.GetMapObjectFromTypeAndState(MapObjectInfo.Type.Planter, MapObjectPutList.State.GrowFlower);
         if (fieldObjects.Length > 0)
         {
             // 水やり管理テーブルから管理外になったデータを削除
@@ -147,7 +147,7 @@ public class CharacterObjectKitty : CharacterObject
             {
                 // A destroyed field fails the Unity bool check, so fields that were destroyed,
                 // changed state or lost their model are dropped.
-                if (!wfo || wfo.state != MapObjectPutList.State.FIELD || wfo.modelGo == null)
+                if (!wfo || wfo.state != MapObjectPutList.State.GrowFlower || wfo.modelGo == null)
                 {
                     removes.Add(wfo);
                 }
@@ -339,7 +339,7 @@ public class CharacterObjectKitty : CharacterObject
 
         // The watering only counts if the target is the same field and is still a field after the
         // walk.
-        if (targetField != null && targetField.GetEntrancePosition() == targetPos && targetField.state == MapObjectPutList.State.FIELD)
+        if (targetField != null && targetField.GetEntrancePosition() == targetPos && targetField.state == MapObjectPutList.State.GrowFlower)
         {
             // Only the x part is changed so the watering animation faces the field; y stays from
             // the last move.

@@ -56,7 +56,7 @@ public class Cockpit : MonoBehaviour {
 		{
 			UrlScheme.Remove( "kittykawaii" );
 
-			Talrora.Net.ReqStartUpPresent req = Talrora.Net.TalroraNetCommandExtension.ToRequest( Talrora.Net.TalroraNetCommand.ReqStartUpPresent) as Talrora.Net.ReqStartUpPresent;
+			Talrora.Net.ReqStartUpPresent req = Talrora.Net.TalroraNetCommandExtension.ToRequest( Talrora.Net.TalroraNetCommand.REQ_START_UP_PRESENT) as Talrora.Net.ReqStartUpPresent;
 			req.present_code	= present_code;
 			req.Connect( null, 1000 );
 		}

@@ -33,19 +33,19 @@ public class DebugMenuKino : MonoBehaviour
 	/// <summary>
 	/// 「TwitterUpadte」ボタンが押された時に呼ばれます
 	/// </summary>
-	public void OnPressTwitterUpdate() { TALRORATwitter.Create( TALRORATwitter.RequestType.UpdateStatus, (twitter) => {}); }
+	public void OnPressTwitterUpdate() { TALRORATwitter.Create( TALRORATwitter.RequestType.Update, (twitter) => {}); }
 
 
 
 	/// <summary>
 	/// These send fixed test text and a sample image, and pass null as the last argument.
 	/// </summary>
-	public void OnPressMailInvitation() { TALRORAMailClient.Create( TALRORAMailClient.RequestType.MailConpose, "mail body.", "mail subject.", FriendInvitation.getImageFilePath( "upload_sample0.png" ), null ); }
-	public void OnPressGameCenterInvitation() { TALRORAGameCenter.Create( TALRORAGameCenter.RequestType.SendGameRequestWithText, "GameCenter Invitation.", null ); }
-	public void OnPressFacebookInvitationWithImage() { TALRORAFacebook.Create( TALRORAFacebook.RequestType.ShowFeedDialogWithImageAndText, "hello facebook100.", FriendInvitation.getImageFilePath( "upload_sample0.png" ), null ); }
-	public void OnPressFacebookInvitation() { TALRORAFacebook.Create( TALRORAFacebook.RequestType.ShowFeedDialogWithText, "hello facebook200.", string.Empty, null ); }
-	public void OnPressTwitterInvitationWithImage() { TALRORATwitter.Create( TALRORATwitter.RequestType.UpdateStatusWithImageAndText, "hello twitter100.", FriendInvitation.getImageFilePath( "upload_sample0.png" ), null ); }
-	public void OnPressTwitterInvitation() { TALRORATwitter.Create( TALRORATwitter.RequestType.UpdateStatusWithText, "hello twitter200.", string.Empty, null ); }
+	public void OnPressMailInvitation() { TALRORAMailClient.Create( TALRORAMailClient.RequestType.Invitation, "mail body.", "mail subject.", FriendInvitation.getImageFilePath( "upload_sample0.png" ), null ); }
+	public void OnPressGameCenterInvitation() { TALRORAGameCenter.Create( TALRORAGameCenter.RequestType.Invitation, "GameCenter Invitation.", null ); }
+	public void OnPressFacebookInvitationWithImage() { TALRORAFacebook.Create( TALRORAFacebook.RequestType.InvitationWithImage, "hello facebook100.", FriendInvitation.getImageFilePath( "upload_sample0.png" ), null ); }
+	public void OnPressFacebookInvitation() { TALRORAFacebook.Create( TALRORAFacebook.RequestType.Invitation, "hello facebook200.", string.Empty, null ); }
+	public void OnPressTwitterInvitationWithImage() { TALRORATwitter.Create( TALRORATwitter.RequestType.InvitationWithImage, "hello twitter100.", FriendInvitation.getImageFilePath( "upload_sample0.png" ), null ); }
+	public void OnPressTwitterInvitation() { TALRORATwitter.Create( TALRORATwitter.RequestType.Invitation, "hello twitter200.", string.Empty, null ); }
 
 
 	/// <summary>

@@ -49,7 +49,7 @@ public class DebugScene_OtherPlayer : MonoBehaviour
 			yield break;
 		}
 
-		Talrora.Net.ReqGetFriendPlayerInfo req = Talrora.Net.TalroraNetCommand.ReqGetFriendPlayerInfo.ToRequest() as Talrora.Net.ReqGetFriendPlayerInfo;
+		Talrora.Net.ReqGetFriendPlayerInfo req = Talrora.Net.TalroraNetCommand.REQ_GET_FRIEND_PLAYER_INFO.ToRequest() as Talrora.Net.ReqGetFriendPlayerInfo;
 		req.target_player_id = player_id;
 		req.Connect( null, 1000 );
 

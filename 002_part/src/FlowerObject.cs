@@ -38,7 +38,7 @@ public class FlowerObject : MonoBehaviour
 
 		//花の状態をみる
 		State setState = State.None;
-		if(mapObject.state == MapObjectPutList.State.FlowerAlive)
+		if(mapObject.state == MapObjectPutList.State.GrowFlower)
 		{
 			// Under 20% of the growth time shows the seed, otherwise the bud; e.g. a rate of 0.15
 			// gives seed and 0.5 gives bud.
@@ -51,11 +51,11 @@ public class FlowerObject : MonoBehaviour
 				setState = State.Bud;
 			}
 		}
-		else if(mapObject.state == MapObjectPutList.State.FlowerGrow)
+		else if(mapObject.state == MapObjectPutList.State.BlowFlower)
 		{
 			setState = State.Grow;
 		}
-		else if(mapObject.state == MapObjectPutList.State.FlowerDead)
+		else if(mapObject.state == MapObjectPutList.State.DeadFlower)
 		{
 			setState = State.Dead;
 		}

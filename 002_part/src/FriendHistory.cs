@@ -1,5 +1,4 @@
 using System.Linq;
-using TALRORAUnityToolsSample;
 using Talrora;
 using Talrora.Net;
 using UnityEngine;

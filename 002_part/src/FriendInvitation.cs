@@ -1,6 +1,5 @@
 using System;
 using Talrora.Net.Cache;
-using Talrora.Net.Data;
 using UnityEngine;
 using Talrora;
 using Talrora.Net;
@@ -36,7 +35,7 @@ public class FriendInvitation : MonoBehaviour {
 
         // With no cached info, invitationType keeps its default NORMAL, so the special prefab and
         // invite code are never used.
-        inviteInfo = TalroraNetCache.SharedInstance.Get(ServerClassCode.FRIEND_INVITATION_INFO) as roc_invite_info;
+        inviteInfo = TalroraNetCache.SharedInstance.Get(ServerClassCode.roc_invite_info) as roc_invite_info;
 
         if (inviteInfo != null)
         {
@@ -146,7 +145,7 @@ public class FriendInvitation : MonoBehaviour {
         Byte[] texBytes = tex.EncodeToPNG();
 
         TALRORATwitter.Create(
-            TALRORATwitter.RequestType.INVITATION,
+            TALRORATwitter.RequestType.InvitationWithRawImage,
             invitationMessage,
             texBytes,
             delegate(TALRORATwitter twitter)
@@ -192,7 +191,7 @@ public class FriendInvitation : MonoBehaviour {
         string invitationFBMessage = string.Format(Localization.instance.Get(this.invitationType == INVITATION_TYPE.NORMAL ? "INVITE_NO_ID_FB_DESCRIPTION" : "INVITE_FB_DESCRIPTION"), this.invitationId);
 
         TALRORAFacebook.CreateRequestInvitationWithThumbnail(
-            TALRORAFacebook.RequestType.INVITATION2,
+            TALRORAFacebook.RequestType.InvitationWithThumbnail,
             thumbnailUrl,
             linkUrl,
             invitationMessage,
@@ -216,7 +215,7 @@ public class FriendInvitation : MonoBehaviour {
     {
         this.invitationMessage = string.Format(Localization.instance.Get(this.invitationType == INVITATION_TYPE.NORMAL ? "INVITE_NO_ID_SNS" : "INVITE_SNS"), this.invitationId);
         TALRORAGameCenter.Create(
-            TALRORAGameCenter.RequestType.INVITATION,
+            TALRORAGameCenter.RequestType.Invitation,
             invitationMessage,
             null
         );
@@ -228,7 +227,7 @@ public class FriendInvitation : MonoBehaviour {
         this.invitationMailSubject = string.Format(Localization.instance.Get("INVITE_NAME"));
 
         TALRORAMailClient.Create(
-            TALRORAMailClient.RequestType.NORMAL,
+            TALRORAMailClient.RequestType.Invitation,
             invitationMessage,
             invitationMailSubject,
             invitationImageFilePath,

@@ -183,7 +183,7 @@ public class FriendList : MonoBehaviour {
 		GameObject tmp = calcCenteredFriendListItem();
 		if (centeredFriendListItem != tmp) {
 			centeredFriendListItem = tmp;
-			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_011);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
 		}
 	}
 
@@ -341,7 +341,7 @@ public class FriendList : MonoBehaviour {
 		// The loading overlay is removed first in the callback, so it goes away on both error and
 		// success.
 		Talrora.SystematicLoading.Create();
-		TALRORATwitter talroraTwitter = TALRORATwitter.Create(TALRORATwitter.RequestType.TYPE_FRIEND_LIST, (TALRORATwitter twitter) => {
+		TALRORATwitter.Create(TALRORATwitter.RequestType.Update, (TALRORATwitter twitter) => {
 			Talrora.SystematicLoading.Destroy();
 			if (twitter.isError()) {
 				return;
@@ -360,7 +360,7 @@ public class FriendList : MonoBehaviour {
 	/// </summary>
 	public void OnClickFacebook() {
 		Talrora.SystematicLoading.Create();
-		TALRORAFacebook talroraFacebook = TALRORAFacebook.Create(TALRORAFacebook.RequestType.TYPE_FRIEND_LIST, (TALRORAFacebook facebook) => {
+		TALRORAFacebook.Create(TALRORAFacebook.RequestType.Update, (TALRORAFacebook facebook) => {
 			Talrora.SystematicLoading.Destroy();
 			if (facebook.isError()) {
 				return;
@@ -379,7 +379,7 @@ public class FriendList : MonoBehaviour {
 	/// </summary>
 	public void OnClickGameCenter() {
 		Talrora.SystematicLoading.Create();
-		TALRORAGameCenter talroraGameCenter = TALRORAGameCenter.Create(TALRORAGameCenter.RequestType.FRIEND_LIST_MANUAL, (TALRORAGameCenter gameCenter) => {
+		TALRORAGameCenter.Create(TALRORAGameCenter.RequestType.Update, (TALRORAGameCenter gameCenter) => {
 			Talrora.SystematicLoading.Destroy();
 			if (gameCenter.isError()) {
 				return;
@@ -418,7 +418,7 @@ public class FriendList : MonoBehaviour {
 			yield break;
 		}
 		
-		rocRandomPlayerIdList = Net.Cache.TalroraNetCache.SharedInstance.Get(Net.ServerClassCode.PLAYER_ID_LIST) as Net.roc_player_list;
+		rocRandomPlayerIdList = Net.Cache.TalroraNetCache.SharedInstance.Get(Net.ServerClassCode.roc_player_list) as Net.roc_player_list;
 
 		// Called on error as well as success because the early exit skips it only on error;
 		// goToRandomPlayerTown checks isError itself.

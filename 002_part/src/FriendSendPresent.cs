@@ -22,7 +22,7 @@ public class FriendSendPresent : MonoBehaviour {
 	private Net.roc_friend_player_info friendPlayerInfo = null;
 
 	void Start() {
-		friendPlayerInfo = Net.Cache.TalroraNetCache.SharedInstance.Get(Net.ServerClassCode.FRIEND_PLAYER_INFO) as Net.roc_friend_player_info;
+		friendPlayerInfo = Net.Cache.TalroraNetCache.SharedInstance.Get(Net.ServerClassCode.roc_friend_player_info) as Net.roc_friend_player_info;
 
 		UIDraggablePanel panel = scrollView.gameObject.GetComponent<UIDraggablePanel>();
 		// The panel starts with no drag axis, so six or fewer items cannot be scrolled.

@@ -116,7 +116,7 @@ public class FriendTown : MonoBehaviour {
 		// プレゼント使っているか.
         if(playerInfo.is_send_present != 0)
         {
-			PopUpWindowFactory.CreateOkLocalize("FRIENDTOWN_009");
+			PopUpWindowFactory.CreateOkLocalize("FRIENDTOWN_009", null);
             return;
         }
 
@@ -161,7 +161,7 @@ public class FriendTown : MonoBehaviour {
         // 通信中
         SystematicLoading.Create();
 
-        Talrora.Net.ReqGetRandomPlayerId req = (Talrora.Net.ReqGetRandomPlayerId)Talrora.Net.TalroraNetCommandExtension.ToRequest(TalroraNetCommand.ReqGetRandomPlayerId);
+        Talrora.Net.ReqGetRandomPlayerId req = (Talrora.Net.ReqGetRandomPlayerId)Talrora.Net.TalroraNetCommandExtension.ToRequest(TalroraNetCommand.REQ_GET_RANDOM_PLAYER_ID);
         // Only one candidate is asked for, but any list the server returns is picked from at
         // random.
         req.count = 1;
@@ -234,7 +234,7 @@ public class FriendTown : MonoBehaviour {
 		yield return new WaitForSeconds( 1.0f );
 		
         // サーバー時間でレベルアップを通知する.
-		Talrora.Net.ReqLvupTown	req	= Talrora.Net.TalroraNetCommandExtension.ToRequest( TalroraNetCommand.ReqLvupTown ) as Talrora.Net.ReqLvupTown;
+		Talrora.Net.ReqLvupTown	req	= Talrora.Net.TalroraNetCommandExtension.ToRequest( TalroraNetCommand.REQ_LVUP_TOWN ) as Talrora.Net.ReqLvupTown;
         req.time	= (uint)MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
 		req.Connect();
 		

@@ -23,7 +23,7 @@ public class FriendWatering : MonoBehaviour
         SharedInstance = this;
         bInitialized = false;
 
-        CurrentFriendPlayerInfo = Talrora.Net.Cache.TalroraNetCache.SharedInstance.Get(ServerClassCode.ROC_FRIEND_USER_INFO) as roc_friend_player_info;
+        CurrentFriendPlayerInfo = Talrora.Net.Cache.TalroraNetCache.SharedInstance.Get(ServerClassCode.roc_friend_player_info) as roc_friend_player_info;
     }
 
     void OnDestroy()
@@ -65,7 +65,7 @@ public class FriendWatering : MonoBehaviour
         yield return null;
         yield return null;
 
-        MapObject[] planters = Map.GetMapObjectFromType(MapObjectInfo.Type.CROP_PLANTER);
+        MapObject[] planters = Map.GetMapObjectFromType(MapObjectInfo.Type.Planter);
         foreach (MapObject o in planters)
         {
             // Only planters that are half dry or dry and whose grid is not already recorded get a
@@ -92,7 +92,7 @@ public class FriendWatering : MonoBehaviour
 
         MapObject obj = Map.GetMapObjectFromGrid(grid);
         if (obj == null || obj.itemInfo == null) return;
-        if (obj.type != MapObjectInfo.Type.CROP_PLANTER) return;
+        if (obj.type != MapObjectInfo.Type.Planter) return;
 
         FriendMagicWateringCan can = obj.GetComponentInChildren<FriendMagicWateringCan>();
         // No can means this planter was not offered, so nothing is recorded.
@@ -122,7 +122,7 @@ public class FriendWatering : MonoBehaviour
     private bool IsWatering(MapObject obj)
     {
         if (IsAlreadyWatering(obj.mapGrid)) return false;
-        return obj.state == MapObjectPutList.State.CROP_GROW_HALF_DRY || obj.state == MapObjectPutList.State.CROP_GROW_DRY;
+        return obj.state == MapObjectPutList.State.GrowFlower;
     }
 
     private bool IsAlreadyWatering(Map.Grid grid)

@@ -1,3 +1,4 @@
+using Talrora.Net;
 public class Gacha : UnityEngine.MonoBehaviour
 {
 	/* Fields ================================================================ */
@@ -317,7 +318,7 @@ public class Gacha : UnityEngine.MonoBehaviour
 			if (Talrora.GameDataManager.PlayerInfo.total_ticket < currentSelectedGachaItem.GetPayPrice(true))
 			{
 				UICamera.allowInput = false;
-				SoundPlayer.PlaySE(SoundPlayer.SE.Cancel);
+				SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 				Talrora.PopUpWindowFactory.CreateYesNoLocalize("MARKET_005", delegate()
 					{
 						lastSelectedItemId = 0; // リセット
@@ -340,7 +341,7 @@ public class Gacha : UnityEngine.MonoBehaviour
 		else if (Talrora.GameDataManager.PlayerInfo.money < currentSelectedGachaItem.GetPayPrice(true))
 		{
 			UICamera.allowInput = false;
-			SoundPlayer.PlaySE(SoundPlayer.SE.Cancel);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 			Talrora.PopUpWindowFactory.CreateYesNoLocalize("MARKET_016", delegate()
 				{
 					lastSelectedItemId = 0; // リセット
@@ -455,7 +456,7 @@ public class Gacha : UnityEngine.MonoBehaviour
 		Talrora.Net.ReqApiBase req = null;
 		if (0 < item.TemplateData.payment)
 		{
-			Talrora.Net.ReqPaymentGacha tmp = Talrora.Net.TalroraNetCommand.PAYMENT_GACHA.ToRequest() as Talrora.Net.ReqPaymentGacha;
+			Talrora.Net.ReqPaymentGacha tmp = Talrora.Net.TalroraNetCommand.REQ_PAYMENT_GACHA.ToRequest() as Talrora.Net.ReqPaymentGacha;
 			tmp.gacha_id = item.TemplateData.Id;
 			// A payment draw with no gacha_info on record yet is flagged as the player's first
 			// payment.
@@ -464,7 +465,7 @@ public class Gacha : UnityEngine.MonoBehaviour
 		}
 		else
 		{
-			Talrora.Net.ReqBuyGacha tmp = Talrora.Net.TalroraNetCommand.BUY_GACHA.ToRequest() as Talrora.Net.ReqBuyGacha;
+			Talrora.Net.ReqBuyGacha tmp = Talrora.Net.TalroraNetCommand.REQ_BUY_GACHA.ToRequest() as Talrora.Net.ReqBuyGacha;
 			tmp.gacha_id = item.TemplateData.Id;
 			req = tmp;
 		}
@@ -480,10 +481,10 @@ public class Gacha : UnityEngine.MonoBehaviour
 		}
 		// For payment draws ticketInfo is also read; a missing entry leaves it null, and BuyGacha
 		// then stops after prizes are already credited.
-		getGachaInfo = req.Response.Result[Talrora.Net.ServerClassCode.ROC_GET_GACHA_INFO] as Talrora.Net.roc_get_gacha_info;
+		getGachaInfo = req.Response.Result[Talrora.Net.ServerClassCode.roc_get_gacha_info] as Talrora.Net.roc_get_gacha_info;
 		if (0 < item.TemplateData.payment)
 		{
-			ticketInfo = req.Response.Result[Talrora.Net.ServerClassCode.ROC_TICKET_INFO] as Talrora.Net.roc_ticket_info;
+			ticketInfo = req.Response.Result[Talrora.Net.ServerClassCode.roc_ticket_info] as Talrora.Net.roc_ticket_info;
 		}
 	}
 	
@@ -674,7 +675,7 @@ public class Gacha : UnityEngine.MonoBehaviour
 			yield return null;
 		}
 		yield return new UnityEngine.WaitForSeconds(1F);
-		SoundPlayer.SharedInstance.PlayBGM(SoundPlayer.BGM.Scene);
+		SoundPlayer.SharedInstance.PlayBGM(SoundPlayer.BGM.Kitty_Town);
 	}
 	
 	private void OnClickItem(GachaListBox item)
@@ -762,7 +763,7 @@ public class Gacha : UnityEngine.MonoBehaviour
 		// Level-up is reported to the server immediately, while showing the level-up scene waits
 		// until after the popups.
 		bLevelup = true;
-		Talrora.Net.ReqLvupTown req = Talrora.Net.TalroraNetCommand.LVUP_TOWN.ToRequest() as Talrora.Net.ReqLvupTown;
+		Talrora.Net.ReqLvupTown req = Talrora.Net.TalroraNetCommand.REQ_LVUP_TOWN.ToRequest() as Talrora.Net.ReqLvupTown;
 		req.time = (uint)MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
 		req.Connect();
 	}

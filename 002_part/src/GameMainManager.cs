@@ -82,7 +82,7 @@ public class GameMainManager : MonoBehaviour
 	private IEnumerator LvupWait()
 	{
 		yield return new WaitForSeconds(1f);
-		ReqLvupTown req = TalroraNetCommand.ReqLvupTown.ToRequest() as ReqLvupTown;
+		ReqLvupTown req = TalroraNetCommand.REQ_LVUP_TOWN.ToRequest() as ReqLvupTown;
 		// Server time in Unix seconds, cast to uint for the request.
 		req.time = (uint)MCSystem.GetUnixTimeServerTime();
 		req.Connect(null);

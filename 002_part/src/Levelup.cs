@@ -137,8 +137,8 @@ public class Levelup : MonoBehaviour {
 		//すぐにタウン画面に戻って「BGM再生」
 		UICamera.allowInput = false;
 		
-		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_COMMON_CANCEL);	//SE再生
-		SoundPlayer.SharedInstance.PlayBGM(SoundPlayer.BGM.ST_TOWN);
+		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);	//SE再生
+		SoundPlayer.SharedInstance.PlayBGM(SoundPlayer.BGM.Kitty_Town);
 
 		TalroraApp.SharedInstance.SceneManager.PopScene();
 	}
@@ -297,7 +297,7 @@ public class Levelup : MonoBehaviour {
 		//テンプレート取得
 		tm_character_list item_template = (tm_character_list)TalroraApp.SharedInstance.ItemTemplateManager.Get<tm_character_list>();
 		//キャラを表示
-		List<tm_character_list_list> kitty = item_template.GetItems(Talrora.Net.CharacterKind.KITTY);
+		List<tm_character_list_list> kitty = item_template.GetItems(Talrora.Net.CharacterKind.Kitty);
 		if(kitty.Count > 0)
 		{
 			anmKitty = anchorKitty.AddComponent<CharaAnimeManager>();
@@ -313,7 +313,7 @@ public class Levelup : MonoBehaviour {
 				bodyCollider.OnClickDelegate = this.OnClickKitty;
 			});
 		}
-		List<tm_character_list_list> navicat = item_template.GetItems(Talrora.Net.CharacterKind.NAVICAT);
+		List<tm_character_list_list> navicat = item_template.GetItems(Talrora.Net.CharacterKind.NaviCat);
 		if(navicat.Count > 0)
 		{
 			anmNavicat = anchorShemy.AddComponent<CharaAnimeManager>();
@@ -485,7 +485,7 @@ public class Levelup : MonoBehaviour {
 			backButtonCollider.enabled = false;
 			
 			//貢献度処理を通知
-			ReqLineLvBonus req = TalroraNetCommand.LINE_LV_BONUS.ToRequest() as ReqLineLvBonus;
+			ReqLineLvBonus req = TalroraNetCommand.REQ_LINE_LV_BONUS.ToRequest() as ReqLineLvBonus;
 			req.town_lv = GameDataManager.TownInfo.level;
 			// The shared level is recorded only after the server accepts the bonus; on an error,
 			// input comes back and the player can try again.
@@ -558,7 +558,7 @@ public class Levelup : MonoBehaviour {
 			{
 			case SnsContributionDialog.SnsType.Twitter:
 			{
-				ReqTweetLvBonus req = TalroraNetCommand.TWEET_LV_BONUS.ToRequest() as ReqTweetLvBonus;
+				ReqTweetLvBonus req = TalroraNetCommand.REQ_TWEET_LV_BONUS.ToRequest() as ReqTweetLvBonus;
 				req.town_lv = GameDataManager.TownInfo.level;
 				req.Connect((IsError, res) =>
 				            {
@@ -587,7 +587,7 @@ public class Levelup : MonoBehaviour {
 				
 			case SnsContributionDialog.SnsType.Facebook:
 			{
-				ReqFeedLvBonus req = TalroraNetCommand.FEED_LV_BONUS.ToRequest() as ReqFeedLvBonus;
+				ReqFeedLvBonus req = TalroraNetCommand.REQ_FEED_LV_BONUS.ToRequest() as ReqFeedLvBonus;
 				req.town_lv = GameDataManager.TownInfo.level;
 				req.Connect((IsError, res) =>
 				            {

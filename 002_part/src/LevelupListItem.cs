@@ -62,22 +62,22 @@ public class LevelupListItem : MonoBehaviour {
 		if(type == Type.Item)
 		{
 			//テンプレート別の処理分岐
-			ServerDefine.ItemTemplateType it_type = (ServerDefine.ItemTemplateType)IdHelper.Type(item.itemID);
+			ServerDefine it_type = IdHelper.Type(item.itemID);
 			switch (it_type)
 			{
-			case Talrora.Net.ServerDefine.ItemTemplateType.NORMALLIST:
-			case Talrora.Net.ServerDefine.ItemTemplateType.LIMITED:
-			case Talrora.Net.ServerDefine.ItemTemplateType.QUARTER:
-			case Talrora.Net.ServerDefine.ItemTemplateType.EVENT:
-			case Talrora.Net.ServerDefine.ItemTemplateType.BONUS:
+			case Talrora.Net.ServerDefine.OBJECT_OBJECT:
+			case Talrora.Net.ServerDefine.OBJECT_PLANTER:
+			case Talrora.Net.ServerDefine.OBJECT_SHOP:
+			case Talrora.Net.ServerDefine.OBJECT_PUZZLE:
+			case Talrora.Net.ServerDefine.OBJECT_HOUSE:
 			{
 				//建物
 				string lvtext = Localization.instance.Get("LVUP_001");
 				//朱肉用のネーム
 				string name = Localization.instance.Get("ITEM_NAME_" + item.itemID.ToString("X8"));
 				//建物のバリエーション名は別
-				if(it_type == ServerDefine.ItemTemplateType.QUARTER ||
-				   it_type == ServerDefine.ItemTemplateType.BONUS)
+				if(it_type == ServerDefine.OBJECT_SHOP ||
+				   it_type == ServerDefine.OBJECT_HOUSE)
 				{	//XXを手に入れた。
 					//建物商品はID下位4ビットが0以外はバリエーション
 					int tmp_no = (item.itemID & 0x0F);
@@ -89,7 +89,7 @@ public class LevelupListItem : MonoBehaviour {
 				StartCoroutine(LoadBuilding(item.itemID));
 			}
 			break;
-			case Talrora.Net.ServerDefine.ItemTemplateType.OTHERS:
+			case Talrora.Net.ServerDefine.OBJECT_DECORATION:
 				//屋上装飾情報
 			{
 				tm_decoration_info decoinfoitems = (tm_decoration_info)TalroraApp.SharedInstance.ItemTemplateManager.Get<tm_decoration_info>();
@@ -117,14 +117,14 @@ public class LevelupListItem : MonoBehaviour {
 
 				string lvtext = "";
 				int decoID = item.itemID;
-				if(uCharaInfo.Kind == CharacterKind.KITTY)
+				if(uCharaInfo.Kind == CharacterKind.Kitty)
 				{
 					lvtext = Localization.instance.Get("LVUP_006");
 				}
-				else if(uCharaInfo.Kind == CharacterKind.NAVICAT)
+				else if(uCharaInfo.Kind == CharacterKind.NaviCat)
 				{
 					lvtext = Localization.instance.Get("LVUP_007");
-					// NAVICAT decorations reuse a thumbnail 0x1000 below their own ID; for example
+					// NaviCat decorations reuse a thumbnail 0x1000 below their own ID; for example
 					// 0x00402345 shows 0x00401345_th.
 					decoID -= 0x00001000;
 				}
@@ -134,7 +134,7 @@ public class LevelupListItem : MonoBehaviour {
 				StartCoroutine(LoadRoofDeco(decoID));
 			}
 			break;
-			case Talrora.Net.ServerDefine.ItemTemplateType.SEED:
+			case Talrora.Net.ServerDefine.ITEM_SEED:
 				//種
 			{
 				//名称
@@ -144,8 +144,8 @@ public class LevelupListItem : MonoBehaviour {
 				StartCoroutine(LoadSeed(item.itemID));
 			}
 			break;
-			case Talrora.Net.ServerDefine.ItemTemplateType.QUEST:
-			case Talrora.Net.ServerDefine.ItemTemplateType.QUEST_LV:
+			case Talrora.Net.ServerDefine.QUEST_MAIN:
+			case Talrora.Net.ServerDefine.QUEST_NORMAL:
 			{	//クエスト
 				//Te-ma-votを開催しよう。
 				label.Text = Localization.instance.Get("LVUP_003");

@@ -41,7 +41,7 @@ public class Loading : MonoBehaviour {
 	/// </summary>
 	private System.Collections.IEnumerator StartDownload() {
 		bError = false;
-		lastResultCode = AbstractDownloader.ResultCode.NoError;
+		lastResultCode = AbstractDownloader.ResultCode.Success;
 		
 		MCNetManager.SharedInstance.StopAll();
 
@@ -64,7 +64,7 @@ public class Loading : MonoBehaviour {
 			while(!bLoadFadeEnd){
 				yield return null;
 			}
-			string text = Localization.instance.Get(lastResultCode == AbstractDownloader.ResultCode.ResponseError ? "CONNECTION_ERROR_002" : "CONNECTION_ERROR_003");
+			string text = Localization.instance.Get(lastResultCode == AbstractDownloader.ResultCode.ErrorDownload ? "CONNECTION_ERROR_002" : "CONNECTION_ERROR_003");
 			PopUpWindowFactory.CreateOk(text + "\n(" + ((int)lastResultCode).ToString() + ")" , () => {
 				// Each retry flips IsCdnError, so repeated failures alternate between the two
 				// sources this flag selects.
@@ -96,7 +96,7 @@ public class Loading : MonoBehaviour {
 		}
 		if(vm.IsError) {
 			bError = true;
-			lastResultCode = AbstractDownloader.ResultCode.Error;
+			lastResultCode = AbstractDownloader.ResultCode.ErrorUnknown;
 			yield break;
 		}
 
@@ -147,7 +147,7 @@ public class Loading : MonoBehaviour {
 
 		// Runs after all asset sets have downloaded, so async files are deleted only when every
 		// download succeeded.
-		if(vm.CheckVersion(VersionType.ClientData)){
+		if(vm.CheckVersion(VersionType.player)){
 			TalroraRequestManager.SharedInstance.DeleteAsyncFile(true);
 		}
 		
@@ -169,7 +169,7 @@ public class Loading : MonoBehaviour {
 		// The callback may run after this coroutine has moved on; it only sets flags that the
 		// caller checks once IsConnecting is false.
 		manager.CheckVersionAndDownload(vm, (AbstractDownloader.ResultCode resultCode) => {
-			if(resultCode != AbstractDownloader.ResultCode.NoError){
+			if(resultCode != AbstractDownloader.ResultCode.Success){
 				manager.StopAll();
 				bError = true;
 				lastResultCode = resultCode;

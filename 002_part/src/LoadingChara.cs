@@ -72,19 +72,19 @@ public class LoadingChara : MonoBehaviour {
 	
 	private void SetIdleAnimation(){
 		if(direction.x > 0){
-			anime.CurrentAnimeNo = direction.y > 0 ? CharaAnimeManager.AnimeNo.IDLE_UR : CharaAnimeManager.AnimeNo.IDLE_DR;
+			anime.CurrentAnimeNo = direction.y > 0 ? CharaAnimeManager.AnimeNo.IDLE_BACK_R : CharaAnimeManager.AnimeNo.IDLE_FRONT_R;
 		}
 		else{
-			anime.CurrentAnimeNo = direction.y > 0 ? CharaAnimeManager.AnimeNo.IDLE_UL : CharaAnimeManager.AnimeNo.IDLE_DL;
+			anime.CurrentAnimeNo = direction.y > 0 ? CharaAnimeManager.AnimeNo.IDLE_BACK_L : CharaAnimeManager.AnimeNo.IDLE_FRONT_L;
 		}
 	}
 	
 	private void SetMoveAnimation(){
 		if(direction.x > 0){
-			anime.CurrentAnimeNo = direction.y > 0 ? CharaAnimeManager.AnimeNo.MOVE_UR : CharaAnimeManager.AnimeNo.MOVE_DR;
+			anime.CurrentAnimeNo = direction.y > 0 ? CharaAnimeManager.AnimeNo.WALK_BACK_R : CharaAnimeManager.AnimeNo.WALK_FRONT_R;
 		}
 		else{
-			anime.CurrentAnimeNo = direction.y > 0 ? CharaAnimeManager.AnimeNo.MOVE_UL : CharaAnimeManager.AnimeNo.MOVE_DL;
+			anime.CurrentAnimeNo = direction.y > 0 ? CharaAnimeManager.AnimeNo.WALK_BACK_L : CharaAnimeManager.AnimeNo.WALK_FRONT_L;
 		}
 	}
 	

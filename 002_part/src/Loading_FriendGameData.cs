@@ -113,7 +113,7 @@ public class Loading_FriendGameData : MonoBehaviour
 	}
 
 	private System.Collections.IEnumerator GetFriendPlayerInfo() {
-		ReqGetFriendPlayerInfo req = TalroraNetCommand.GetFriendPlayerInfo.ToRequest() as ReqGetFriendPlayerInfo;
+		ReqGetFriendPlayerInfo req = TalroraNetCommand.REQ_GET_FRIEND_PLAYER_INFO.ToRequest() as ReqGetFriendPlayerInfo;
 		req.target_player_id = target_player_id;
 		req.Connect();
 		while (req.IsConnecting) {
@@ -125,7 +125,7 @@ public class Loading_FriendGameData : MonoBehaviour
 	}
 
 	private System.Collections.IEnumerator GetFriendTownInfo() {
-		ReqGetFriendTownInfo req = TalroraNetCommand.GetFriendTownInfo.ToRequest() as ReqGetFriendTownInfo;
+		ReqGetFriendTownInfo req = TalroraNetCommand.REQ_GET_FRIEND_TOWN_INFO.ToRequest() as ReqGetFriendTownInfo;
 		req.target_player_id = target_player_id;
 		req.Connect();
 		while (req.IsConnecting) {
@@ -137,7 +137,7 @@ public class Loading_FriendGameData : MonoBehaviour
 	}
 
 	private System.Collections.IEnumerator GetFriendHouseList() {
-		ReqGetFriendHouseList req = TalroraNetCommand.GetFriendHouseList.ToRequest() as ReqGetFriendHouseList;
+		ReqGetFriendHouseList req = TalroraNetCommand.REQ_GET_FRIEND_HOUSE_LIST.ToRequest() as ReqGetFriendHouseList;
 		req.target_player_id = target_player_id;
 		req.Connect();
 		while (req.IsConnecting) {
@@ -149,7 +149,7 @@ public class Loading_FriendGameData : MonoBehaviour
 	}
 
 	private System.Collections.IEnumerator GetFriendShopList() {
-		ReqGetFriendShopList req = TalroraNetCommand.GetFriendShopList.ToRequest() as ReqGetFriendShopList;
+		ReqGetFriendShopList req = TalroraNetCommand.REQ_GET_FRIEND_SHOP_LIST.ToRequest() as ReqGetFriendShopList;
 		req.target_player_id = target_player_id;
 		req.Connect();
 		while (req.IsConnecting) {
@@ -161,7 +161,7 @@ public class Loading_FriendGameData : MonoBehaviour
 	}
 
 	private System.Collections.IEnumerator GetFriendObjectList() {
-		ReqGetFriendObjectList req = TalroraNetCommand.GetFriendObjectList.ToRequest() as ReqGetFriendObjectList;
+		ReqGetFriendObjectList req = TalroraNetCommand.REQ_GET_FRIEND_OBJECT_LIST.ToRequest() as ReqGetFriendObjectList;
 		req.target_player_id = target_player_id;
 		req.Connect();
 		while (req.IsConnecting) {
@@ -173,7 +173,7 @@ public class Loading_FriendGameData : MonoBehaviour
 	}
 
 	private System.Collections.IEnumerator GetFriendPuzzleList() {
-		ReqGetFriendPuzzleList req = TalroraNetCommand.GetFriendPuzzleList.ToRequest() as ReqGetFriendPuzzleList;
+		ReqGetFriendPuzzleList req = TalroraNetCommand.REQ_GET_FRIEND_PUZZLE_LIST.ToRequest() as ReqGetFriendPuzzleList;
 		req.target_player_id = target_player_id;
 		req.Connect();
 		while (req.IsConnecting) {
@@ -185,7 +185,7 @@ public class Loading_FriendGameData : MonoBehaviour
 	}
 
 	private System.Collections.IEnumerator GetFriendPlanterList() {
-		ReqGetFriendPlanterList req = TalroraNetCommand.GetFriendPlanterList.ToRequest() as ReqGetFriendPlanterList;
+		ReqGetFriendPlanterList req = TalroraNetCommand.REQ_GET_FRIEND_PLANTER_LIST.ToRequest() as ReqGetFriendPlanterList;
 		req.target_player_id = target_player_id;
 		req.Connect();
 		while (req.IsConnecting) {

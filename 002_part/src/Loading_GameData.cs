@@ -96,7 +96,7 @@ public class Loading_GameData : MonoBehaviour
 		
 		tm_character_list list = TalroraApp.SharedInstance.ItemTemplateManager.Get<tm_character_list>();
 		
-		var items = list.GetItems(CharacterKind.BASE);
+		var items = list.GetItems(CharacterKind.Kitty);
 		// Loads only when exactly one entry of this kind exists; with zero or several, loading is
 		// skipped.
 		if(items.Count == 1) {
@@ -110,7 +110,7 @@ public class Loading_GameData : MonoBehaviour
 			}
 		}
 		
-		items = list.GetItems(CharacterKind.PARTNER);
+		items = list.GetItems(CharacterKind.NaviCat);
 		if(items.Count == 1) {
 			bool bLoad = false;
 			TalroraApp.SharedInstance.CharaAssetManager.Load(items[0].Id.ToString("x8") + ClientDefine.AssetBundleExtension, delegate(Object bundle, bool IsError) {
@@ -155,11 +155,11 @@ public class Loading_GameData : MonoBehaviour
 		UICamera.allowInput = false;
 
 		//使用可能な商品リスト(Android本番）の場合
-		roc_android_shop_list shopList = Talrora.Net.Cache.TalroraNetCache.SharedInstance.Get(ServerClassCode.ANDROID_HUANMAI_SHOP_LIST) as roc_android_shop_list;
+		roc_android_shop_list shopList = Talrora.Net.Cache.TalroraNetCache.SharedInstance.Get(ServerClassCode.roc_android_shop_list) as roc_android_shop_list;
 		if(shopList == null) {
 
 			//本番リストが取れない場合は、一通り通信を行なう。
-			ReqGetAndroidShopList req = TalroraNetCommand.GetAndroidShopList.ToRequest() as ReqGetAndroidShopList;
+			ReqGetAndroidShopList req = TalroraNetCommand.REQ_GET_ANDROID_SHOP_LIST.ToRequest() as ReqGetAndroidShopList;
 			req.Connect();
 			while(req.IsConnecting){
 				yield return null;
@@ -170,7 +170,7 @@ public class Loading_GameData : MonoBehaviour
 				yield break;
 			}
 
-			shopList = req.Response.Result[ServerClassCode.ANDROID_HUANMAI_SHOP_LIST] as roc_android_shop_list;
+			shopList = req.Response.Result[ServerClassCode.roc_android_shop_list] as roc_android_shop_list;
 		}
 
 		System.Collections.Generic.List<string> skus = new System.Collections.Generic.List<string>();
@@ -202,7 +202,7 @@ public class Loading_GameData : MonoBehaviour
 
 	private System.Collections.IEnumerator ReqUpdateDeviceToken()
 	{
-		var req = TalroraNetCommand.UpdateDeviceTokenAndroid.ToRequest() as ReqUpdateDeviceTokenAndroid;
+		var req = TalroraNetCommand.REQ_UPDATE_DEVICE_TOKEN_ANDROID.ToRequest() as ReqUpdateDeviceTokenAndroid;
 		req.device_token = GCMManager.RegistrationId != null ? GCMManager.RegistrationId : string.Empty;
 		req.language_id = (int)NCLanguageHelper.GetCurrentLanguage();
 		// Sends 1 unless the PushNotifDisable setting is exactly 1.

@@ -238,7 +238,7 @@ public class MainMenuController : MonoBehaviour {
 			else
 			{
 				// 訪問者が表示できればこれをオンに
-				BuildingScene.objList	= Map.GetMapObjectFromState( MapObjectPutList.State.GOOD );
+				BuildingScene.objList	= Map.GetMapObjectFromState( MapObjectPutList.State.BuildCompletion );
 				if (BuildingScene.objList.Length > 0)
 				{
 					GameObject goGameObject = Instantiate(instance.BuildingScenePrefab) as GameObject;

@@ -50,16 +50,16 @@ public class Maintenance : MonoBehaviour
 	/// <returns>通信要求</returns>
 	private IEnumerator Req() 
 	{
-		ReqGetMaintenance req = TalroraNetCommand.GetMaintenance.ToRequest() as ReqGetMaintenance;
+		ReqGetMaintenance req = TalroraNetCommand.REQ_GET_MAINTENANCE.ToRequest() as ReqGetMaintenance;
 		// Always asks for Japanese text; only the time format below follows the current language.
-		req.language_id = (uint)NCLanguage.JP;
+		req.language_id = (uint)NCLanguage.Japanese;
 		yield return StartCoroutine(Req(req));
 		if(this.bError){
 			UICamera.allowInput = true;
 			yield break;
 		}
 		
-		roc_maintenance_info maintenanceInfo = TalroraNetCache.SharedInstance.Get(ServerClassCode.MAINTENANCE_INFO) as roc_maintenance_info;
+		roc_maintenance_info maintenanceInfo = TalroraNetCache.SharedInstance.Get(ServerClassCode.roc_maintenance_info) as roc_maintenance_info;
 		
 		// With no cached maintenance info no popup is shown and this object stays in the scene.
 		if (maintenanceInfo == null) {
@@ -79,10 +79,10 @@ public class Maintenance : MonoBehaviour
 
 		string currentLanguageTimeFormat;
 		switch(NCLanguageHelper.GetCurrentLanguage()) {
-		case NCLanguage.KR:
+		case NCLanguage.Korean:
 			currentLanguageTimeFormat = "yyyy/MM/dd HH:mm";
 			break;
-		case NCLanguage.JP:
+		case NCLanguage.Japanese:
 			currentLanguageTimeFormat = "MM/dd/yyyy HH:mm";
 			break;
 		default:

@@ -110,7 +110,7 @@ public class Map : MonoBehaviour
         } else {
             // A friend's town reads its flags from the network cache instead of the player's own
             // town info.
-            roc_town_info town_info = (roc_town_info)TalroraNetCache.SharedInstance.Get(ServerClassCode.TownData);
+            roc_town_info town_info = (roc_town_info)TalroraNetCache.SharedInstance.Get(ServerClassCode.roc_town_info);
             if((town_info.sizeup_flag & (ulong)(1 << (world-1))) == 0)
             {
                 world = 0;
@@ -202,7 +202,7 @@ public class Map : MonoBehaviour
                 // A building whose end time has already passed on the server clock is shown as
                 // finished at once.
                 if( obj.endTime <= MCSystem.GetUnixTimeServerTime() ){
-                    obj.state = MapObjectPutList.State.BuildEnd;
+                    obj.state = MapObjectPutList.State.BuildCompletion;
                 }
             }
             CellCreate(obj);
@@ -221,7 +221,7 @@ public class Map : MonoBehaviour
         ///////////////////////////
         // タウン情報.
         {
-            var newData = (roc_shop_list)TalroraNetCache.SharedInstance.Get(ServerClassCode.TownShopList);
+            var newData = (roc_shop_list)TalroraNetCache.SharedInstance.Get(ServerClassCode.roc_shop_list);
             foreach (var data in newData.roc_shop_info)
             {
                 // The top byte of item_index_x_y holds the world number; entries from other worlds
@@ -238,7 +238,7 @@ public class Map : MonoBehaviour
                 CellCreate(obj);
             }
 
-            var newData2 = (roc_house_list)TalroraNetCache.SharedInstance.Get(ServerClassCode.TownHouseList);
+            var newData2 = (roc_house_list)TalroraNetCache.SharedInstance.Get(ServerClassCode.roc_house_list);
             foreach (var data in newData2.roc_house_info)
             {
                 if (((data.item_index_x_y >> 24) & 0xff) != world)
@@ -252,7 +252,7 @@ public class Map : MonoBehaviour
                 }
                 CellCreate(obj);
             }
-            var newData3 = (roc_object_list)TalroraNetCache.SharedInstance.Get(ServerClassCode.TownObjectList);
+            var newData3 = (roc_object_list)TalroraNetCache.SharedInstance.Get(ServerClassCode.roc_object_list);
             foreach (var data in newData3.roc_object_info)
             {
                 if (((data.item_index_x_y >> 24) & 0xff) != world)
@@ -267,7 +267,7 @@ public class Map : MonoBehaviour
                 CellCreate(obj);
             }
 
-            var newData4 = (roc_puzzle_list)TalroraNetCache.SharedInstance.Get(ServerClassCode.TownPuzzleList);
+            var newData4 = (roc_puzzle_list)TalroraNetCache.SharedInstance.Get(ServerClassCode.roc_puzzle_list);
             foreach (var data in newData4.roc_puzzle_info)
             {
                 if (((data.item_index_x_y >> 24) & 0xff) != world)
@@ -282,7 +282,7 @@ public class Map : MonoBehaviour
                 CellCreate(obj);
             }
 
-            var newData5 = (roc_planter_list)TalroraNetCache.SharedInstance.Get(ServerClassCode.TownPlanterList);
+            var newData5 = (roc_planter_list)TalroraNetCache.SharedInstance.Get(ServerClassCode.roc_planter_list);
             {
                 foreach (var data in newData5.roc_planter_info)
                 {
@@ -926,7 +926,7 @@ public class Map : MonoBehaviour
         {
             return false;
         }
-        if (obj.state == MapObjectPutList.State.BuildEnd)
+        if (obj.state == MapObjectPutList.State.BuildCompletion)
         {
             return false;
         }

@@ -66,7 +66,7 @@ public class MapManager : MonoBehaviour {
 	{
 		// Each fetch sends target_player_id and polls IsConnecting once per frame; the error
 		// branch does nothing.
-		var req = (Talrora.Net.ReqGetFriendPlayerInfo)Talrora.Net.TalroraNetCommand.GET_FRIEND_PLAYER_INFO.ToRequest();
+		var req = (Talrora.Net.ReqGetFriendPlayerInfo)Talrora.Net.TalroraNetCommand.REQ_GET_FRIEND_PLAYER_INFO.ToRequest();
 		req.target_player_id = FriendTown.playerID;
 		req.Connect( null, 1000 );
 
@@ -81,7 +81,7 @@ public class MapManager : MonoBehaviour {
 
 	IEnumerator GetFriendTownInfo()
 	{
-		var req = (Talrora.Net.ReqGetFriendTownInfo)Talrora.Net.TalroraNetCommand.GET_FRIEND_TOWN_INFO.ToRequest();
+		var req = (Talrora.Net.ReqGetFriendTownInfo)Talrora.Net.TalroraNetCommand.REQ_GET_FRIEND_TOWN_INFO.ToRequest();
 		req.target_player_id = FriendTown.playerID;
 		req.Connect( null, 1000 );
 		
@@ -96,7 +96,7 @@ public class MapManager : MonoBehaviour {
 
 	IEnumerator GetFriendHouseList()
 	{
-		var req = (Talrora.Net.ReqGetFriendHouseList)Talrora.Net.TalroraNetCommand.GET_FRIEND_HOUSE_LIST.ToRequest();
+		var req = (Talrora.Net.ReqGetFriendHouseList)Talrora.Net.TalroraNetCommand.REQ_GET_FRIEND_HOUSE_LIST.ToRequest();
 		req.target_player_id = FriendTown.playerID;
 		req.Connect( null, 1000 );
 		
@@ -111,7 +111,7 @@ public class MapManager : MonoBehaviour {
 
 	IEnumerator GetFriendShopList()
 	{
-		var req = (Talrora.Net.ReqGetFriendShopList)Talrora.Net.TalroraNetCommand.GET_FRIEND_SHOP_LIST.ToRequest();
+		var req = (Talrora.Net.ReqGetFriendShopList)Talrora.Net.TalroraNetCommand.REQ_GET_FRIEND_SHOP_LIST.ToRequest();
 		req.target_player_id = FriendTown.playerID;
 		req.Connect( null, 1000 );
 		
@@ -126,7 +126,7 @@ public class MapManager : MonoBehaviour {
 
 	IEnumerator GetFriendObjectList()
 	{
-		var req = (Talrora.Net.ReqGetFriendObjectList)Talrora.Net.TalroraNetCommand.GET_FRIEND_OBJECT_LIST.ToRequest();
+		var req = (Talrora.Net.ReqGetFriendObjectList)Talrora.Net.TalroraNetCommand.REQ_GET_FRIEND_OBJECT_LIST.ToRequest();
 		req.target_player_id = FriendTown.playerID;
 		req.Connect( null, 1000 );
 		
@@ -141,7 +141,7 @@ public class MapManager : MonoBehaviour {
 
 	IEnumerator GetFriendPuzzleList()
 	{
-		var req = (Talrora.Net.ReqGetFriendPuzzleList)Talrora.Net.TalroraNetCommand.GET_FRIEND_PUZZLE_LIST.ToRequest();
+		var req = (Talrora.Net.ReqGetFriendPuzzleList)Talrora.Net.TalroraNetCommand.REQ_GET_FRIEND_PUZZLE_LIST.ToRequest();
 		req.target_player_id = FriendTown.playerID;
 		req.Connect( null, 1000 );
 		
@@ -156,7 +156,7 @@ public class MapManager : MonoBehaviour {
 
 	IEnumerator GetFriendPlanterList()
 	{
-		var req = (Talrora.Net.ReqGetFriendPlanterList)Talrora.Net.TalroraNetCommand.GET_FRIEND_PLANTER_LIST.ToRequest();
+		var req = (Talrora.Net.ReqGetFriendPlanterList)Talrora.Net.TalroraNetCommand.REQ_GET_FRIEND_PLANTER_LIST.ToRequest();
 		req.target_player_id = FriendTown.playerID;
 		req.Connect( null, 1000 );
 		

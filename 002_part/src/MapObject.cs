@@ -88,7 +88,7 @@ public class MapObject : MonoBehaviour
 
 		Retransform();
 
-		if ( itemInfo.Type == MapObjectInfo.Type.FLOWER_PLACE ) {
+		if ( itemInfo.Type == MapObjectInfo.Type.Planter ) {
 			FlowerObject.Open( gameObject.transform, this );
 		}
 	}
@@ -104,16 +104,16 @@ public class MapObject : MonoBehaviour
 		_template_data = MapObjectInfo.GetItemFromID( _id );
 		itemInfo = _template_data;
 		if ( itemInfo.BuildTime > 0 ) {
-			SoundPlayer.PlaySE( SoundPlayer.SE.SE_building_start );
+			SoundPlayer.PlaySE( SoundPlayer.SE.CONSTRUCTION );
 			// Example: server time 1000 and BuildTime 60 give endTime 1060.
 			startTime = (uint)MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
 			endTime = startTime + itemInfo.BuildTime;
-			state = MapObjectPutList.State.Build;
-		} else if( itemInfo.Type == MapObjectInfo.Type.SHOP ) {
-			SoundPlayer.PlaySE( SoundPlayer.SE.SE_Touch_button );
+			state = MapObjectPutList.State.Building;
+		} else if( itemInfo.Type == MapObjectInfo.Type.Shop ) {
+			SoundPlayer.PlaySE( SoundPlayer.SE.SYS_SELECT );
 			startTime = (uint)MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
 			endTime = startTime + itemInfo.get_time;
-			state = MapObjectPutList.State.Count;
+			state = MapObjectPutList.State.ShopSale;
 		}
 
 		reloadFlag = true;
@@ -164,29 +164,29 @@ public class MapObject : MonoBehaviour
 			Destroy( mapIcon );
 		}
 		
-		if ( state == MapObjectPutList.State.Build ) {
+		if ( state == MapObjectPutList.State.Building ) {
 			
 			StartCoroutine( LoadBaseModel( "bld00" ) );
-		} else if ( state == MapObjectPutList.State.BuildWait ) {
+		} else if ( state == MapObjectPutList.State.BuildCompletion ) {
 
 			StartCoroutine( LoadBaseModel( "bld00" ) );
-		} else if ( state == MapObjectPutList.State.Grow ) {
+		} else if ( state == MapObjectPutList.State.GrowFlower ) {
 
 			StartCoroutine(LoadBaseModel( templateData.File, true) );
 
-		} else if ( state == MapObjectPutList.State.Blow ) {
+		} else if ( state == MapObjectPutList.State.BlowFlower ) {
 
 			StartCoroutine(LoadBaseModel( templateData.File, true) );
 			mapIcon = BallonManager.CreateGrowFlower( gameObject.transform, new Vector3( 0f, 64f, -20f ), gameObject, "SelectObject", putData.flowerId );
-		} else if ( state == MapObjectPutList.State.Dead ) {
+		} else if ( state == MapObjectPutList.State.DeadFlower ) {
 			
 			StartCoroutine(LoadBaseModel( templateData.File, true) );
 
-		} else if ( state == MapObjectPutList.State.Counted ) {
+		} else if ( state == MapObjectPutList.State.ShopSales ) {
 
 			StartCoroutine(LoadBaseModel( templateData.File, true) );
 			mapIcon = BallonManager.CreateShopSales( gameObject.transform, new Vector3( 0f, 128f, -20f ), gameObject, "SelectObject" );
-		} else if ( itemInfo.Type == MapObjectInfo.Type.HOUSE ) {
+		} else if ( itemInfo.Type == MapObjectInfo.Type.House ) {
 
 			if( TutorialCompletion.PlayFlag() )
 			{
@@ -272,7 +272,7 @@ public class MapObject : MonoBehaviour
 			}
 			// A house first hides every child ("null" matches none), then shows the right one once
 			// the roof has loaded.
-			if ( itemInfo.Type == MapObjectInfo.Type.HOUSE ) {
+			if ( itemInfo.Type == MapObjectInfo.Type.House ) {
 				SetActiveName( modelGo, "null" );
 				LoadRoofModel( modelGo, (int)putData.decorationId );
 			}
@@ -357,17 +357,17 @@ public class MapObject : MonoBehaviour
 			return false;
 		}
 
-		// During the tutorial, BuildWait finishes like Build.
-		if ( TutorialCompletion.PlayFlag() && state == MapObjectPutList.State.BuildWait ) {
-			state = MapObjectPutList.State.Build;
+		// During the tutorial, BuildCompletion finishes like Building.
+		if ( TutorialCompletion.PlayFlag() && state == MapObjectPutList.State.BuildCompletion ) {
+			state = MapObjectPutList.State.Building;
 		}
 
-		if ( state == MapObjectPutList.State.Build ) {
+		if ( state == MapObjectPutList.State.Building ) {
 			// In a friend's town nothing is reported or finished.
 			if( Application.loadedLevelName == "Scene_FriendTown" ) {
 				return false;
 			}
-			var reqEndSetObject = (Talrora.Net.ReqEndSetObject)TalroraNetCommand.END_SET_OBJECT.ToRequest();
+			var reqEndSetObject = (Talrora.Net.ReqEndSetObject)TalroraNetCommand.REQ_END_SET_OBJECT.ToRequest();
 			reqEndSetObject.item_template_id = (uint)id;
 			reqEndSetObject.item_index_x_y = itemIndex;
 			reqEndSetObject.time = (uint)MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
@@ -377,22 +377,22 @@ public class MapObject : MonoBehaviour
 			BuildCompletion();
 			AddBuildXP();
 
-			SoundPlayer.PlaySE( SoundPlayer.SE.SE_building_end );
+			SoundPlayer.PlaySE( SoundPlayer.SE.COMPLETION );
 			Effect.instance.Play( Effect.Type.Open, transform.localPosition );
-		} else if ( state == MapObjectPutList.State.Count ) {
-			state = MapObjectPutList.State.Counted;
-		} else if ( state == MapObjectPutList.State.Grow ) {
+		} else if ( state == MapObjectPutList.State.ShopSale ) {
+			state = MapObjectPutList.State.ShopSales;
+		} else if ( state == MapObjectPutList.State.GrowFlower ) {
 
-			state = MapObjectPutList.State.Blow;
-			// Bloom starts when growth ends and lasts until deadTime, so the next pass moves Blow
-			// to Dead at deadTime.
+			state = MapObjectPutList.State.BlowFlower;
+			// Bloom starts when growth ends and lasts until deadTime, so the next pass moves BlowFlower
+			// to DeadFlower at deadTime.
 			putData.startTime = putData.endTime;
 			putData.endTime = putData.deadTime;
 
-			SoundPlayer.PlaySE( SoundPlayer.SE.SE_flower_dead );
-		} else if ( state == MapObjectPutList.State.Blow ) {
+			SoundPlayer.PlaySE( SoundPlayer.SE.DECORATION );
+		} else if ( state == MapObjectPutList.State.BlowFlower ) {
 
-			state = MapObjectPutList.State.Dead;
+			state = MapObjectPutList.State.DeadFlower;
 
 		} else {
 			return false;
@@ -407,20 +407,20 @@ public class MapObject : MonoBehaviour
 	/// </summary>
 	public void SelectObject()
 	{
-		if ( state == MapObjectPutList.State.Count ) {
+		if ( state == MapObjectPutList.State.ShopSale ) {
 			
 			if( !TutorialCompletion.UnlockButton( TutorialCompletion.ButtonID.MapShopSale ) ) {
 				return;
 			}
 			MainMenuController.GoSubWindowStore( this );
 
-			SoundPlayer.PlaySE( SoundPlayer.SE.SE_Touch_button );
-		} else if ( state == MapObjectPutList.State.Counted ) {
+			SoundPlayer.PlaySE( SoundPlayer.SE.SYS_SELECT );
+		} else if ( state == MapObjectPutList.State.ShopSales ) {
 
 			if( !TutorialCompletion.UnlockButton( TutorialCompletion.ButtonID.MapShopSales ) ) {
 				return;
 			}
-			TutorialCompletion.actionFlag |= (int)TutorialCompletion.ActionFlag.ShopSale;
+			TutorialCompletion.actionFlag |= (int)TutorialCompletion.ActionID.ShopSales;
 
 			Talrora.GameDataManager.AddMoney( itemInfo.get_money );
 			Talrora.GameDataManager.AddTownExp( (uint)itemInfo.get_exp );
@@ -428,39 +428,39 @@ public class MapObject : MonoBehaviour
 			Map.sharedInstance.GetCoinXP( transform.localPosition, itemInfo.get_money, itemInfo.get_exp );
 			Effect.instance.Play( Effect.Type.CoinGet, transform.localPosition );
 
-			state = MapObjectPutList.State.Count;
+			state = MapObjectPutList.State.ShopSale;
 			// Restarts the sales timer: with time 2000 and get_time 300, the next sale is ready at
 			// 2300.
 			putData.startTime = (uint)MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
 			putData.endTime = putData.startTime + itemInfo.get_time;
 
-			var req = (Talrora.Net.ReqReceiveProceeds)TalroraNetCommand.RECEIVE_PROCEEDS.ToRequest();
+			var req = (Talrora.Net.ReqReceiveProceeds)TalroraNetCommand.REQ_RECEIVE_PROCEEDS.ToRequest();
 			req.item_template_id = (uint)id;
 			req.item_index_x_y = itemIndex;
 			req.time = (uint)MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
 			req.Connect( null, 1000 );
 
-			SoundPlayer.PlaySE( SoundPlayer.SE.SE_coin );
-		} else if ( state == MapObjectPutList.State.Wait ) {
+			SoundPlayer.PlaySE( SoundPlayer.SE.GET_MONEY );
+		} else if ( state == MapObjectPutList.State.WaitFlower ) {
 			
 			if( !TutorialCompletion.UnlockButton( TutorialCompletion.ButtonID.MapWaitFlower ) ) {
 				return;
 			}
 			MainMenuController.GoSubWindowSowing( this );
-			SoundPlayer.PlaySE( SoundPlayer.SE.SE_Touch_button );
-		} else if ( state == MapObjectPutList.State.Grow ) {
+			SoundPlayer.PlaySE( SoundPlayer.SE.SYS_SELECT );
+		} else if ( state == MapObjectPutList.State.GrowFlower ) {
 
 			if( !TutorialCompletion.UnlockButton( TutorialCompletion.ButtonID.MapGrowFlower ) ) {
 				return;
 			}
 			MainMenuController.GoSubWindowGrowFlower( this );
-			SoundPlayer.PlaySE( SoundPlayer.SE.SE_Touch_button );
-		} else if ( state == MapObjectPutList.State.Blow ) {
+			SoundPlayer.PlaySE( SoundPlayer.SE.SYS_SELECT );
+		} else if ( state == MapObjectPutList.State.BlowFlower ) {
 
 			if( !TutorialCompletion.UnlockButton( TutorialCompletion.ButtonID.MapBlowFlower ) ) {
 				return;
 			}
-			TutorialCompletion.actionFlag |= (int)TutorialCompletion.ActionFlag.FlowerCollection;
+			TutorialCompletion.actionFlag |= (int)TutorialCompletion.ActionID.Harvest;
 
 			var tmFlower = TalroraApp.SharedInstance.ItemTemplateManager.Get<Talrora.Net.tm_seed_info>();
 			var flowerItem = tmFlower.GetFromID(putData.flowerId);
@@ -470,22 +470,22 @@ public class MapObject : MonoBehaviour
 			Map.sharedInstance.GetCoinXP( transform.localPosition,  flowerItem.get_money, flowerItem.get_exp );
 			Effect.instance.Play( Effect.Type.CoinGet, transform.localPosition );
 
-			state = MapObjectPutList.State.Wait;
+			state = MapObjectPutList.State.WaitFlower;
 
-			var req = (Talrora.Net.ReqHarvestFlower)TalroraNetCommand.HARVEST_FLOWER.ToRequest();
+			var req = (Talrora.Net.ReqHarvestFlower)TalroraNetCommand.REQ_HARVEST_FLOWER.ToRequest();
 			req.item_template_id = (uint)id;
 			req.item_index_x_y = itemIndex;
 			req.seed_id = (uint)putData.flowerId;
 			req.time = (uint)MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
 			req.Connect( null, 1000 );
 
-			SoundPlayer.PlaySE( SoundPlayer.SE.SE_coin );
+			SoundPlayer.PlaySE( SoundPlayer.SE.GET_MONEY );
 
-		} else if ( state == MapObjectPutList.State.Dead ) {
+		} else if ( state == MapObjectPutList.State.DeadFlower ) {
 
-			state = MapObjectPutList.State.Wait;
+			state = MapObjectPutList.State.WaitFlower;
 
-			var req = (Talrora.Net.ReqDumpDeadFlower)TalroraNetCommand.DUMP_DEAD_FLOWER.ToRequest();
+			var req = (Talrora.Net.ReqDumpDeadFlower)TalroraNetCommand.REQ_DUMP_DEAD_FLOWER.ToRequest();
 			req.item_template_id = (uint)id;
 			req.item_index_x_y = itemIndex;
 			req.seed_id = (uint)putData.flowerId;
@@ -494,21 +494,21 @@ public class MapObject : MonoBehaviour
 
 			SoundPlayer.PlaySE( SoundPlayer.SE.SE_clear );
 
-		} else if ( state == MapObjectPutList.State.Build ) {
+		} else if ( state == MapObjectPutList.State.Building ) {
 
 			if( !TutorialCompletion.UnlockButton( TutorialCompletion.ButtonID.MapBuilding ) ) {
 				return;
 			}
 			MainMenuController.GoSubWindowBuilding( this );
-			SoundPlayer.PlaySE( SoundPlayer.SE.SE_Touch_button );
-		} else if ( itemInfo.Type == MapObjectInfo.Type.HOUSE ) {
+			SoundPlayer.PlaySE( SoundPlayer.SE.SYS_SELECT );
+		} else if ( itemInfo.Type == MapObjectInfo.Type.House ) {
 
 			if( TutorialCompletion.PlayFlag() ) {
 				return;
 			}
 			MainMenuController.GoSubWindowHouse( this );
 			
-			SoundPlayer.PlaySE( SoundPlayer.SE.SE_Touch_button );
+			SoundPlayer.PlaySE( SoundPlayer.SE.SYS_SELECT );
 			// The roof hint is shown only until the first house tap, and is saved so it stays off.
 			if( !SaveDataManager.SaveData.bHouseTap ) {
 				SaveDataManager.SaveData.bHouseTap = true;
@@ -524,7 +524,7 @@ public class MapObject : MonoBehaviour
 			WorldSelect.SetMode( WorldSelect.Mode.Airship );
 			Map.WorldSelectOpen( null );
 			
-			SoundPlayer.PlaySE( SoundPlayer.SE.SE_Touch_button );
+			SoundPlayer.PlaySE( SoundPlayer.SE.SYS_SELECT );
 		}
 	}
 
@@ -551,16 +551,16 @@ public class MapObject : MonoBehaviour
 
 	public void BuildCompletion()
 	{
-		if ( itemInfo.Type == MapObjectInfo.Type.SHOP ) {
+		if ( itemInfo.Type == MapObjectInfo.Type.Shop ) {
 			putData.startTime = (uint)MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
 			putData.endTime = putData.startTime + itemInfo.get_time;
-			state = MapObjectPutList.State.Count;
-		} else if ( itemInfo.Type == MapObjectInfo.Type.FLOWER_PLACE ) {
-			state = MapObjectPutList.State.Wait;
+			state = MapObjectPutList.State.ShopSale;
+		} else if ( itemInfo.Type == MapObjectInfo.Type.Planter ) {
+			state = MapObjectPutList.State.WaitFlower;
 		} else if ( id == 0x108000 ) {
-			state = MapObjectPutList.State.Create;
+			state = MapObjectPutList.State.None;
 		} else {
-			state = MapObjectPutList.State.Create;
+			state = MapObjectPutList.State.None;
 		}
 	}
 

@@ -145,7 +145,7 @@ public class Market : MonoBehaviour
         {
             return;
         }
-        SoundPlayer.PlaySE(SoundPlayer.SE.Tap);
+        SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
         selectTab = Tab.House;
     }
 
@@ -155,7 +155,7 @@ public class Market : MonoBehaviour
         {
             return;
         }
-        SoundPlayer.PlaySE(SoundPlayer.SE.Tap);
+        SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
         selectTab = Tab.Decoration;
     }
 
@@ -165,7 +165,7 @@ public class Market : MonoBehaviour
         {
             return;
         }
-        SoundPlayer.PlaySE(SoundPlayer.SE.Tap);
+        SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
         SelectTabTicket();
     }
 
@@ -179,7 +179,7 @@ public class Market : MonoBehaviour
         {
             return;
         }
-        SoundPlayer.PlaySE(SoundPlayer.SE.Tap);
+        SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
         selectTab = Tab.Ticket;
     }
 
@@ -264,7 +264,7 @@ public class Market : MonoBehaviour
             {
                 if (informationID != 0)
                 {
-                    SoundPlayer.PlaySE(SoundPlayer.SE.Tap);
+                    SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
                 }
 
                 informationID = itemID;
@@ -286,7 +286,7 @@ public class Market : MonoBehaviour
                     {
                         if (informationID != 0)
                         {
-                            SoundPlayer.PlaySE(SoundPlayer.SE.Tap);
+                            SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
                         }
 
                         informationID = itemID;
@@ -303,7 +303,7 @@ public class Market : MonoBehaviour
             {
                 if (informationID != 0)
                 {
-                    SoundPlayer.PlaySE(SoundPlayer.SE.Tap);
+                    SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
                 }
 
                 informationID = itemID;
@@ -362,9 +362,9 @@ public class Market : MonoBehaviour
             {
                 int ID;
 
-                if (item.Type == MapObjectInfo.Type.BUILD) //ソファのマットレスごとの置いた数に対応
+                if (item.Type == MapObjectInfo.Type.Shop || item.Type == MapObjectInfo.Type.House) //ソファのマットレスごとの置いた数に対応
                 {
-                    // Clearing the low 4 bits counts every variant of a BUILD item together. For
+                    // Clearing the low 4 bits counts every variant of a shop or house together. For
                     // example, 0x00A1B2C5 is counted as 0x00A1B2C0.
                     ID = (int)(itemID & 0xFFFFFFF0);
                 }
@@ -688,7 +688,7 @@ public class Market : MonoBehaviour
 
         if (!StoreKitEventListener.IsCanPayment)
         {
-            PopUpWindowFactory.CreateOkLocalize("MARKET_007");
+            PopUpWindowFactory.CreateOkLocalize("MARKET_007", null);
             return;
         }
 
@@ -701,7 +701,7 @@ public class Market : MonoBehaviour
         UICamera.allowInput = false;
         SystematicLoading.Create();
 
-        ReqGetAndroidShopList req = TalroraNetCommand.GetAndroidShopList.ToRequest() as ReqGetAndroidShopList;
+        ReqGetAndroidShopList req = TalroraNetCommand.REQ_GET_ANDROID_SHOP_LIST.ToRequest() as ReqGetAndroidShopList;
         // The second argument, 1000, is passed through unchanged. This code does not show what it
         // means.
         req.Connect(null, 1000);
@@ -718,7 +718,7 @@ public class Market : MonoBehaviour
             yield break;
         }
 
-        roc_android_shop_list res = req.Response.Result[ServerClassCode.ROC_ANDROID_SHOP_LIST] as roc_android_shop_list;
+        roc_android_shop_list res = req.Response.Result[ServerClassCode.roc_android_shop_list] as roc_android_shop_list;
 
         List<android_shop_info> list = new List<android_shop_info>();
 
@@ -741,7 +741,7 @@ public class Market : MonoBehaviour
         if (list == null || list.Count <= 0)
         {
             DidRequestPurchase();
-            PopUpWindowFactory.CreateOkLocalize("MARKET_011");
+            PopUpWindowFactory.CreateOkLocalize("MARKET_011", null);
             return;
         }
 
@@ -750,7 +750,7 @@ public class Market : MonoBehaviour
 
         // For Japanese players with reward_flag set, a reward entry takes slot 0, so the array is
         // one longer than the product list.
-        if (NCLanguageHelper.GetCurrentLanguage () == NCLanguage.JAPANESE && GameDataManager.PlayerInfo.reward_flag != 0)
+        if (NCLanguageHelper.GetCurrentLanguage () == NCLanguage.Japanese && GameDataManager.PlayerInfo.reward_flag != 0)
         {
             itemObject = new GameObject[list.Count + 1];
 
@@ -874,7 +874,7 @@ public class Market : MonoBehaviour
         {
             return;
         }
-        SoundPlayer.PlaySE(SoundPlayer.SE.Cancel);
+        SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
         MainMenuController.ReturnMainMenu();
         Destroy();
     }
@@ -885,7 +885,7 @@ public class Market : MonoBehaviour
         {
             return;
         }
-        SoundPlayer.PlaySE(SoundPlayer.SE.CommonDecide);
+        SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
         SaveDataManager.Save();
         TalroraRequestManager.SharedInstance.StopRequest();
         TalroraRequestManager.SharedInstance.SaveAsyncQueue();
@@ -920,7 +920,7 @@ public class Market : MonoBehaviour
         {
             return;
         }
-        SoundPlayer.PlaySE(SoundPlayer.SE.CommonDecide);
+        SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
         menu.GoPhotoMode();
         Destroy();
     }

@@ -99,7 +99,7 @@ public class MarketItem : MonoBehaviour
         {
             int ID;
 
-            if (itemInfo.Type == MapObjectInfo.Type.BUILD) //ソファのマットレスごとの置いた数に対応
+            if (itemInfo.Type == MapObjectInfo.Type.Shop || itemInfo.Type == MapObjectInfo.Type.House) //ソファのマットレスごとの置いた数に対応
             {
                 // Variants that share the upper bits count against one placement limit. This must
                 // match the grouping in Market.Reinformation.
@@ -167,13 +167,13 @@ public class MarketItem : MonoBehaviour
 
         if ((unlockFlag & 1) != 0)
         {
-            SoundPlayer.PlaySE(SoundPlayer.SE.Cancel);
+            SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
             return;
         }
 
         if ((unlockFlag & 4) != 0)
         {
-            SoundPlayer.PlaySE(SoundPlayer.SE.Cancel);
+            SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
             PopUpWindowFactory.CreateYesNoLocalize("MARKET_005", () =>
             {
                 Market.SelectTabTicket();
@@ -183,18 +183,18 @@ public class MarketItem : MonoBehaviour
 
         if ((unlockFlag & 2) != 0)
         {
-            SoundPlayer.PlaySE(SoundPlayer.SE.Cancel);
-            PopUpWindowFactory.CreateOkLocalize("MARKET_004_2");
+            SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
+            PopUpWindowFactory.CreateOkLocalize("MARKET_004_2", null);
             return;
         }
 
         if (unlockFlag != 0)
         {
-            SoundPlayer.PlaySE(SoundPlayer.SE.Cancel);
+            SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
             return;
         }
 
-        SoundPlayer.PlaySE(SoundPlayer.SE.CommonDecide);
+        SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
         PutMenuController.SetPutItemID(itemID);
         menu.GoPutMenu(null);
         // Destroying the shop re-enables the game camera for placement mode.

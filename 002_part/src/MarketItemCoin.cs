@@ -78,14 +78,14 @@ public class MarketItemCoin : MonoBehaviour {
 
 		// Coins are capped at 99999999; refuse a swap that would push the balance past it.
 		if ((GameDataManager.PlayerInfo.money + shopInfo.money) > 99999999) {
-			SoundPlayer.PlaySE(SoundPlayer.SE.KKTSE_invalidCommand_01);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 
 			PopUpWindowFactory.CreateOkLocalize("MARKET_014", null, false);
 			return;
 		}
 
 		if (GameDataManager.PlayerInfo.total_ticket < shopInfo.payment) {
-			SoundPlayer.PlaySE(SoundPlayer.SE.KKTSE_invalidCommand_01);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 			
 			PopUpWindowFactory.CreateYesNoLocalize("MARKET_005", () => {
 				Market.SelectTabTicket();
@@ -93,14 +93,14 @@ public class MarketItemCoin : MonoBehaviour {
 			return;
 		}
 
-		SoundPlayer.PlaySE(SoundPlayer.SE.KKTSE_read_02);
+		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
 
 		string strText	= string.Format( Localization.instance.Get( "GARDENING_003" ) );
 		PopUpWindowFactory.CreateYesNo(strText,
 		() => {
 			// The request is sent without waiting for a reply, and the local balances change at
 			// once, so the display never waits on the server.
-			ReqPaymentChange	req	= (ReqPaymentChange)TalroraNetCommand.PaymentChange.ToRequest();
+			ReqPaymentChange	req	= (ReqPaymentChange)TalroraNetCommand.REQ_PAYMENT_CHANGE.ToRequest();
 			req.item_template_id = (uint)itemID;
 			req.time = (uint)MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
 			req.Connect(null, 1000);

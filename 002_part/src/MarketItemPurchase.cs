@@ -48,7 +48,7 @@ public class MarketItemPurchase : MonoBehaviour {
 	/// </summary>
 	void SelectItemReward()
 	{
-		SoundPlayer.PlaySE( SoundPlayer.SE.KKTSE_read_02 );
+		SoundPlayer.PlaySE( SoundPlayer.SE.SYS_KETTEI );
 		AppDriverManager.OpenWebWindow(ClientDefine.AppDriverMediaId, GameDataManager.PlayerInfo.player_id.ToString());
 	}
 	/// <summary>
@@ -157,10 +157,10 @@ public class MarketItemPurchase : MonoBehaviour {
 	void SelectItem()
 	{
 		if(bPurchase == false){
-			SoundPlayer.PlaySE( SoundPlayer.SE.KKTSE_invalidCommand_01 );
+			SoundPlayer.PlaySE( SoundPlayer.SE.SYS_CANCEL );
 			return;
 		}else{
-			SoundPlayer.PlaySE( SoundPlayer.SE.KKTSE_read_02 );
+			SoundPlayer.PlaySE( SoundPlayer.SE.SYS_KETTEI );
 		}
 
 		// Input is blocked and a loading indicator shown until the purchase flow ends; on a
@@ -182,7 +182,7 @@ public class MarketItemPurchase : MonoBehaviour {
 		yield return Resources.UnloadUnusedAssets();
 		System.GC.Collect();
 
-		ReqAndroidPaymentStart	req	= TalroraNetCommand.AndroidPaymentStart.ToRequest() as ReqAndroidPaymentStart;
+		ReqAndroidPaymentStart	req	= TalroraNetCommand.REQ_ANDROID_PAYMENT_START.ToRequest() as ReqAndroidPaymentStart;
 		req.item_template_id	= (int)purchaseInfo.item_template_id;	// 購入するアイテムのID
 
 		req.Connect(null, 1000);
@@ -201,7 +201,7 @@ public class MarketItemPurchase : MonoBehaviour {
 			yield break;
 		}
 		
-		roc_payment_android_start	ro	= req.Response.Result[ServerClassCode.AndroidPaymentStart] as roc_payment_android_start;
+		roc_payment_android_start	ro	= req.Response.Result[ServerClassCode.roc_payment_android_start] as roc_payment_android_start;
 		
 		// The server receipt ID is passed with the product so the billing result can be matched to
 		// this purchase.

@@ -67,7 +67,7 @@ public class NickNameController : MonoBehaviour
 			yield break;
 		}
 		
-		ReqCreatePlayerInfo req= TalroraNetCommandExtension.ToRequest(TalroraNetCommand.api_create_player_info) as ReqCreatePlayerInfo;
+		ReqCreatePlayerInfo req= TalroraNetCommandExtension.ToRequest(TalroraNetCommand.REQ_CREATE_PLAYER_INFO) as ReqCreatePlayerInfo;
 		req.player_name = inputName.text;
 		// An absent or empty invite field is sent as an empty string, never as null.
 		req.invite_code = (inputInviteCode != null && !string.IsNullOrEmpty(inputInviteCode.text))  ? inputInviteCode.text : string.Empty;
@@ -120,6 +120,6 @@ public class NickNameController : MonoBehaviour
 	
 	private void OnClickSaveErase()
 	{
-		PopUpWindowFactory.CreateOkLocalize("NICKNAME_006");
+		PopUpWindowFactory.CreateOkLocalize("NICKNAME_006", null);
 	}
 }

@@ -86,7 +86,7 @@ public class Option : MonoBehaviour
 		
 		UICamera.allowInput = false;
 		TALRORAFacebook.Create(
-			TALRORAFacebook.RequestType.Cancel,
+			TALRORAFacebook.RequestType.Logout,
 			delegate (TALRORAFacebook facebook)
 			{
 				// On error, the checkbox stays unchecked but enabled, so the logout can be
@@ -114,7 +114,7 @@ public class Option : MonoBehaviour
 		
 		UICamera.allowInput = false;
 		TALRORATwitter.Create(
-			TALRORATwitter.RequestType.Cancel,
+			TALRORATwitter.RequestType.Logout,
 			delegate(TALRORATwitter twitter)
 			{
 				if (twitter.isError())

@@ -65,7 +65,7 @@ public class PresentGet : MonoBehaviour
 	
 	public static void ReqPresentList()
 	{
-		var r = (ReqGetPresentList)TalroraNetCommand.GetPresentList.ToRequest();
+		var r = (ReqGetPresentList)TalroraNetCommand.REQ_GET_PRESENT_LIST.ToRequest();
 		r.Connect((IsError, res)=>
 		{
 			if(IsError)
@@ -100,13 +100,13 @@ public class PresentGet : MonoBehaviour
 	
 	void OnPresent()
 	{
-		SoundPlayer.PlaySE( SoundPlayer.SE.SE_CONFIRM );
+		SoundPlayer.PlaySE( SoundPlayer.SE.SYS_KETTEI );
 		CreatePresent();
 	}
 
 	void OnHistroy()
 	{
-		SoundPlayer.PlaySE( SoundPlayer.SE.SE_CONFIRM );
+		SoundPlayer.PlaySE( SoundPlayer.SE.SYS_KETTEI );
 		CreateHistory();
 	}
 
@@ -292,7 +292,7 @@ public class PresentGet : MonoBehaviour
 	
 	void OnBack()
 	{
-		SoundPlayer.PlaySE( SoundPlayer.SE.SE_CANCEL );
+		SoundPlayer.PlaySE( SoundPlayer.SE.SYS_CANCEL );
 		Destroy();
 		MainMenuController.ReturnMainMenu();
 	}
@@ -325,9 +325,9 @@ public class PresentGet : MonoBehaviour
 
 	void OnReview()
 	{
-		SoundPlayer.PlaySE(SoundPlayer.SE.SE_BACK);
+		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 
-		var r = (ReqReviewAndroid)TalroraNetCommand.ReviewAndroid.ToRequest();
+		var r = (ReqReviewAndroid)TalroraNetCommand.REQ_REVIEW_ANDROID.ToRequest();
 		// Input stays blocked until the response arrives, so the entry cannot be tapped twice.
 		UICamera.allowInput = false;
 		r.Connect((IsError, res) =>
@@ -352,7 +352,7 @@ public class PresentGet : MonoBehaviour
 	void EndReview()
 	{
 		// Fetches the gift list again, since the review reward arrives as a new gift.
-		var r = (ReqGetPresentList)TalroraNetCommand.GetPresentList.ToRequest();
+		var r = (ReqGetPresentList)TalroraNetCommand.REQ_GET_PRESENT_LIST.ToRequest();
 		UICamera.allowInput = false;
 		r.Connect((IsError, res) =>
 		{
@@ -368,7 +368,7 @@ public class PresentGet : MonoBehaviour
 
 	void OnClickReward()
 	{
-		SoundPlayer.PlaySE(SoundPlayer.SE.SE_BACK);
+		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 		AppDriverManager.OpenWebWindow(ClientDefine.AppDriverMediaId, GameDataManager.PlayerInfo.player_id.ToString());
 	}
 

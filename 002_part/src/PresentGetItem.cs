@@ -31,7 +31,7 @@ public class PresentGetItem : MonoBehaviour
 
 	void OnSelectItem()
 	{
-		SoundPlayer.PlaySE(SoundPlayer.SE.SE_CHOICE);
+		SoundPlayer.PlaySE(SoundPlayer.SE.PRESENT_OPEN);
 
 		string msg = PresentGet.PresentTitle(itemInfo) + "\n\n";
 		// Item gifts are not claimed here. The item is passed to the placement menu, the screen
@@ -73,7 +73,7 @@ public class PresentGetItem : MonoBehaviour
 			// Input is blocked until the claim response arrives, which prevents a double claim of
 			// the same item_index.
 			UICamera.allowInput = false;
-			var r = (ReqReceivePresent)TalroraNetCommand.ReceivePresent.ToRequest();
+			var r = (ReqReceivePresent)TalroraNetCommand.REQ_RECEIVE_PRESENT.ToRequest();
 			r.item_index = itemInfo.item_index;
 			r.Connect((IsError, res)=>
 			{

@@ -58,7 +58,7 @@ public class PresentHistoryItem : MonoBehaviour
 
 	void OnSelectItem()
 	{
-		SoundPlayer.PlaySE(SoundPlayer.SE.SE_BACK);
+		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 
 		// Input stays blocked through the fade and the scene change, so the row cannot start a
 		// second load.

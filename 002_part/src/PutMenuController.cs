@@ -2,6 +2,7 @@ using UnityEngine;
 using MeldavelMC.Unity;
 using System.Collections;
 using Talrora;
+using Talrora.Net;
 
 /// <summary>
 /// Placement menu for one map object. The static setters (SetPutItemID, SetMoveMapObject,
@@ -137,9 +138,9 @@ public class PutMenuController : MonoBehaviour
 
 		//	売却ボタン
 		if (mapObject != null) {
-			// Selling is only offered when the object is not in the wait, rebuild, repair or
+			// Selling is only offered when the object is not in the Building, rebuild, repair or
 			// hiduke_repair states, and the item allows selling.
-			if (mapObject.state != MapObjectPutList.State.wait &&
+			if (mapObject.state != MapObjectPutList.State.Building &&
 				mapObject.state != MapObjectPutList.State.rebuild &&
 				mapObject.state != MapObjectPutList.State.repair &&
 				mapObject.state != MapObjectPutList.State.hiduke_repair) 
@@ -242,13 +243,13 @@ public class PutMenuController : MonoBehaviour
 			SetLayerRecursively (itemModel, 9);
 			MapObject.SetActiveName (itemModel, MapObject.GetObjectPath (itemInfo, bRotateFlag));
 			
-			// Roofs are only loaded for type1 items that already exist in the put list, since the
+			// Roofs are only loaded for House items that already exist in the put list, since the
 			// decoration id comes from itemList.
 			if (null == itemList)
 			{
 				return;	
 			}
-			if (itemInfo.Type != MapObjectInfo.Type.type1)
+			if (itemInfo.Type != MapObjectInfo.Type.House)
 			{
 				return;	
 			}
@@ -506,16 +507,16 @@ public class PutMenuController : MonoBehaviour
 		// already occupies.
 		if (!ObjectPutCheck(itemGrid.x, itemGrid.y, gridSizeW, gridSizeH)) {
 			//	効果音
-			SoundPlayer.PlaySE(SoundPlayer.SE.NG);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 			return;
 		}
 		if (editMode == Mode.MoveObject) {
 			// 効果音
-			SoundPlayer.PlaySE(SoundPlayer.SE.Decide);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
 			//	エディットモードを抜ける時に設置物の位置を更新する
 			{
 				//	建物移動のリクエストを送る
-				var req = (Talrora.Net.ReqMoveObject)Talrora.Net.TalroraNetCommand.move_object.ToRequest();
+				var req = (Talrora.Net.ReqMoveObject)Talrora.Net.TalroraNetCommand.REQ_MOVE_OBJECT.ToRequest();
 				req.item_template_id = (uint)itemID;
 				req.old_item_index_x_y = itemList.itemIndex;
 				req.new_item_index_x_y = ItemIndex();
@@ -568,7 +569,7 @@ public class PutMenuController : MonoBehaviour
 			
 			//	Ticket不足
 			if (GameDataManager.PlayerInfo.total_ticket < ticketPrice) {
-				SoundPlayer.PlaySE(SoundPlayer.SE.NG);
+				SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 				//	ショップへ飛ばす
 				PopUpWindowFactory.CreateYesNoLocalize("MARKET_005", () => 
 				{
@@ -584,7 +585,7 @@ public class PutMenuController : MonoBehaviour
 			}
 			//	Coin不足
 			if (GameDataManager.PlayerInfo.money < coinPrice) {
-				SoundPlayer.PlaySE(SoundPlayer.SE.NG);
+				SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 				PopUpWindowFactory.CreateOkLocalize("MARKET_004_2", null);
 				return;
 			}
@@ -599,7 +600,7 @@ public class PutMenuController : MonoBehaviour
 			// only awarded when placement is immediate.
 			if (itemInfo.BuildTime > 0) {
 				//	建設費
-				SoundPlayer.PlaySE(SoundPlayer.SE.Build);
+				SoundPlayer.PlaySE(SoundPlayer.SE.CONSTRUCTION);
 				GameDataManager.AddMoney(-coinPrice);
 				GameDataManager.AddTicket(-ticketPrice);
 				Map.sharedInstance.GetCoinXP(itemModel.transform.localPosition, -coinPrice, 0);
@@ -608,12 +609,12 @@ public class PutMenuController : MonoBehaviour
 				item.state = 1;
 			} else {
 				//	消費
-				SoundPlayer.PlaySE(SoundPlayer.SE.Decide);
+				SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
 				GameDataManager.AddMoney(-coinPrice);
 				GameDataManager.AddTicket(-ticketPrice);
 				GameDataManager.AddTownExp((uint)buildXP);
 				Map.sharedInstance.GetCoinXP(itemModel.transform.localPosition, -coinPrice, buildXP);
-				if (itemInfo.Type == MapObjectInfo.Type.type4) {
+				if (itemInfo.Type == MapObjectInfo.Type.Planter) {
 					item.state = 5;
 				}
 			}
@@ -629,7 +630,7 @@ public class PutMenuController : MonoBehaviour
 			// Items with any ticket price go through the payment request. Otherwise they go
 			// through the coin purchase request.
 			if(itemInfo.PayPrice != 0){
-				var req = (Talrora.Net.ReqPaymentObject)Talrora.Net.TalroraNetCommand.payment_object.ToRequest();
+				var req = (Talrora.Net.ReqPaymentObject)Talrora.Net.TalroraNetCommand.REQ_PAYMENT_OBJECT.ToRequest();
 				req.item_template_id = (uint)itemID;
 				req.item_index_x_y = ItemIndex();
 				req.way = (short)bRotateFlag;
@@ -639,7 +640,7 @@ public class PutMenuController : MonoBehaviour
 				MainMenuController.ReturnMainMenu();
 				Destroy();
 			}else{//お金で購入
-				var req = (Talrora.Net.ReqBuyObject)Talrora.Net.TalroraNetCommand.buy_object.ToRequest();
+				var req = (Talrora.Net.ReqBuyObject)Talrora.Net.TalroraNetCommand.REQ_BUY_OBJECT.ToRequest();
 				req.item_template_id = (uint)itemID;
 				req.item_index_x_y = ItemIndex();
 				req.way = (short)bRotateFlag;
@@ -671,16 +672,16 @@ public class PutMenuController : MonoBehaviour
 		
 		if (itemInfo.BuildTime > 0) {
 			//	建設費
-			SoundPlayer.PlaySE(SoundPlayer.SE.Build);
+			SoundPlayer.PlaySE(SoundPlayer.SE.CONSTRUCTION);
 			item.startTime = (uint)MCSystem.GetUnixTimeServerTime();
 			item.endTime = item.startTime + itemInfo.BuildTime;
 			item.state = 1;
 		} else {
 			//	消費
-			SoundPlayer.PlaySE(SoundPlayer.SE.Decide);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
 			GameDataManager.AddTownExp((uint)itemInfo.BuildXP);
 			Map.sharedInstance.GetCoinXP(itemModel.transform.localPosition, 0, itemInfo.BuildXP);
-			if (itemInfo.Type == MapObjectInfo.Type.type4) {
+			if (itemInfo.Type == MapObjectInfo.Type.Planter) {
 				item.state = 5;
 			}
 		}
@@ -695,7 +696,7 @@ public class PutMenuController : MonoBehaviour
 		
 		//	プレゼント配置アイテムのリクエストを送る
 		{
-			var req = (Talrora.Net.ReqReceivePresentObject)Talrora.Net.TalroraNetCommand.receive_present_object.ToRequest();
+			var req = (Talrora.Net.ReqReceivePresentObject)Talrora.Net.TalroraNetCommand.REQ_RECEIVE_PRESENT_OBJECT.ToRequest();
 			req.item_index = presentInfo.item_index;
 			req.item_template_id = (uint)itemID;
 			req.item_index_x_y = ItemIndex();
@@ -716,11 +717,11 @@ public class PutMenuController : MonoBehaviour
 	void PutWarehouse()
 	{
 		//	効果音
-		SoundPlayer.PlaySE(SoundPlayer.SE.Decide);
+		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
 		
 		//	倉庫から取り出して配置のリクエストを送る
 		{
-			var req = (Talrora.Net.ReqPopObject)Talrora.Net.TalroraNetCommand.pop_object.ToRequest();
+			var req = (Talrora.Net.ReqPopObject)Talrora.Net.TalroraNetCommand.REQ_POP_OBJECT.ToRequest();
 			req.item_template_id = (uint)itemID;
 			req.item_index_x_y = ItemIndex();
 			req.way = (short)bRotateFlag;
@@ -758,7 +759,7 @@ public class PutMenuController : MonoBehaviour
 	void OnClickRotate()
 	{
 		//	効果音
-		SoundPlayer.PlaySE(SoundPlayer.SE.Select);
+		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
 		
 		// Rotation only toggles between two states, 0 and 1.
 		bRotateFlag = bRotateFlag == 0 ? 1 : 0;
@@ -797,7 +798,7 @@ public class PutMenuController : MonoBehaviour
 		if (mapObject == null) {
 			return;
 		}
-		SoundPlayer.PlaySE(SoundPlayer.SE.Select);
+		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
 		CameraController.bFlag = false;
 		// Input is disabled while the confirm window is open, so drags don't move the item behind
 		// it.
@@ -816,7 +817,7 @@ public class PutMenuController : MonoBehaviour
 	{
 		//	配置物撤去のリクエストを送る
 		{
-			var req = (Talrora.Net.ReqDeleteObject)Talrora.Net.TalroraNetCommand.delete_object.ToRequest();
+			var req = (Talrora.Net.ReqDeleteObject)Talrora.Net.TalroraNetCommand.REQ_DELETE_OBJECT.ToRequest();
 			req.item_template_id = (uint)itemID;
 			req.item_index_x_y = mapObject.itemIndex;
 			req.time = (uint)MCSystem.GetUnixTimeServerTime();
@@ -854,7 +855,7 @@ public class PutMenuController : MonoBehaviour
 			return;
 
 		//	効果音
-		SoundPlayer.PlaySE(SoundPlayer.SE.NG);
+		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 		
 		if (editMode == Mode.PresentObject) {
 			MainMenuController.GoPresentReceive();

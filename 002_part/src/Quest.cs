@@ -74,7 +74,7 @@ public class Quest : MonoBehaviour
 		foreach (quest_info questInfo in infos)
 		{
 			GameObject item;
-			if (questInfo.TemplateData.IsType(clear_type.promotion)) // プロモーション画像
+			if (questInfo.TemplateData.IsType(ServerDefine.QUEST_TYPE_MAIN)) // プロモーション画像
 			{
 				item = Instantiate(questListItemProPrefab) as GameObject;
 			}
@@ -112,7 +112,7 @@ public class Quest : MonoBehaviour
 			btn.enabled = false;
 		}
 		yield return new WaitForSeconds(0.5f);
-		ReqLvupTown req = TalroraNetCommand.lvup_town.ToRequest() as ReqLvupTown;
+		ReqLvupTown req = TalroraNetCommand.REQ_LVUP_TOWN.ToRequest() as ReqLvupTown;
 		req.time = (uint)MCSystem.GetUnixTimeServerTime();
 		// The level-up scene is pushed on top without waiting for this request to answer.
 		req.Connect(null, 1000);
@@ -125,7 +125,7 @@ public class Quest : MonoBehaviour
 		// vanishes at once.
 		GameDataManager.QuestList.Done((int)info.quest_id);
 		InitList();
-		ReqQuestClear req = (ReqQuestClear)TalroraNetCommand.quest_clear.ToRequest();
+		ReqQuestClear req = (ReqQuestClear)TalroraNetCommand.REQ_QUEST_CLEAR.ToRequest();
 		req.quest_id = info.quest_id;
 		req.time = (uint)MCSystem.GetUnixTimeServerTime();
 		req.Connect(null, 1000);

@@ -119,14 +119,14 @@ public class QuestListItem : MonoBehaviour
 			return;
 		}
 		List<string> argsList = new List<string>();
-		switch ((clear_type)QuestInfo.TemplateData.clear_type)
+		switch ((ServerDefine)QuestInfo.TemplateData.clear_type)
 		{
-		case clear_type.item_lv:
+		case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_OBJECT_SET:
 			argsList.Add(Localization.instance.Get("ITEM_NAME_" + QuestInfo.TemplateData.value_0.ToString("X8")));
 			argsList.Add(QuestInfo.TemplateData.value_1.ToString());
 			break;
 
-		case clear_type.chara_lv:
+		case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_OBJECT_LV:
 			argsList.Add(Localization.instance.Get("ITEM_NAME_" + QuestInfo.TemplateData.value_0.ToString("X8")));
 			argsList.Add(QuestInfo.TemplateData.value_1.ToString());
 			tm_unlock_trigger_info triggerInfo = TalroraApp.SharedInstance.ItemTemplateManager.Get<tm_unlock_trigger_info>();
@@ -142,38 +142,38 @@ public class QuestListItem : MonoBehaviour
 			}
 			break;
 
-		case clear_type.item_buy:
+		case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_DECORATION_SET:
 			argsList.Add(Localization.instance.Get("ITEM_NAME_" + QuestInfo.TemplateData.value_0.ToString("X8")));
 			argsList.Add(Localization.instance.Get("ITEM_NAME_" + QuestInfo.TemplateData.value_1.ToString("X8")));
 			break;
 			
-		case clear_type.money:
-		case clear_type.ticket:
-		case clear_type.science_lv:
-		case clear_type.chara_buy:
-		case clear_type.battle_victory:
-		case clear_type.throw_vitality:
-		case clear_type.throw_gravity:
-		case clear_type.throw_strength:
-		case clear_type.throw_power:
-		case clear_type.battle_decide:
-		case clear_type.ability:
-		case clear_type.battle_lose:
-		case clear_type.drafting:
-		case clear_type.attack:
+		case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_SEND_PRESENT: case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_LOGIN_COUNT:
+		case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_GROW_COUNT: case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_FRIEND_NUM:
+		case ServerDefine.QUEST_CLEAR_TYPE_SEND_PRESENT: case ServerDefine.QUEST_CLEAR_TYPE_SHOP_MONEY:
+		case ServerDefine.QUEST_CLEAR_TYPE_PLANTER_MONEY: case ServerDefine.QUEST_CLEAR_TYPE_CHARACTER_MONEY:
+		case ServerDefine.QUEST_CLEAR_TYPE_CHARACTER_ALL_COMMENT: case ServerDefine.QUEST_CLEAR_TYPE_PICTURE_UP:
+		case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_FRIEND_TAP_COUNT: case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_FRIEND_TAP_MONEY:
+		case ServerDefine.QUEST_CLEAR_TYPE_FRIEND_TAP_COUNT:
+		case ServerDefine.QUEST_CLEAR_TYPE_FRIEND_TAP_MONEY:
+		case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_TWEET_TIME:
+		case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_FEED_TIME:
+		case ServerDefine.QUEST_CLEAR_TYPE_TWEET_TIME:
+		case ServerDefine.QUEST_CLEAR_TYPE_FEED_TIME:
+		case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_LINE_TIME:
+		case ServerDefine.QUEST_CLEAR_TYPE_LINE_TIME:
 			argsList.Add(QuestInfo.TemplateData.value_0.ToString());
 			break;
 
-		case clear_type.world_win:
+		case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_TOWN_SIZE:
 			argsList.Add(Localization.instance.Get("WORLD_NAME_" + QuestInfo.TemplateData.value_0.ToString("000")));
 			break;
 
-		case clear_type.chara_ability:
+		case ServerDefine.QUEST_CLEAR_TYPE_CHARACTER_COMMENT:
 			argsList.Add(Localization.instance.Get("CHARA_NAME_" + QuestInfo.TemplateData.value_0.ToString("X8")));
 			argsList.Add(QuestInfo.TemplateData.value_1.ToString());
 			break;
 
-		case clear_type.item_need:
+		case ServerDefine.QUEST_CLEAR_TYPE_GROW_COUNT:
 			argsList.Add(Localization.instance.Get("ITEM_NAME_" + QuestInfo.TemplateData.value_0.ToString("X8")));
 			// Shows the count still needed, value_1 minus value_2.
 			argsList.Add((QuestInfo.TemplateData.value_1 - QuestInfo.TemplateData.value_2).ToString());

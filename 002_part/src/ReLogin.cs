@@ -42,9 +42,9 @@ public class ReLogin : MonoBehaviour
                 yield break;
             }
             uint resCode = TalroraNetCache.SharedInstance.ResultBase.ResultCode;
-            ServerResultCode sendResult = resCode.ToResult();
+            ServerResultCode sendResult = ((int)resCode).ToResult();
             // Only maintenance leads back to the title; other errors just stop the coroutine.
-            if (sendResult == ServerResultCode.maintenance)
+            if (sendResult == ServerResultCode.ERROR_MAINTENANCE)
             {
                 Maintenance.Create(() =>
                 {
@@ -55,7 +55,7 @@ public class ReLogin : MonoBehaviour
         }
 
         ReqApiBase.CurrentPlayerID = TalroraNetCache.SharedInstance.ResultBase.PlayerID;
-        GameDataManager.SetLoginPlayer(req.Response.Result[ServerClassCode.login_player] as roc_login_player);
+        GameDataManager.SetLoginPlayer(req.Response.Result[ServerClassCode.roc_login_player] as roc_login_player);
         
         //次の通信まで通信を溜める
         TalroraRequestManager.SharedInstance.IsAsyncQueueSavable = true;

@@ -29,21 +29,21 @@ public class RequestHelper : MonoBehaviour
 		// 優先順にソートしている
 		var commands = new TalroraNetCommand[]
 		{
-			TalroraNetCommand.ReqGetGamedataVersions,
-			TalroraNetCommand.ReqGetParty,
-			TalroraNetCommand.ReqGetPropList,
-			TalroraNetCommand.ReqGetPropEquipment,
-			TalroraNetCommand.ReqGetCookList,
-			TalroraNetCommand.ReqGetMaterialList,
-			TalroraNetCommand.ReqGetCookbook,
-			TalroraNetCommand.ReqGetSetCookbook,
-			TalroraNetCommand.ReqGetCookLimited,
-			TalroraNetCommand.ReqGetControlLimited,
-			TalroraNetCommand.ReqGetSuggestData,
-			TalroraNetCommand.ReqGetEquipmentStatus,
-			TalroraNetCommand.ReqGetGuild,
-			TalroraNetCommand.ReqGetMedalCount,
-			TalroraNetCommand.ReqGetNews
+			TalroraNetCommand.REQ_GET_PLAYER_INFO,
+			TalroraNetCommand.REQ_GET_TOWN_INFO,
+			TalroraNetCommand.REQ_GET_DECORATION_LIST,
+			TalroraNetCommand.REQ_GET_HOUSE_LIST,
+			TalroraNetCommand.REQ_GET_OBJECT_LIST,
+			TalroraNetCommand.REQ_GET_PLANTER_LIST,
+			TalroraNetCommand.REQ_GET_PUZZLE_LIST,
+			TalroraNetCommand.REQ_GET_SHOP_LIST,
+			TalroraNetCommand.REQ_GET_QUEST_LIST,
+			TalroraNetCommand.REQ_GET_TOTAL_INFO,
+			TalroraNetCommand.REQ_GET_HARVEST_LIST,
+			TalroraNetCommand.REQ_GET_FRIEND_TAP_PLAYER_LIST,
+			TalroraNetCommand.REQ_GET_BACK_OBJECT_LIST,
+			TalroraNetCommand.REQ_GET_GACHA_LIST,
+			TalroraNetCommand.REQ_GET_GACHA_PLAY_LIST
 		};
 
 		// ReqFinishCount over ReqMaxCount gives the progress. For example, 3 of 15 means three

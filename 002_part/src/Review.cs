@@ -49,7 +49,7 @@ public class Review : MonoBehaviour
 	static bool CanReview()
 	{
 		//プレイヤー情報を取得して、最後にレビューしてから48時間経っていなければfalse
-		roc_player_info playerInfo = (roc_player_info)TalroraNetCache.SharedInstance.Get(ServerClassCode.Info);
+		roc_player_info playerInfo = (roc_player_info)TalroraNetCache.SharedInstance.Get(ServerClassCode.roc_player_info);
 		// A stored time of zero makes the first check pass at once.
 		ulong lastReviewDateTime = SaveDataManager.SaveData.lastReviewPopupViewedTime;
 		ulong currentTime = MCSystem.GetUnixTimeNow();
@@ -73,7 +73,7 @@ public class Review : MonoBehaviour
     // Input stays blocked until DidEndDialog, which every path through this coroutine reaches.
     UICamera.allowInput = false;
 
-    var req = (ReqGetMaintenance)TalroraNetCommandExtension.ToRequest(TalroraNetCommand.Maintenance);
+    var req = (ReqGetMaintenance)TalroraNetCommandExtension.ToRequest(TalroraNetCommand.REQ_GET_MAINTENANCE);
     req.player_id = 1;
     req.language_id = 1;
 
@@ -86,7 +86,7 @@ public class Review : MonoBehaviour
     }
 
     // キャッシュからメンテナンス情報を取得
-    roc_maintenance_info review_info = (roc_maintenance_info)TalroraNetCache.SharedInstance.Get(ServerClassCode.Maintenance);
+    roc_maintenance_info review_info = (roc_maintenance_info)TalroraNetCache.SharedInstance.Get(ServerClassCode.roc_maintenance_info);
 
 		//レビューサイトに飛ばす
 		Application.OpenURL("http://www.google.co.jp");

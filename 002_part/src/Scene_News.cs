@@ -116,7 +116,7 @@ public class Scene_News : MonoBehaviour
 			}
 		});
 		
-		string url ="http://appinfo.news-host.example/" + ClientVersion.CurrentVersion + "/android/" + (NCLanguageHelper.GetCurrentLanguage() == NCLanguage.JP ? string.Empty : "indexeng.html");
+		string url ="http://appinfo.news-host.example/" + ClientVersion.CurrentVersion + "/android/" + (NCLanguageHelper.GetCurrentLanguage() == NCLanguage.Japanese ? string.Empty : "indexeng.html");
 		webViewObject.LoadURL(url);
 		
 		webViewObject.SetVisibility(true);
@@ -172,7 +172,7 @@ public class Scene_News : MonoBehaviour
 			 || GameDataManager.PlayerInfo.is_feed_today  == 0
 			 || GameDataManager.PlayerInfo.is_line_today  == 0)
 			{
-				reqGetTweetTimeText = TalroraNetCommandExtension.ToRequest(TalroraNetCommand.api_get_tweet_time_text) as ReqGetTweetTimeText;
+				reqGetTweetTimeText = TalroraNetCommandExtension.ToRequest(TalroraNetCommand.REQ_GET_TWEET_TIME_TEXT) as ReqGetTweetTimeText;
 				reqGetTweetTimeText.language_id = (int)NCLanguageHelper.GetCurrentLanguage();
 				reqGetTweetTimeText.Connect(null);
 			}
@@ -308,7 +308,7 @@ public class Scene_News : MonoBehaviour
 			{
 			case SnsContributionDialog.SnsType.Twitter:
 				{
-					TalroraNetCommand r = TalroraNetCommand.api_set_tweet_today;
+					TalroraNetCommand r = TalroraNetCommand.REQ_TWEET_TIME_BONUS;
 					r.ToRequest().Connect(
 					new System.Action<bool, TalroraNetResponse>(
 						  delegate(bool IsError, TalroraNetResponse res)
@@ -335,7 +335,7 @@ public class Scene_News : MonoBehaviour
 				break;
 			case SnsContributionDialog.SnsType.Facebook:
 				{
-					TalroraNetCommand r = TalroraNetCommand.api_set_feed_today;
+					TalroraNetCommand r = TalroraNetCommand.REQ_FEED_TIME_BONUS;
 					r.ToRequest().Connect(
 					new System.Action<bool, TalroraNetResponse>(
 						  delegate(bool IsError, TalroraNetResponse res)
@@ -420,7 +420,7 @@ public class Scene_News : MonoBehaviour
 		
 		bBackBlocked = true;
 		
-		TalroraNetCommand r = TalroraNetCommand.api_set_line_today;
+		TalroraNetCommand r = TalroraNetCommand.REQ_LINE_TIME_BONUS;
 		r.ToRequest().Connect(
 		new System.Action<bool, TalroraNetResponse>(
 			  delegate(bool IsError, TalroraNetResponse res)

@@ -47,7 +47,7 @@ public class ScreenShot_Sec0 : MonoBehaviour {
 	}
 
 	void OnClickBack() {
-		SoundPlayer.PlaySE(SoundPlayer.SE.MENU_SELECT);
+		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
 
 		ButtonEnabled(false);
 	}

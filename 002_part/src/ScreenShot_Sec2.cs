@@ -51,7 +51,7 @@ public class ScreenShot_Sec2 : MonoBehaviour {
 	/// out animation ends.
 	/// </summary>
 	void OnClickCancel() {
-		SoundPlayer.PlaySE(SoundPlayer.SE.CANCEL);
+		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 
 		ButtonEnabled(false);
 	}

@@ -9,7 +9,7 @@ public class SimpleWorldSelect : MonoBehaviour {
 	public void Enable() {
 		Talrora.Net.roc_town_info townInfo;
 		if (Application.loadedLevelName == "Scene_FriendTown") {
-			townInfo = Talrora.Net.Cache.TalroraNetCache.SharedInstance.Get(Talrora.Net.ServerClassCode.town_info_friend) as Talrora.Net.roc_town_info;
+			townInfo = Talrora.Net.Cache.TalroraNetCache.SharedInstance.Get(Talrora.Net.ServerClassCode.roc_town_info) as Talrora.Net.roc_town_info;
 		} else {
 			townInfo = Talrora.GameDataManager.TownInfo;
 		}

@@ -82,7 +82,7 @@ public class SnsContributionDialog : MonoBehaviour {
     // Posts the label text, which includes the suffixes added by GetText, not the raw input.
     string contents = labelText.Text;
     //通信開始
-    TALRORATwitter.Create(TALRORATwitter.RequestType.RequestImmediately, contents, string.Empty,
+    TALRORATwitter.Create(TALRORATwitter.RequestType.Invitation, contents, string.Empty,
       delegate(TALRORATwitter twitter) {
         // Finished turns input back on straight after this.
         UICamera.allowInput = false;
@@ -106,7 +106,7 @@ public class SnsContributionDialog : MonoBehaviour {
     // returns first.
     string contents = labelText != null ? labelText.Text : string.Empty;
     //通信開始
-    TALRORATwitter.Create( TALRORATwitter.RequestType.RequestImmediatelywithImage, contents, imagePath,
+    TALRORATwitter.Create( TALRORATwitter.RequestType.InvitationWithImage, contents, imagePath,
       delegate(TALRORATwitter twitter) {
         //ローディング終了
         SystematicLoading.Destroy();
@@ -127,7 +127,7 @@ public class SnsContributionDialog : MonoBehaviour {
     inputConfilm.enabled = false;
     string contents = labelText != null ? labelText.Text : string.Empty;
     //通信開始
-    TALRORAFacebook.Create( TALRORAFacebook.RequestType.RequestImmediately, contents, string.Empty,
+    TALRORAFacebook.Create( TALRORAFacebook.RequestType.Invitation, contents, string.Empty,
       delegate(TALRORAFacebook facebook) {
         UICamera.allowInput = false;
         // レスポンス
@@ -148,7 +148,7 @@ public class SnsContributionDialog : MonoBehaviour {
     SystematicLoading.Create();
     string contents = labelText != null ? labelText.Text : string.Empty;
     //通信開始
-    TALRORAFacebook.Create( TALRORAFacebook.RequestType.RequestImmediatelywithImage, contents, imagePath,
+    TALRORAFacebook.Create( TALRORAFacebook.RequestType.InvitationWithImage, contents, imagePath,
       delegate(TALRORAFacebook facebook) {
         //ローディング終了
         SystematicLoading.Destroy();

@@ -103,7 +103,7 @@ public class StorageBox : SubWindow {
   }
 
   void OnSelectTabSpecial() {
-    SoundPlayer.PlaySE(SoundPlayer.SE.SE_006_POSITIVE);
+    SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
     selectTab = Tab.Special;
 
     //収納している施設リストを生成
@@ -111,7 +111,7 @@ public class StorageBox : SubWindow {
   }
 
   void OnSelectTabNormal() {
-    SoundPlayer.PlaySE(SoundPlayer.SE.SE_006_POSITIVE);
+    SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
     selectTab = Tab.Normal;
 
     //収納している施設リストを生成
@@ -119,7 +119,7 @@ public class StorageBox : SubWindow {
   }
 
   void OnSelectTabCarpet() {
-    SoundPlayer.PlaySE(SoundPlayer.SE.SE_006_POSITIVE);
+    SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
     selectTab = Tab.Carpet;
 
     //収納している施設リストを生成
@@ -127,7 +127,7 @@ public class StorageBox : SubWindow {
   }
 
   void OnSelectTabShop() {
-    SoundPlayer.PlaySE(SoundPlayer.SE.SE_006_POSITIVE);
+    SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
     selectTab = Tab.Shop;
 
     //収納している施設リストを生成
@@ -177,24 +177,22 @@ public class StorageBox : SubWindow {
           }
           break;
         case Tab.Shop:
-          if (itemMapObject.Type == MapObjectInfo.Type.FT_FLOOR ||
-              itemMapObject.Type == MapObjectInfo.Type.FT_STREET) {
+          if (itemMapObject.Type == MapObjectInfo.Type.Shop) {
           } else {
             continue;
           }
           break;
         case Tab.Carpet:
-          if (itemMapObject.Type == MapObjectInfo.Type.FT_RUG) {
+          if (itemMapObject.Type == MapObjectInfo.Type.Puzzle) {
           } else {
             continue;
           }
           break;
-        // Normal holds everything that is not floor, street or rug.
+        // Normal holds everything that is not a shop or a puzzle piece.
         case Tab.Normal:
-          if (itemMapObject.Type == MapObjectInfo.Type.FT_FLOOR ||
-              itemMapObject.Type == MapObjectInfo.Type.FT_STREET) {
+          if (itemMapObject.Type == MapObjectInfo.Type.Shop) {
             continue;
-          } else if (itemMapObject.Type == MapObjectInfo.Type.FT_RUG) {
+          } else if (itemMapObject.Type == MapObjectInfo.Type.Puzzle) {
             continue;
           }
           break;
@@ -234,7 +232,7 @@ public class StorageBox : SubWindow {
   }
 
   void OnClickMultiSelect() {
-    SoundPlayer.PlaySE(SoundPlayer.SE.SE_001_DECIDE);
+    SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
     Destroy(gameObject);
     MainMenuController mm = GameObject.Find("Menus").GetComponent<MainMenuController>();
     mm.GoStorageBoxMultiSelect();

@@ -48,12 +48,12 @@ public class StorageBoxItem : MonoBehaviour {
     } else {
       // Only a press followed by a release with no drag selects the item.
       if (touchFlag == (1 << 0)) {
-        SoundPlayer.PlaySE(SoundPlayer.SE.SE_006_POSITIVE);
+        SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
         PutMenuController.SetStoregeBoxItemID(itemID);
         // Closes the storage window before opening the placement menu.
         GameObject.Destroy(SubWindow.instance.gameObject);
         MainMenuController mm = GameObject.Find("Menus").GetComponent<MainMenuController>();
-        mm.GoPutMenu();
+        mm.GoPutMenu(null);
       }
     }
   }

@@ -1,4 +1,3 @@
-using HTerrainEditor;
 using MeldavelMC;
 using MeldavelMC.Unity;
 using UnityEngine;
@@ -57,23 +56,23 @@ public class StorageBoxMultiBox : MonoBehaviour {
     //収納する
     MapObjectPutList.Item item = MapObjectPutList.GetItemFromIndex(index);
     if (item == null) {
-      SoundPlayer.PlaySE(SoundPlayer.SE.SE_007_NEGATIVE);
+      SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
       return;
     }
     MapObjectInfo.Item info = MapObjectInfo.GetItemFromID(item.templateId);
     if (info == null) {
-      SoundPlayer.PlaySE(SoundPlayer.SE.SE_007_NEGATIVE);
+      SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
       return;
     }
     // back_flag 1 blocks storing; states 4, 6 and 7 ask first, and 1 is refused.
     if (info.back_flag == 1) {
-      SoundPlayer.PlaySE(SoundPlayer.SE.SE_007_NEGATIVE);
-      PopUpWindowFactory.CreateOkLocalize("CONSTRUCTION_004");
+      SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
+      PopUpWindowFactory.CreateOkLocalize("CONSTRUCTION_004", null);
     } else if (item.state == 1) {
-      SoundPlayer.PlaySE(SoundPlayer.SE.SE_007_NEGATIVE);
-      PopUpWindowFactory.CreateOkLocalize("CONSTRUCTION_005");
+      SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
+      PopUpWindowFactory.CreateOkLocalize("CONSTRUCTION_005", null);
     } else if (item.state == 4) {
-      SoundPlayer.PlaySE(SoundPlayer.SE.SE_006_POSITIVE);
+      SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
       PopUpWindowFactory.CreateYesNoLocalize(
         "CONSTRUCTION_006",
         () => {
@@ -84,7 +83,7 @@ public class StorageBoxMultiBox : MonoBehaviour {
         }
       );
     } else if (item.state == 6) {
-      SoundPlayer.PlaySE(SoundPlayer.SE.SE_006_POSITIVE);
+      SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
       PopUpWindowFactory.CreateYesNoLocalize(
         "CONSTRUCTION_007",
         () => {
@@ -95,7 +94,7 @@ public class StorageBoxMultiBox : MonoBehaviour {
         }
       );
     } else if (item.state == 7) {
-      SoundPlayer.PlaySE(SoundPlayer.SE.SE_006_POSITIVE);
+      SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
       PopUpWindowFactory.CreateYesNoLocalize(
         "CONSTRUCTION_007",
         () => {
@@ -106,13 +105,13 @@ public class StorageBoxMultiBox : MonoBehaviour {
         }
       );
     } else {
-      SoundPlayer.PlaySE(SoundPlayer.SE.SE_001_DECIDE);
+      SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
       StoreBoxStockYes(item, yesAction);
     }
   }
 
   public static void StoreBoxStockYes(MapObjectPutList.Item item, System.Action yesAction) {
-    ReqPushObject req = (ReqPushObject)TalroraNetCommand.PushObject.ToRequest();
+    ReqPushObject req = (ReqPushObject)TalroraNetCommand.REQ_PUSH_OBJECT.ToRequest();
     req.item_template_id = (uint)item.templateId;
     req.item_index_x_y = item.itemIndex;
     // Server time in seconds, cut to 32 bits.
@@ -142,7 +141,7 @@ public class StorageBoxMultiBox : MonoBehaviour {
   }
 
   public static void StoreBoxStockEX(MapObjectPutList.Item item) {
-    ReqPushObject req = (ReqPushObject)TalroraNetCommand.PushObject.ToRequest();
+    ReqPushObject req = (ReqPushObject)TalroraNetCommand.REQ_PUSH_OBJECT.ToRequest();
     req.item_template_id = (uint)item.templateId;
     req.item_index_x_y = item.itemIndex;
     req.time = (uint)MCSystem.GetUnixTimeServerTime();
@@ -158,7 +157,7 @@ public class StorageBoxMultiBox : MonoBehaviour {
   }
 
   void OnClickBack() {
-    SoundPlayer.PlaySE(SoundPlayer.SE.SE_007_NEGATIVE);
+    SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
     MainMenuController.GoStorageBox();
     Destroy();
   }

@@ -159,7 +159,7 @@ public class StoreKitEventListener : MonoBehaviour
 
 			for (int i = 0; i < purchases.Length; i++)
 			{
-				if (purchases[i].PurchaseState == IabPurchase.PurchaseStateKind.Payment)
+				if (purchases[i].PurchaseState == IabPurchase.PurchaseStateKind.Purchased)
 				{
 					var r = ReqPaymentEnd(purchases[i].ProductId, purchases[i].OriginalJson,
 						purchases[i].Signature, purchases[i].DeveloperPayload);
@@ -174,7 +174,7 @@ public class StoreKitEventListener : MonoBehaviour
 						GameDataManager.AddTicket(add);
 						IABPlugin.consumeProduct(purchases[i].ProductId);
 					}
-					else if (r.Response.ResultCode == TalroraNetResponseCode.EC_PENDING)
+					else if (r.Response.ResultCode == ServerResultCode.ERROR_ANDROID_TICKET_END)
 					{
 						IABPlugin.consumeProduct(purchases[i].ProductId);
 					}
@@ -224,7 +224,7 @@ public class StoreKitEventListener : MonoBehaviour
 			yield break;
 		}
 
-		if (purchase.PurchaseState == IabPurchase.PurchaseStateKind.Payment)
+		if (purchase.PurchaseState == IabPurchase.PurchaseStateKind.Purchased)
 		{
 			var r = ReqPaymentEnd(purchase.ProductId, signedData, signature, purchase.DeveloperPayload);
 			while (r.IsConnecting)
@@ -251,7 +251,7 @@ public class StoreKitEventListener : MonoBehaviour
 
 	private ReqAndroidPaymentEnd ReqPaymentEnd(string productId, string signedData, string signature, string receiptId)
 	{
-		var res = TalroraNetCommand.AndroidPaymentEnd.ToRequest() as ReqAndroidPaymentEnd;
+		var res = TalroraNetCommand.REQ_ANDROID_PAYMENT_END.ToRequest() as ReqAndroidPaymentEnd;
 		res.productId = productId;
 		res.signed_data = signedData;
 		res.signature = signature;
@@ -266,7 +266,7 @@ public class StoreKitEventListener : MonoBehaviour
 		// Code -1005 gets no error popup; only the lock is released.
 		if (result.Response != -1005)
 		{
-            PopUpWindowFactory.CreateOk(Localization.instance.Get("MARKET_008") + "(" + result.Response + ")");
+            PopUpWindowFactory.CreateOk(Localization.instance.Get("MARKET_008") + "(" + result.Response + ")", null);
         }
     }
 
@@ -282,7 +282,7 @@ public class StoreKitEventListener : MonoBehaviour
         GameDataManager.AddTicket(getTicketNum);
         Market.instance.UpdateTicketLabel();
 		Market.instance.UpdatePurchaseState();
-        PopUpWindowFactory.CreateOkLocalize("MARKET_010");
+        PopUpWindowFactory.CreateOkLocalize("MARKET_010", null);
 	}
 	
 	private void consumePurchaseFailedEvent(IabResult result)
@@ -292,6 +292,6 @@ public class StoreKitEventListener : MonoBehaviour
 			return; //Market以外で消費が行われた場合は処理返す
 		}
         DidConnectCommonProc();
-        PopUpWindowFactory.CreateOk(Localization.instance.Get("MARKET_008") + "(" + result.Response + ")");
+        PopUpWindowFactory.CreateOk(Localization.instance.Get("MARKET_008") + "(" + result.Response + ")", null);
     }
 }

@@ -64,7 +64,7 @@ public abstract class SubWindow : MonoBehaviour
 	{
 		// Closing is blocked while the tutorial is playing.
 		if (TutorialCompletion.PlayFlag() == true) return;
-		SoundPlayer.PlaySE(SoundPlayer.SE.NG);
+		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 		OnGoGame();
 	}
 	
@@ -187,7 +187,7 @@ public abstract class SubWindow : MonoBehaviour
 		// 前提アイテム
 		if ((unlockFlag & 1) != 0)
 		{
-			SoundPlayer.PlaySE(SoundPlayer.SE.NG);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 			return false;
 		}
 		
@@ -199,7 +199,7 @@ public abstract class SubWindow : MonoBehaviour
 				Market.SelectTabTicket();
 			},
 			() => {});
-			SoundPlayer.PlaySE(SoundPlayer.SE.NG);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 			return false;
 		}
 		
@@ -207,18 +207,18 @@ public abstract class SubWindow : MonoBehaviour
 		if ((unlockFlag & 2) != 0)
 		{
 			PopUpWindowFactory.CreateOkLocalize("MARKET_004_2", null);
-			SoundPlayer.PlaySE(SoundPlayer.SE.NG);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 			return false;
 		}
 		
 		// Any other nonzero bit still blocks the unlock, without a message.
 		if (unlockFlag != 0)
 		{
-			SoundPlayer.PlaySE(SoundPlayer.SE.NG);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 			return false;
 		}
 		
-		SoundPlayer.PlaySE(SoundPlayer.SE.Decide);
+		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
 		return true;
 	}
 	

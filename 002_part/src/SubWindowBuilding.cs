@@ -7,6 +7,7 @@ using UnityEngine;
 using System;
 
 using Talrora;
+using Net = Talrora.Net;
 
 
 /// <summary>
@@ -84,7 +85,7 @@ public class SubWindowBuilding : SubWindow
 		if ((bool)!mapObject) return;
 		
 		// Closes once the building is no longer busy, whether it finished by time or elsewhere.
-		if (mapObject.state != MapObjectPutList.State.Busy) OnGoGame();
+		if (mapObject.state != MapObjectPutList.State.Building) OnGoGame();
 		labelTime.Text = TimeToString(mapObject.GetTimeLeft());
 		slider.sliderValue = mapObject.GetTimeRate();
 		
@@ -120,7 +121,7 @@ public class SubWindowBuilding : SubWindow
 		
 		if (GameDataManager.PlayerInfo.total_ticket < localTicket)
 		{
-			SoundPlayer.PlaySE(SoundPlayer.SE.NG);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 			PopUpWindowFactory.CreateYesNoLocalize("MARKET_005", () => {
 				OnGoMarket();
 			},
@@ -130,15 +131,15 @@ public class SubWindowBuilding : SubWindow
 		}
 		else
 		{
-			SoundPlayer.PlaySE(SoundPlayer.SE.Decide);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
 			PopUpWindowFactory.CreateYesNo(string.Format(Localization.instance.Get("GARDENING_003")), () => {
 				// The state is checked again on confirm because the timer may have run out while
 				// the dialog was open.
-				if (mapObject.state == MapObjectPutList.State.Busy) {
+				if (mapObject.state == MapObjectPutList.State.Building) {
 					GameDataManager.AddTicket(-localTicket);
 					ulong time = MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
 					
-					Net.ReqPaymentEndSetObject request = Net.TalroraNetCommandExtension.ToRequest(Net.TalroraNetCommand.PAYMENT_END_SET_OBJECT) as Net.ReqPaymentEndSetObject;
+					Net.ReqPaymentEndSetObject request = Net.TalroraNetCommandExtension.ToRequest(Net.TalroraNetCommand.REQ_PAYMENT_END_SET_OBJECT) as Net.ReqPaymentEndSetObject;
 					request.item_template_id = (uint)mapObject.id;
 					request.item_index_x_y = mapObject.itemIndex;
 					request.time = (uint)time;

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System;
 
 using Talrora;
+using Net = Talrora.Net;
 
 
 /// <summary>

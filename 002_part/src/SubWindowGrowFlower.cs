@@ -6,6 +6,7 @@ using UnityEngine;
 using System;
 
 using Talrora;
+using Net = Talrora.Net;
 
 
 /// <summary>
@@ -87,7 +88,7 @@ public class SubWindowGrowFlower : SubWindow
 	{
 		if ((bool)!mapObject) return;
 		
-		if (mapObject.state != MapObjectPutList.State.MyWork) {
+		if (mapObject.state != MapObjectPutList.State.GrowFlower) {
 			// Zeroing the cost before closing means a late press cannot spend tickets.
 			localTicket = 0;
 			OnGoGame();
@@ -121,7 +122,7 @@ public class SubWindowGrowFlower : SubWindow
 	{
 		if (GameDataManager.PlayerInfo.total_ticket < localTicket)
 		{
-			SoundPlayer.PlaySE(SoundPlayer.SE.NG);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 			PopUpWindowFactory.CreateYesNoLocalize("MARKET_005", () => {
 				OnGoMarket();
 			},
@@ -129,14 +130,14 @@ public class SubWindowGrowFlower : SubWindow
 			});
 			return;
 		}
-		SoundPlayer.PlaySE(SoundPlayer.SE.Decide);
+		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
 		PopUpWindowFactory.CreateYesNo(string.Format(Localization.instance.Get("GARDENING_003")), () => {
 			// The state is checked again on confirm, since the flower may have finished while the
 			// dialog was open.
-			if (mapObject.state == MapObjectPutList.State.MyWork) {
+			if (mapObject.state == MapObjectPutList.State.GrowFlower) {
 				GameDataManager.AddTicket(-localTicket);
 				ulong time = MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
-				Net.ReqPaymentHarvestFlower request = Net.TalroraNetCommandExtension.ToRequest(Net.TalroraNetCommand.PAYMENT_HARVEST_FLOWER) as Net.ReqPaymentHarvestFlower;
+				Net.ReqPaymentHarvestFlower request = Net.TalroraNetCommandExtension.ToRequest(Net.TalroraNetCommand.REQ_PAYMENT_HARVEST_FLOWER) as Net.ReqPaymentHarvestFlower;
 				request.item_template_id = (uint)mapObject.id;
 				request.item_index_x_y = mapObject.itemIndex;
 				request.seed_id = (uint)mapObject.putData.flowerId;

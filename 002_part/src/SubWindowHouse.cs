@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System;
 
 using Talrora;
+using Net = Talrora.Net;
 
 
 /// <summary>
@@ -140,7 +141,7 @@ public class SubWindowHouse : SubWindow
 		// 課金対象じゃない
 		if (MapObjectPutList.GetDecoration(roofID) == true)
 		{
-			Net.ReqChangeDecoration request = Net.TalroraNetCommandExtension.ToRequest(Net.TalroraNetCommand.CHANGE_DECORATION) as Net.ReqChangeDecoration;
+			Net.ReqChangeDecoration request = Net.TalroraNetCommandExtension.ToRequest(Net.TalroraNetCommand.REQ_CHANGE_DECORATION) as Net.ReqChangeDecoration;
 			request.item_template_id = (uint)mapObject.id;
 			request.decoration_id = (uint)roofID;
 			request.old_decoration_id = mapObject.putData.decorationId;
@@ -159,7 +160,7 @@ public class SubWindowHouse : SubWindow
 			if (roofInfo.PayPrice > 0)
 			{
 				PopUpWindowFactory.CreateYesNo(string.Format(Localization.instance.Get("GARDENING_003")), () => {
-					Net.ReqPaymentDecoration requestPayment = Net.TalroraNetCommandExtension.ToRequest(Net.TalroraNetCommand.PAYMENT_DECORATION) as Net.ReqPaymentDecoration;
+					Net.ReqPaymentDecoration requestPayment = Net.TalroraNetCommandExtension.ToRequest(Net.TalroraNetCommand.REQ_PAYMENT_DECORATION) as Net.ReqPaymentDecoration;
 					requestPayment.item_template_id = (uint)mapObject.id;
 					requestPayment.decoration_id = (uint)roofID;
 					requestPayment.old_decoration_id = mapObject.putData.decorationId;
@@ -175,7 +176,7 @@ public class SubWindowHouse : SubWindow
 			else if (roofInfo.CoinPrice > 0)
 			{
 				PopUpWindowFactory.CreateYesNoLocalize("ROOFDECO_004", () => {
-					Net.ReqBuyDecoration requestBuy = Net.TalroraNetCommandExtension.ToRequest(Net.TalroraNetCommand.BUY_DECORATION) as Net.ReqBuyDecoration;
+					Net.ReqBuyDecoration requestBuy = Net.TalroraNetCommandExtension.ToRequest(Net.TalroraNetCommand.REQ_BUY_DECORATION) as Net.ReqBuyDecoration;
 					requestBuy.item_template_id = (uint)mapObject.id;
 					requestBuy.decoration_id = (uint)roofID;
 					requestBuy.old_decoration_id = mapObject.putData.decorationId;
@@ -190,7 +191,7 @@ public class SubWindowHouse : SubWindow
 			}
 			else
 			{
-				Net.ReqBuyDecoration requestBuy = Net.TalroraNetCommandExtension.ToRequest(Net.TalroraNetCommand.BUY_DECORATION) as Net.ReqBuyDecoration;
+				Net.ReqBuyDecoration requestBuy = Net.TalroraNetCommandExtension.ToRequest(Net.TalroraNetCommand.REQ_BUY_DECORATION) as Net.ReqBuyDecoration;
 				requestBuy.item_template_id = (uint)mapObject.id;
 				requestBuy.decoration_id = (uint)roofID;
 				requestBuy.old_decoration_id = mapObject.putData.decorationId;

@@ -91,7 +91,7 @@ public class SubWindowSowing : SubWindow
 		if(!mapObject) return;
 
 		// If the plot stops being fallow while open, the window closes.
-		if(mapObject.state != MapObjectPutList.State.FALLOW) {
+		if(mapObject.state != MapObjectPutList.State.WaitFlower) {
 			// 普通ここには来ない
 			OnGoGame();
 		}
@@ -115,7 +115,7 @@ public class SubWindowSowing : SubWindow
 		// Treated as unchecked when the checkbox was never found.
 		bool isUseMagicCan = (magicWateringCanCheck != null) && (magicWateringCanCheck.IsUseMagicCan);
 		
-		mapObject.state            = MapObjectPutList.State.SEEDED;
+		mapObject.state            = MapObjectPutList.State.GrowFlower;
 		mapObject.putData.flowerId = itemInfo.item_template_id;
 		mapObject.startTime        = (long)MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
 		// Integer halving: a 61 second grow time becomes 30 seconds with the can.
@@ -125,7 +125,7 @@ public class SubWindowSowing : SubWindow
 
 		//公園無料開放対応（チケットが足りなければチケット消費がし（支払い）、そうでなければもらった、みたいに扱ってよしなに）
 		if(itemInfo.payment > GameDataManager.PlayerInfo.total_ticket) {
-			var req = (ReqPaymentSeed)TalroraNetCommand.BuySeedPayment.ToRequest();
+			var req = (ReqPaymentSeed)TalroraNetCommand.REQ_PAYMENT_SEED.ToRequest();
 			// The server request carries the plot id in item_template_id; the seed goes in
 			// seed_id.
 			req.item_template_id = (uint)mapObject.id;
@@ -140,7 +140,7 @@ public class SubWindowSowing : SubWindow
 
 			Map.sharedInstance.GetCoinXP( mapObject.transform.localPosition, -itemInfo.price, 0);
 			
-			var req = (ReqBuySeed)TalroraNetCommand.BuySeed.ToRequest();
+			var req = (ReqBuySeed)TalroraNetCommand.REQ_BUY_SEED.ToRequest();
 			req.item_template_id = (uint)mapObject.id;
 			req.item_index_x_y   = mapObject.itemIndex;
 			req.seed_id          = (uint)mapObject.putData.flowerId;

@@ -119,14 +119,14 @@ public class SubWindowSowingItem : MonoBehaviour
 		}
 
 		if((unlockFlag & 1) != 0){
-			SoundPlayer.PlaySE(SoundPlayer.SE.SE_ERROR);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 			return;
 		}else if((unlockFlag & 2) != 0){
-			SoundPlayer.PlaySE(SoundPlayer.SE.SE_ERROR);
-			PopUpWindowFactory.CreateOkLocalize("MARKET_004_2");
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
+			PopUpWindowFactory.CreateOkLocalize("MARKET_004_2", null);
 			return;
 		}else if(unlockFlag != 0){
-			SoundPlayer.PlaySE(SoundPlayer.SE.SE_ERROR);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 			return;
 		}
 		subWindowSowing.SelectItem(itemInfo);

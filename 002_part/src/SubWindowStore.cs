@@ -116,7 +116,7 @@ public class SubWindowStore : SubWindow
 		int ticket = mapObject.GetEndTimeTicket(itemInfo.get_now_payment);
 		int time = mapObject.GetTimeLeft();
 		float rate = mapObject.GetTimeRate();
-		if (mapObject.state != MapObjectPutList.State.UPGRADE) {
+		if (mapObject.state != MapObjectPutList.State.ShopSale) {
 			ticket = 0;
 			time = 0;
 			rate = 1f;
@@ -144,7 +144,7 @@ public class SubWindowStore : SubWindow
 	void OnRankUP()
 	{
 		if (Talrora.GameDataManager.PlayerInfo.total_ticket < rankupInfo.PayPrice) {
-			SoundPlayer.PlaySE(SoundPlayer.SE.ERROR);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 			//ダイアログ
 			PopUpWindowFactory.CreateYesNoLocalize("MARKET_005",()=>{  //もとたまカードが足りません。
 			                                         	OnGoMarket();
@@ -153,12 +153,12 @@ public class SubWindowStore : SubWindow
 			                                         });
 		}
 		else if (Talrora.GameDataManager.PlayerInfo.money < rankupInfo.CoinPrice) {
-			SoundPlayer.PlaySE(SoundPlayer.SE.ERROR);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 			PopUpWindowFactory.CreateOkLocalize("MARKET_004_2",null);
 			return;
 		}
 		else {
-			SoundPlayer.PlaySE(SoundPlayer.SE.BUTTON1);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
 			levelupWindowObject = Instantiate(levelupWindowPrefab) as GameObject;
 			levelupWindowObject.transform.parent = transform;
 			BoxCollider box = levelupWindowObject.AddComponent<BoxCollider>();
@@ -226,7 +226,7 @@ public class SubWindowStore : SubWindow
 	{
 		if (rankupInfo.PayPrice > 0) {
 			ulong time = MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
-			var req = (ReqPaymentLvupShop)TalroraNetCommand.LV_UP_PR.ToRequest();
+			var req = (ReqPaymentLvupShop)TalroraNetCommand.REQ_PAYMENT_LVUP_SHOP.ToRequest();
 			req.item_template_id = (uint)mapObject.id;
 			req.item_index_x_y = mapObject.itemIndex;
 			req.time = (uint)time;
@@ -236,7 +236,7 @@ public class SubWindowStore : SubWindow
 		}
 		else {
 			ulong time = MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
-			var req = (ReqLvupShop)TalroraNetCommand.LV_UP.ToRequest();
+			var req = (ReqLvupShop)TalroraNetCommand.REQ_LVUP_SHOP.ToRequest();
 			req.item_template_id = (uint)mapObject.id;
 			req.item_index_x_y = mapObject.itemIndex;
 			req.time = (uint)time;
@@ -247,7 +247,7 @@ public class SubWindowStore : SubWindow
 		
 		Talrora.GameDataManager.AddMoney(-rankupInfo.CoinPrice);
 		Talrora.GameDataManager.AddTicket(-rankupInfo.PayPrice);
-		Map.sharedInstance.GetCoinXP(mapObject.gameObject.transform.localPosition, -rankupInfo.CoinPrice);
+		Map.sharedInstance.GetCoinXP(mapObject.gameObject.transform.localPosition, -rankupInfo.CoinPrice, 0);
 	}
 	
 	private void RankupCancel()
@@ -261,12 +261,12 @@ public class SubWindowStore : SubWindow
 		TutorialCompletion.topScene = TutorialCompletion.SceneID.Dialog;
 		
 		if (localTicket <= 0) {
-			SoundPlayer.PlaySE(SoundPlayer.SE.ERROR);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 			return;
 		}
 		
 		if (Talrora.GameDataManager.PlayerInfo.total_ticket < localTicket) {
-			SoundPlayer.PlaySE(SoundPlayer.SE.ERROR);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 			
 			//ダイアログ
 			PopUpWindowFactory.CreateYesNoLocalize("MARKET_005",()=>{  //もとたまカードが足りません。
@@ -276,15 +276,15 @@ public class SubWindowStore : SubWindow
 			                                         });
 		}
 		else {
-			SoundPlayer.PlaySE(SoundPlayer.SE.BUTTON1);
+			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
 			PopUpWindowFactory.CreateYesNo(
 				string.Format(Localization.instance.Get("GARDENING_003"))
 				,()=>{ //ダイアログ
-					if (mapObject.state == MapObjectPutList.State.UPGRADE ) {
+					if (mapObject.state == MapObjectPutList.State.ShopSale ) {
 						Talrora.GameDataManager.AddTicket(-localTicket);
 						
 						ulong time = MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();
-						var req = (ReqPaymentReceiveProceeds)TalroraNetCommand.CALC_ITM_PR.ToRequest();
+						var req = (ReqPaymentReceiveProceeds)TalroraNetCommand.REQ_PAYMENT_RECEIVE_PROCEEDS.ToRequest();
 						req.item_template_id = (uint)mapObject.id;
 						req.item_index_x_y = mapObject.itemIndex;
 						req.time = (uint)time;

@@ -42,7 +42,7 @@ public class Title : MonoBehaviour {
 	}
 	void Start() {
 		if(SoundPlayer.SharedInstance != null) {
-			SoundPlayer.SharedInstance.PlayBGM(SoundPlayer.BGM.TITLE);
+			SoundPlayer.SharedInstance.PlayBGM(SoundPlayer.BGM.Kitty_Town);
 		}
 
 		Fade.SharedInstance.In(0.5f,()=>
@@ -98,8 +98,8 @@ public class Title : MonoBehaviour {
 				UICamera.allowInput = true;
 				yield break;
 			}
-			ServerResultCode resCode = netCache.ResultBase.ResultCode.ToResult();
-			if(resCode == ServerResultCode.DataMismatch) {// プレイヤー情報が複数の場合
+			ServerResultCode resCode = ((int)netCache.ResultBase.ResultCode).ToResult();
+			if(resCode == ServerResultCode.ERR_ACCOUNT_MISMATCH) {// プレイヤー情報が複数の場合
 				// Cleared so that a failure in DataMismatch can be told apart from the first login
 				// failure.
 				IsError = false;
@@ -108,7 +108,7 @@ public class Title : MonoBehaviour {
 					UICamera.allowInput = true;
 					yield break;
 				}
-			} else if(resCode == ServerResultCode.MaintenanceMode) {
+			} else if(resCode == ServerResultCode.ERROR_MAINTENANCE) {
 				Maintenance.Create(()=>{
 					UICamera.allowInput = true;
 				});
@@ -166,7 +166,7 @@ public class Title : MonoBehaviour {
 	}
 
 	private IEnumerator DataMismatch() {
-		ReqGetPlayerInfoGidUuid reqPlayerInfoGidUuid = TalroraNetCommand.GetPlayerInfoGidUuid.ToRequest() as ReqGetPlayerInfoGidUuid;
+		ReqGetPlayerInfoGidUuid reqPlayerInfoGidUuid = TalroraNetCommand.REQ_GET_PLAYER_INFO_GID_UUID.ToRequest() as ReqGetPlayerInfoGidUuid;
 		reqPlayerInfoGidUuid.gid = string.Empty;
 		reqPlayerInfoGidUuid.uuid = string.Empty;
         // A missing keychain entry comes back as null and is replaced by an empty string before
@@ -220,12 +220,12 @@ public class Title : MonoBehaviour {
 		// Button 0 keeps the account in info1's slot through UseGid; any other keeps it through
 		// UseUuid.
 		if(selectPlayer == 0) {
-			ReqUseGid reqGid = TalroraNetCommand.UseGid.ToRequest() as ReqUseGid;
+			ReqUseGid reqGid = TalroraNetCommand.REQ_USE_GID.ToRequest() as ReqUseGid;
 			reqGid.gid = reqPlayerInfoGidUuid.gid;
 			reqGid.uuid = reqPlayerInfoGidUuid.uuid;
 			reqUse = reqGid;
 		} else {
-			ReqUseUuid reqUuid = TalroraNetCommand.UseUuid.ToRequest() as ReqUseUuid;
+			ReqUseUuid reqUuid = TalroraNetCommand.REQ_USE_UUID.ToRequest() as ReqUseUuid;
 			reqUuid.gid = reqPlayerInfoGidUuid.gid;
 			reqUuid.uuid = reqPlayerInfoGidUuid.uuid;
 			reqUse = reqUuid;

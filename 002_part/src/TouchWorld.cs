@@ -80,7 +80,7 @@ public class TouchWorld : MonoBehaviour {
 			
 			if(obj) {
 				// サウンドを鳴らす
-				SoundPlayer.PlaySE(SoundPlayer.SE.TOUCH);
+				SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
 				
 				PutMenuController.SetMoveMapObject(obj.putData);
 				MainMenuController main = menuObject.GetComponent<MainMenuController>();

@@ -60,7 +60,7 @@ public class Tutorial : MonoBehaviour {
 			// Input stays off so the last page cannot send the completion request twice; status
 			// then moves past 2 and further presses do nothing.
 			UICamera.allowInput = false;
-			var req = (ReqAddTutorialCount)TalroraNetCommand.AddTutorialCount.ToRequest();
+			var req = (ReqAddTutorialCount)TalroraNetCommand.REQ_ADD_TUTORIAL_COUNT.ToRequest();
             // A synchronous request waits for the reply before leaving; otherwise the request is
             // sent and the scene changes at once.
             if(req.IsSync)

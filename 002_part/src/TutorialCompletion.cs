@@ -380,7 +380,7 @@ public class TutorialCompletion : MonoBehaviour
 	{
         tutorialCount++;
 		GameDataManager.LoginPlayer.tutorial_count = tutorialCount;
-		var apiReq = (ReqAddTutorialCount)TalroraNetCommand.AddTutorialCount.ToRequest();
+		var apiReq = (ReqAddTutorialCount)TalroraNetCommand.REQ_ADD_TUTORIAL_COUNT.ToRequest();
 		apiReq.Connect(null, 1000);
 		while(apiReq.IsConnecting) {
 			yield return null;
@@ -418,7 +418,7 @@ public class TutorialCompletion : MonoBehaviour
         // Processing Send to Net.
         tutorialCount++;
         GameDataManager.LoginPlayer.tutorial_count = tutorialCount; // 値をさらに加算しとく
-        ReqAddTutorialCount req = (ReqAddTutorialCount)TalroraNetCommand.AddTutorialCount.ToRequest();
+        ReqAddTutorialCount req = (ReqAddTutorialCount)TalroraNetCommand.REQ_ADD_TUTORIAL_COUNT.ToRequest();
         req.Connect(null, 1000);
         yield return null;
 
@@ -461,12 +461,12 @@ public class TutorialCompletion : MonoBehaviour
 			int i;
 			for (i = 0; i < obj.Length; ++i) {
 				// 「成長」
-				if (obj[i].state == MapObjectPutList.State.STATE_GROW) {
+				if (obj[i].state == MapObjectPutList.State.BlowFlower) {
 					state = 2;
 					break;
 				}
 				// 「蕾」
-				if (obj[i].state == MapObjectPutList.State.STATE_WAIT) {
+				if (obj[i].state == MapObjectPutList.State.GrowFlower) {
 					state = 1;
 				}
 			}
@@ -667,11 +667,11 @@ public class TutorialCompletion : MonoBehaviour
 			int i;
 			for(i = 0; i < obj.Length; ++i) {
 				// 建築中
-				if (obj[i].state == MapObjectPutList.State.STATE_BUILDING) {
+				if (obj[i].state == MapObjectPutList.State.Building) {
 					break;
 				}
 				// 建築完了（申請中：未申請）
-				if (obj[i].state == MapObjectPutList.State.STATE_BUILDING_COMP) {
+				if (obj[i].state == MapObjectPutList.State.BuildCompletion) {
 					break;
 				}
 			}
@@ -764,7 +764,7 @@ public class TutorialCompletion : MonoBehaviour
 			int i;
 			for(i = 0; i < obj.Length; ++i) {
 				// 建築完了（申請中：未申請）
-				if (obj[i].state == MapObjectPutList.State.STATE_BUILDING_COMP) {
+				if (obj[i].state == MapObjectPutList.State.BuildCompletion) {
 					break;
 				}
 			}

@@ -37,7 +37,7 @@ public class Warehouse : MonoBehaviour {
 		if (touchFlag == 3) {
 			MapObject obj = Map.GetMapObjectFromDistance(new Vector3(UICamera.lastTouchPosition.x, UICamera.lastTouchPosition.y, 0));
 			if (obj) {
-				ReqPushObject param = (ReqPushObject)TalroraNetCommand.push_object.ToRequest();
+				ReqPushObject param = (ReqPushObject)TalroraNetCommand.REQ_PUSH_OBJECT.ToRequest();
 				param.item_template_id = (uint)obj.id;
 				param.item_index_x_y = obj.itemIndex;
 				param.time = (uint)MeldavelMC.Unity.MCSystem.GetUnixTimeServerTime();

@@ -119,7 +119,7 @@ public class WorldSelect : MonoBehaviour
 
     private void OnBackButton()
     {
-        SoundPlayer.PlaySE(SoundPlayer.SE.CANCEL);
+        SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 
         if (finishedCallback != null) finishedCallback();
 
@@ -141,11 +141,11 @@ public class WorldSelect : MonoBehaviour
     {
         if (Map.world == world)
         {
-            SoundPlayer.PlaySE(SoundPlayer.SE.CANCEL);
+            SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
             return;
         }
 		
-		SoundPlayer.PlaySE(SoundPlayer.SE.YES);
+		SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
 
         UICamera.allowInput = false;
 

@@ -156,7 +156,7 @@ public class WorldSelectItem : MonoBehaviour
         obj.transform.localPosition = new Vector3(0, 0, -10);
         obj.transform.localRotation = Quaternion.Euler(0, 180, 0);
 
-        ReqEndSizeupTown req = TalroraNetCommand.EndSizeupTown.ToRequest() as ReqEndSizeupTown;
+        ReqEndSizeupTown req = TalroraNetCommand.REQ_END_SIZEUP_TOWN.ToRequest() as ReqEndSizeupTown;
         req.size_flag = (uint)world;
         req.time = (uint)MCSystem.GetUnixTimeServerTime();
         // The request is sent with no callback. Local town data is updated below without waiting
@@ -166,7 +166,7 @@ public class WorldSelectItem : MonoBehaviour
         WorldSelect.townInfo.now_sizeup_pos = 0;
         // This sets the same bit world-1 that WorldReleseCheck reads.
         WorldSelect.townInfo.sizeup_flag |= ((uint)1 << (world - 1));
-        SoundPlayer.PlaySE(SoundPlayer.SE.TOWN_SIZEUP_COMPLETE);
+        SoundPlayer.PlaySE(SoundPlayer.SE.COMPLETION);
     }
 
     void OnDrag()
@@ -193,17 +193,17 @@ public class WorldSelectItem : MonoBehaviour
             // 拡張中ほかの世界は拡張出来ない
             if (WorldSelect.townInfo.now_sizeup_pos != 0)
             {
-                SoundPlayer.PlaySE(SoundPlayer.SE.CANCEL);
+                SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
 
                 PopUpWindowFactory.CreateOkLocalize("WORLD_SELECT_001", null, false);
                 return;
             }
 
-            SoundPlayer.PlaySE(SoundPlayer.SE.OK);
+            SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
             PopUpWindowFactory.CreateYesNoLocalize(string.Format(Localization.instance.Get("WORLD_SELECT_000"), Localization.instance.Get("WORLD_NAME_" + world.ToString("D3"))), () =>
             {
-                SoundPlayer.PlaySE(SoundPlayer.SE.YES);
-                ReqBuySizeupTown req = TalroraNetCommand.BuySizeupTown.ToRequest() as ReqBuySizeupTown;
+                SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
+                ReqBuySizeupTown req = TalroraNetCommand.REQ_BUY_SIZEUP_TOWN.ToRequest() as ReqBuySizeupTown;
                 req.size_flag = (uint)world;
                 req.time = (uint)MCSystem.GetUnixTimeServerTime();
                 req.Connect(null, 1000);
@@ -221,7 +221,7 @@ public class WorldSelectItem : MonoBehaviour
             },
             () =>
             {
-                SoundPlayer.PlaySE(SoundPlayer.SE.CANCEL);
+                SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
                 return;
             }, false);
 

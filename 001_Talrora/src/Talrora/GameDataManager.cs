@@ -230,7 +230,7 @@ namespace Talrora
         {
             if (QuestList == null)
             {
-                return roc_quest_list.QuestUpdateState.None;
+                return roc_quest_list.QuestUpdateState.NONE;
             }
             return QuestList.Update();
         }

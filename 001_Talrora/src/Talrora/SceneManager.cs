@@ -1,4 +1,4 @@
-using ElbeRix.Unity;
+using MeldavelMC.Unity;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -7,7 +7,7 @@ namespace Talrora.Net {
 /// </summary>
 public abstract class AbstractAssetManager : AbstractDownloader {
 	public int Version { get; protected set; }
-	public IO.VersionType Kind { get; protected set; }
+	public VersionType Kind { get; protected set; }
 	
 	public abstract void CheckVersionAndDownload( VersionManager vm, System.Action<ResultCode> didLoad );
 }

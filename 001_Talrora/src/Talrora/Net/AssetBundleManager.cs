@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using Talrora.Net;
-using Talrora.IO;
 
 namespace Talrora.Net {
 
@@ -92,7 +91,7 @@ public class AssetBundleManager : AbstractAssetManager {
 				return;
 			}
 			
-			var manifest = new Talrora.Net.AssetBundleManifest( con.ResponseData );
+			var manifest = new AssetBundleManifest( con.ResponseData );
 			
 			// Example: files totalling 100 need at least 200 free; anything less gives
 			// ErrorFreeSize.

@@ -5,11 +5,11 @@ namespace Talrora.Net {
     public class ItemTemplateManager : TemplateDataManager {
         /// <summary>
         /// Template kind handled by this manager. The constructor copies it into Kind so the base
-        /// class sees VersionType.ITEM.
+        /// class sees VersionType.item.
         /// </summary>
-        private static readonly VersionType _kind = VersionType.ITEM;
+        private static readonly VersionType _kind = VersionType.item;
         /// <summary>
-        /// Item template tables loaded for VersionType.ITEM. Each entry pairs a table name with the
+        /// Item template tables loaded for VersionType.item. Each entry pairs a table name with the
         /// class of the same name. The string and the type must name the same table, and a new
         /// table needs both an entry here and its class.
         /// </summary>
@@ -41,7 +41,7 @@ namespace Talrora.Net {
 
         /// <summary>
         /// Kind is set here, before any caller can use the instance, so every ItemTemplateManager
-        /// reports VersionType.ITEM.
+        /// reports VersionType.item.
         /// </summary>
         public ItemTemplateManager() {
             Kind = _kind;

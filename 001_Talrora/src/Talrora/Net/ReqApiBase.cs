@@ -467,7 +467,7 @@ namespace Talrora.Net
 			string post_data = ToPostData();
 			
 			string session_id = "&session_id=";
-			if (Command == TalroraNetCommand.REQ_LOGIN_PLAYER_GID_UUID || Command == TalroraNetCommand.REQ_LOGIN_PLAYER_UID
+			if (Command == TalroraNetCommand.REQ_LOGIN_PLAYER_GID_UUID || Command == TalroraNetCommand.REQ_LOGIN_PLAYER_EMAIL
 			    || Command == TalroraNetCommand.REQ_LOGIN_PLAYER_UDID)
 				session_id += "0";
 			else

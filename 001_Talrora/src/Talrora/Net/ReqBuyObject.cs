@@ -71,7 +71,7 @@ namespace Talrora.Net
 		{
 			// 配置物リクエスト回数の更新 定期的にお知らせする
 			if (GameDataManager.TotalInfo != null)
-				GameDataManager.TotalInfo.AddMoveObjectCount(1);
+				GameDataManager.TotalInfo.AddBuyObjectCount(1);
 		}
 	}
 }

@@ -54,11 +54,11 @@ namespace Talrora.Net
 			}
 			// The range is the whole uint range, so this check fails only if IsValid_uint rejects
 			// values for other reasons.
-			if (!IsValid_uint(this.size_flag, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.size_flag, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}
-			if (!IsValid_uint(this.time, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.time, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}

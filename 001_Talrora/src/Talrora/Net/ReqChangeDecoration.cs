@@ -4,7 +4,6 @@ using System.Text;
 using MsgPack;
 using UnityEngine;
 using Talrora.Net;
-using Talrora.Engine;
 
 namespace Talrora.Net
 {
@@ -66,19 +65,19 @@ namespace Talrora.Net
 				return false;
 			}
 			// All four ids accept the full uint range, including 0.
-			if (!IsValid_uint(this.item_template_id, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.item_template_id, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}
-			if (!IsValid_uint(this.decoration_id, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.decoration_id, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}
-			if (!IsValid_uint(this.old_decoration_id, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.old_decoration_id, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}
-			if (!IsValid_uint(this.time, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.time, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}

@@ -52,11 +52,11 @@ namespace Talrora.Net
 				return false;
 			}
 			// The bonus_id and time fields accept any uint.
-			if (!IsValid_uint(this.bonus_id, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.bonus_id, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}
-			if (!IsValid_uint(this.time, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.time, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}

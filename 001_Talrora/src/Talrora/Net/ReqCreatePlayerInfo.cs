@@ -50,7 +50,7 @@ namespace Talrora.Net
 				return false;
 			}
 			// Only player_name is checked; invite_code is sent without validation.
-			if (!IsValid_string(this.player_name, regardAsValid: true))
+			if (!IsValid_string(this.player_name, bRequired: true))
 			{
 				return false;
 			}

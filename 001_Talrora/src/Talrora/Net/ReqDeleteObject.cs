@@ -4,7 +4,6 @@ using System.Text;
 using MsgPack;
 using UnityEngine;
 using Talrora.Net;
-using Talrora.Engine;
 
 namespace Talrora.Net
 {
@@ -59,16 +58,16 @@ namespace Talrora.Net
 			{
 				return false;
 			}
-			if (!IsValid_uint(this.item_template_id, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.item_template_id, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}
 			// The int range is full, so negative packed positions are accepted.
-			if (!IsValid_int(this.item_index_x_y, regardAsValid: true, int.MinValue, int.MaxValue))
+			if (!IsValid_int(this.item_index_x_y, bRequired: true, int.MinValue, int.MaxValue))
 			{
 				return false;
 			}
-			if (!IsValid_uint(this.time, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.time, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}

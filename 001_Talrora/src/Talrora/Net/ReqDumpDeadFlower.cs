@@ -62,19 +62,19 @@ namespace Talrora.Net
 				return false;
 			}
 			// Every field accepts its full type range, so only the base check can really reject.
-			if (!IsValid_uint(this.item_template_id, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.item_template_id, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}
-			if (!IsValid_int(this.item_index_x_y, regardAsValid: true, int.MinValue, int.MaxValue))
+			if (!IsValid_int(this.item_index_x_y, bRequired: true, int.MinValue, int.MaxValue))
 			{
 				return false;
 			}
-			if (!IsValid_uint(this.seed_id, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.seed_id, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}
-			if (!IsValid_uint(this.time, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.time, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}

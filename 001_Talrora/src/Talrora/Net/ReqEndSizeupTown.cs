@@ -52,11 +52,11 @@ namespace Talrora.Net
 				return false;
 			}
 			// Both fields accept any uint.
-			if (!IsValid_uint(this.size_flag, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.size_flag, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}
-			if (!IsValid_uint(this.time, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.time, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}

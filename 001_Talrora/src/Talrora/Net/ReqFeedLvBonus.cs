@@ -47,7 +47,7 @@ namespace Talrora.Net
 			}
 			// Unlike the other fields here, town_lv has a lower bound: values 0 and below are
 			// rejected.
-			if (!IsValid_short(this.town_lv, regardAsValid: true, 1, short.MaxValue))
+			if (!IsValid_short(this.town_lv, bRequired: true, 1, short.MaxValue))
 			{
 				return false;
 			}

@@ -4,8 +4,6 @@ using System.Text;
 using MsgPack;
 using UnityEngine;
 using Talrora.Net;
-using Talrora.Engine;
-using mcm.social;
 
 namespace Talrora.Net
 {
@@ -48,7 +46,7 @@ namespace Talrora.Net
 			{
 				return false;
 			}
-			if (!IsValid_uint(this.target_player_id, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.target_player_id, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}

@@ -4,8 +4,6 @@ using System.Text;
 using MsgPack;
 using UnityEngine;
 using Talrora.Net;
-using Talrora.Engine;
-using mcm.social;
 
 namespace Talrora.Net
 {
@@ -53,11 +51,11 @@ namespace Talrora.Net
 				return false;
 			}
 			// Both ids accept the full uint range.
-			if (!IsValid_uint(this.target_player_id, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.target_player_id, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}
-			if (!IsValid_uint(this.item_template_id, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.item_template_id, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}

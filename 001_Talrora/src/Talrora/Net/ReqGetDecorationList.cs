@@ -1,7 +1,6 @@
 using MsgPack;
 using UnityEngine;
 using Talrora.Net;
-using Talrora.Engine;
 
 namespace Talrora.Net
 {

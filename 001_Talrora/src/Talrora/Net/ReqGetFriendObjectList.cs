@@ -4,7 +4,6 @@ using System.Text;
 using MsgPack;
 using UnityEngine;
 using Talrora.Net;
-using Talrora.Engine;
 
 namespace Talrora.Net
 {
@@ -49,7 +48,7 @@ namespace Talrora.Net
 				return false;
 			}
 			// Any uint is accepted as the friend's player id.
-			if (!IsValid_uint(this.target_player_id, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.target_player_id, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}

@@ -46,7 +46,7 @@ namespace Talrora.Net
 				return false;
 			}
 			// Any uint is accepted as the friend's player id.
-			if (!IsValid_uint(this.target_player_id, regardAsValid: true, 0, uint.MaxValue))
+			if (!IsValid_uint(this.target_player_id, bRequired: true, 0, uint.MaxValue))
 			{
 				return false;
 			}

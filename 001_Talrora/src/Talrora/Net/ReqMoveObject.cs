@@ -122,7 +122,7 @@ namespace Talrora.Net
         protected override void ConnectPreprocess()
         {
             // game data
-            if (GameDataManager.TotalInfo != null) { GameDataManager.TotalInfo.AddBuyObjectCount(1); }
+            if (GameDataManager.TotalInfo != null) { GameDataManager.TotalInfo.AddMoveObjectCount(1); }
         }
     }
 }

@@ -819,7 +819,7 @@ namespace Talrora.Net {
         /// matching index wins. A hex value listed more than once, such as 0x8000 at index 0 and
         /// index 3, therefore always resolves to the lower index.
         /// </summary>
-        public static ServerResultCode ToResult(int res) {
+        public static ServerResultCode ToResult(this int res) {
             // numResults is read once before the loop, and the table is readonly, so the bound
             // cannot change during the scan.
             for (int i = 0, numResults = HEX_CODE_TBL.Length; i < numResults; i++) {

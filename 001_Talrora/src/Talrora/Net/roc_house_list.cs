@@ -1,0 +1,32 @@
+using System;
+
+namespace Talrora.Net
+{
+	public class roc_house_list : IMsgPack
+	{
+		public int class_code;
+		public house_info[] roc_house_info;
+
+		public void Parse( object[] obj )
+		{
+			this.class_code = Convert.ToInt32( obj[0] );
+			this.roc_house_info = MsgPackHelper.ParseArrayList<house_info>( obj[1] as object[] );
+		}
+	}
+
+	public class house_info : IMsgPack
+	{
+		public uint item_template_id;
+		public int item_index_x_y;
+		public int way_type;
+		public uint decoration_id;
+
+		public void Parse( object[] obj )
+		{
+			this.item_template_id = Convert.ToUInt32( obj[0] );
+			this.item_index_x_y = Convert.ToInt32( obj[1] );
+			this.way_type = Convert.ToInt32( obj[2] );
+			this.decoration_id = Convert.ToUInt32( obj[3] );
+		}
+	}
+}

@@ -1,0 +1,81 @@
+// Stand-ins for the SNS plugins (Twitter, Game Center, LINE, mail composer): no account or app here, so sign-in ends
+// "cancelled / not logged in", requests fail, friend lists are empty and mail dialogs end without sending.
+using System.Collections;
+
+public class Twitter
+{
+	public enum LoginStatus { None, Start, Login, Error, Cancel, Logout }
+
+	LoginStatus loginWork = LoginStatus.None;
+	bool bError;
+	public string responseJsonData = null;
+
+	public void init(string consumerKey, string consumerSecret, string callbackUrl, string keychainName)
+	{
+		PluginCalls.Record("Twitter.init", callbackUrl, keychainName);
+	}
+
+	public void signIn()
+	{
+		PluginCalls.Record("Twitter.signIn");
+		loginWork = LoginStatus.Cancel;
+	}
+
+	public void signOut()
+	{
+		PluginCalls.Record("Twitter.signOut");
+		loginWork = LoginStatus.Logout;
+	}
+
+	public LoginStatus getLoginWork()
+	{
+		return loginWork;
+	}
+
+	public bool IsLogin()
+	{
+		return false;
+	}
+
+	// Not logged in: every request ends at once as an error with no response.
+	public IEnumerator SendHttpRequest(string url, Hashtable parameters, int requestType, bool withImage)
+	{
+		PluginCalls.Record("Twitter.SendHttpRequest", url, requestType);
+		bError = true;
+		responseJsonData = null;
+		yield break;
+	}
+
+	public bool isError()
+	{
+		return bError;
+	}
+}
+
+public static class GameCenter
+{
+	public static void RequestFriendInfo() { PluginCalls.Record("GameCenter.RequestFriendInfo"); }
+	public static bool IsRequestFriendInfo() { return false; }
+	public static string[] GetFriendPlayerIds() { return new string[0]; }
+	public static string GetFriendPlayerNameById(string playerId) { return string.Empty; }
+	public static void RequestFriend(string recipients, string message) { PluginCalls.Record("GameCenter.RequestFriend", recipients, message); }
+	public static bool IsRequestFriend() { return false; }
+}
+
+public static class Line
+{
+	public static void SendText(string text) { PluginCalls.Record("Line.SendText", text); }
+	public static void SendImage(string path) { PluginCalls.Record("Line.SendImage", path); }
+}
+
+// The dialog "finishes" at once without being completed (= cancelled).
+public static class MailClient
+{
+	public static void showPopUpMailDialog(string address, string message, string subject, string imagePath)
+	{
+		PluginCalls.Record("MailClient.showPopUpMailDialog", address, subject, message, imagePath);
+	}
+
+	public static bool isMailDialogFinished() { return true; }
+	public static bool isMailDialogCompleted() { return false; }
+}
