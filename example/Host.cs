@@ -18,7 +18,7 @@ namespace Example
 			{ "Scene_Loading", new[] { new[] { "Loading", "Loading" } } },
 			{ "Scene_Title", new[] { new[] { "Title", "Title" } } },
 			{ "Scene_Option", new[] { new[] { "Option", "Option" } } },
-			{ "Scene_NickName", new[] { new[] { "Scene_NickName", "Scene_NickName" } } },
+			{ "Scene_NickName", new[] { new[] { "Scene_NickName", "Scene_NickName", "nickNamePrefab=NickNameController", "nickNameCodePrefab=NickNameController" } } },
 			{ "Scene_LoadingGameData", new[] { new[] { "Loading_GameData", "RequestHelper", "Loading_GameData" } } },
 			{ "Scene_News", new[] { new[] { "Scene_News", "Scene_News" } } },
 			{ "Scene_GameMain", new[] {
@@ -40,7 +40,7 @@ namespace Example
 			{ "Scene_ReLogin", new[] { new[] { "ReLogin", "ReLogin" } } },
 		};
 
-		static readonly Assembly Game = typeof(TalroraApp).Assembly;
+		static readonly Assembly Game = typeof(TalroraApp).Assembly, Stubs = typeof(Camera).Assembly;
 
 		/// <summary>Resets the engine, creates the resident objects and loads Scene_Boot.</summary>
 		public static void Start()
@@ -62,13 +62,28 @@ namespace Example
 			foreach (var root in roots) Build(root);
 		}
 
+		/// <summary>
+		/// A root object: its name, then its scripts; "field=Script" gives a script's prefab field a
+		/// prefab that carries that script, as the scene file would.
+		/// </summary>
 		static GameObject Build(params string[] root)
 		{
 			var go = GameObject.CreatePlaceholder(root[0]);
-			foreach (var script in root.Skip(1))
-				go.AddComponent(Game.GetType(script) ?? typeof(Camera).Assembly.GetType("UnityEngine." + script));
+			go.SetActive(false);
+			var scripts = root.Skip(1).Where(s => !s.Contains('=')).Select(s => go.AddComponent(TypeOf(s))).ToList();
+			foreach (var prefabField in root.Where(s => s.Contains('=')))
+			{
+				string[] part = prefabField.Split('=');
+				var prefab = (GameObject)Resources.Load(part[0]);
+				prefab.AddComponent(TypeOf(part[1]));
+				var script = scripts.First(c => c.GetType().GetField(part[0]) != null);
+				script.GetType().GetField(part[0]).SetValue(script, prefab);
+			}
+			go.SetActive(true);
 			return go;
 		}
+
+		static Type TypeOf(string script) => Game.GetType(script) ?? Stubs.GetType(script) ?? Stubs.GetType("UnityEngine." + script);
 
 		/// <summary>
 		/// Runs frames until <paramref name="target"/> (an object name or a script type) is there in
@@ -78,12 +93,12 @@ namespace Example
 		public static bool Tap(string scene, string target, string handler, string value = null, int maxFrames = 3000)
 		{
 			Component found = null;
-			if (!EngineHost.RunUntil(() => Application.loadedLevelName == scene && (found = Find(target)) != null, maxFrames))
+			if (!Run(() => Application.loadedLevelName == scene && (found = Find(target)) != null, maxFrames))
 			{
 				Print("tap: " + target + " not found in " + scene);
 				return false;
 			}
-			EngineHost.RunFrames(30);
+			Run(() => false, 30);
 			if (value != null)
 			{
 				var input = found.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)
@@ -107,7 +122,28 @@ namespace Example
 		/// <summary>Runs frames until the named scene is loaded.</summary>
 		public static bool RunUntilScene(string scene, int maxFrames = 3000)
 		{
-			return EngineHost.RunUntil(() => Application.loadedLevelName == scene, maxFrames);
+			return Run(() => Application.loadedLevelName == scene, maxFrames);
+		}
+
+		/// <summary>Runs frames until done, printing each pop-up's message as it opens.</summary>
+		public static bool Run(Func<bool> done, int maxFrames)
+		{
+			return EngineHost.RunUntil(() => { ReportPopUps(); return done(); }, maxFrames);
+		}
+
+		static readonly HashSet<UnityEngine.Object> shown = new HashSet<UnityEngine.Object>();
+		public static string LastPopUp;
+
+		static void ReportPopUps()
+		{
+			foreach (var type in new[] { typeof(PopUpWindowOk), typeof(PopUpWindowYesNo), typeof(PopUpWindow2Buttons) })
+			{
+				var popUp = UnityEngine.Object.FindObjectOfType(type) as Component;
+				var message = popUp == null ? null : (UISysFontLabel)type.GetField("Message").GetValue(popUp);
+				if (message == null || !shown.Add(popUp)) continue;
+				LastPopUp = message.Text;
+				Print("pop-up: " + message.Text);
+			}
 		}
 	}
 }

@@ -48,7 +48,7 @@ namespace GameServer
 		public Dictionary<uint, Player> Players = new Dictionary<uint, Player>();
 		/// <summary>The second player, whose town the friend jobs visit.</summary>
 		public Player Friend;
-		/// <summary>When set, login answers ERROR_MAINTENANCE.</summary>
+		/// <summary>When set, login answers ERROR_MAINTENANCE and get_maintenance an hour from now.</summary>
 		public bool Maintenance;
 		uint nextId = 1;
 		readonly Dictionary<string, Rule> rules;
@@ -230,7 +230,7 @@ namespace GameServer
 			r["get_gacha_list"] = (p, f) => new[] { L(ServerClassCode.roc_gacha_list, p.Gachas.Select(g => R(g))) };
 			r["get_gacha_play_list"] = (p, f) => new[] { L(ServerClassCode.roc_gacha_play_list, p.GachaPlays) };
 			r["get_server_time"] = (p, f) => new[] { E(ServerClassCode.roc_server_time, Now) };
-			r["get_maintenance"] = (p, f) => new[] { E(ServerClassCode.roc_maintenance_info, 0UL, 0UL) };
+			r["get_maintenance"] = (p, f) => new[] { E(ServerClassCode.roc_maintenance_info, Maintenance ? (ulong)Now : 0UL, Maintenance ? (ulong)Now + 3600 : 0UL) };
 			r["get_invite_info"] = (p, f) => new[] { E(ServerClassCode.roc_invite_info, p.InviteCode, p.InviteFlag) };
 			r["get_player_info_gid_uuid"] = (p, f) => new[] { PlayerInfo(p), PlayerInfo(new Player { Id = 0 }) };
 			r["update_device_token_android"] = r["update_device_token_ios"] = Do((p, f) => p.DeviceToken = S(f, "device_token"));

@@ -24,6 +24,12 @@ public class UISysFontInput : MonoBehaviour
 
 	string mText = string.Empty;
 
+	// A scene's input has its label beside it.
+	void Awake()
+	{
+		if (label == null) label = GetComponent<UISysFontLabel>() ?? gameObject.AddComponent<UISysFontLabel>();
+	}
+
 	public string text
 	{
 		get { return mText; }

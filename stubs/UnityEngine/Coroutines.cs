@@ -55,6 +55,7 @@ namespace UnityEngine
 				bool moved;
 				try { moved = top.MoveNext(); }
 				catch (Exception e) { Debug.LogException(e); break; }
+				if (done) return;
 				if (!moved) { stack.Pop(); continue; }
 				waitOn = top.Current;
 				if (waitOn is IEnumerator nested) { stack.Push(nested); continue; }

@@ -44,7 +44,12 @@ namespace UnityEngine
 
 		public Transform root { get { Transform t = this; while (t.parentT is not null) t = t.parentT; return t; } }
 		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
+		// On a placeholder, missing children up to the index are made.
+		public Transform GetChild(int index)
+		{
+			while (go.isPlaceholder && children.Count <= index) Placeholders.Child(go, "child" + children.Count, go.placeholderDepth);
+			return children[index];
+		}
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
 		// Path lookup ("a/b") among all children, active or not; on a placeholder missing children are made.
