@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Linq;
+using Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Talrora.Tests
+{
+	/// <summary>
+	/// Runs the program as the example does: the example's host code, a fresh data folder (so a new
+	/// device and player) and the game-server stand-in in-process on a free loopback port.
+	/// </summary>
+	public static class Game
+	{
+		static GameServer.Server server;
+
+		public static GameServer.Server Server
+		{
+			get
+			{
+				if (server == null)
+				{
+					server = new GameServer.Server();
+					server.Start(0);
+				}
+				return server;
+			}
+		}
+
+		/// <summary>Starts the program on a new device and runs it to Scene_Title.</summary>
+		public static void Boot(string until = "Scene_Title")
+		{
+			EngineHost.ServerAddress = Server.BaseAddress;
+			EngineHost.DataFolder = Path.Combine(Path.GetTempPath(), "talrora-tests", Guid.NewGuid().ToString("N"));
+			Host.Print = s => { };
+			Host.Start();
+			Assert.True(Host.RunUntilScene(until), "did not reach " + until + ", stopped in " + Application.loadedLevelName);
+		}
+
+		/// <summary>A new player, from the title through name entry to the town map.</summary>
+		public static void NewPlayer(string name = "Alice")
+		{
+			Boot();
+			Tap("Scene_Title", "Title", "OnClickStart");
+			Tap("Scene_NickName", "NickNameController", "OnClickOK", name);
+			Tap("Scene_NickName", "PopUpWindowYesNo", "DidTapYes");
+			Assert.True(Host.RunUntilScene("Scene_GameMain"), "stopped in " + Application.loadedLevelName);
+			Host.Run(() => false, 60);
+		}
+
+		public static void Tap(string scene, string target, string handler, string value = null)
+		{
+			Assert.True(Host.Tap(scene, target, handler, value), target + "." + handler + " not reached; in " + Application.loadedLevelName);
+		}
+
+		/// <summary>The form of the last request the server got for that API.</summary>
+		public static System.Collections.Generic.Dictionary<string, string> LastRequest(string api)
+		{
+			lock (Server.Requests) return Server.Requests.LastOrDefault(r => r.Key == api).Value;
+		}
+
+		public static GameServer.Player Player => Server.Players[Talrora.Net.ReqApiBase.CurrentPlayerID];
+	}
+}
