@@ -403,7 +403,7 @@ namespace Talrora.Net
 			if (string.IsNullOrEmpty(TalroraApp.SharedInstance.VersionManager.GetApiServer()))
 			{
 				TalroraRequestManager.SharedInstance.StopRequest();
-				PopUpWindowFactory.CreateOk("CONNECTION_ERROR_000", () =>
+				PopUpWindowFactory.CreateOkLocalize("CONNECTION_ERROR_000", () =>
 				                                   {
 					IsConnecting = false;
 					IsError = true;
