@@ -24,18 +24,27 @@ namespace Example
 			{ "Scene_GameMain", new[] {
 				new[] { "Camera (Default)", "Camera" },
 				new[] { "Camera (Game)", "Camera", "CameraController", "TouchWorld" },
-				new[] { "Menus", "MainMenuController", "Cockpit", "PlayerInfoController" },
-				new[] { "Scene_GameMain", "Map", "CharaManager", "BallonManager", "SimpleWorldSelect", "GameMainManager" } } },
+				new[] { "SimpleWorldSelect", "SimpleWorldSelect" },
+				new[] { "Scene_GameMain", "Map", "CharaManager", "BallonManager", "GameMainManager", "worldSelectPrefab=WorldSelect" },
+				new[] { "Menus", "MainMenuController", "Cockpit", "PlayerInfoController",
+					"marketPrefab=Market", "putPrefab=PutMenuController", "SubWindowBuildingPrefab=SubWindowBuilding", "SubWindowStorePrefab=SubWindowStore",
+					"SubWindowHousePrefab=SubWindowHouse", "SubWindowSowingPrefab=SubWindowSowing", "SubWindowGrowFlowerPrefab=SubWindowGrowFlower",
+					"SubWindowCharacterPrefab=SubWindowCharacter", "storageBoxPrefab=StorageBox", "storageBoxMultiSelectPrefab=StorageBoxMultiBox",
+					"BuildingScenePrefab=BuildingScene", "friendHistoryPrefab=FriendHistory", "screenShotPrefab=ScreenShotController",
+					"PresentReceivePrefab=PresentGet", "LoginBonusPrefab=LoginBonus" },
+				new[] { "Effect", "Effect" } } },
 			{ "Scene_Levelup", new[] { new[] { "Levelup", "Levelup" } } },
 			{ "Scene_Gacha", new[] { new[] { "Gacha", "Gacha" } } },
 			{ "Scene_Quest", new[] { new[] { "Quest", "Quest" } } },
 			{ "Scene_MainQuest", new[] { new[] { "Camera (Default)", "Camera" }, new[] { "MainQuest", "MainQuest" } } },
-			{ "Scene_FriendList", new[] { new[] { "FriendList", "FriendList" } } },
+			{ "Scene_FriendList", new[] { new[] { "FriendList_ScrollView", "ScrollViewController" }, new[] { "FriendList", "FriendList" } } },
 			{ "Scene_FriendInvitation", new[] { new[] { "FriendInvitation", "FriendInvitation" } } },
 			{ "Scene_LoadingFriendGameData", new[] { new[] { "Loading_FriendGameData", "Loading_FriendGameData" } } },
 			{ "Scene_FriendTown", new[] {
 				new[] { "Camera (Game)", "Camera", "CameraController", "TouchWorld" },
-				new[] { "Scene_FriendTown", "Map", "FriendTown", "FriendWatering", "SimpleWorldSelect" } } },
+				new[] { "SimpleWorldSelect", "SimpleWorldSelect" },
+				new[] { "Map", "Map", "FriendWatering", "BallonManager" },
+				new[] { "Scene_FriendTown", "FriendTown", "friendPresentPrefab=FriendSendPresent" } } },
 			{ "Scene_Airship", new[] { new[] { "Camera (Game)", "Camera" }, new[] { "Airship", "Airship", "AirshipUI", "AirshipChara" } } },
 			{ "Scene_ReLogin", new[] { new[] { "ReLogin", "ReLogin" } } },
 		};
@@ -48,7 +57,7 @@ namespace Example
 			EngineHost.Reset();
 			EngineHost.SceneLoader = LoadScene;
 			EngineHost.Trace = s => Print(s);
-			Build("TalroraApp", "TalroraApp", "TalroraRequestManager", "SoundPlayer", "ApplicatinEventsBridge");
+			Build("TalroraApp", "TalroraApp", "TalroraRequestManager", "SoundPlayer", "ApplicatinEventsBridge", "StoreKitEventListener");
 			Build("Localization", "Localization");
 			Build("Fade", "Fade");
 			foreach (var go in new[] { "TalroraApp", "Localization", "Fade" }) UnityEngine.Object.DontDestroyOnLoad(GameObject.Find(go));
@@ -75,7 +84,7 @@ namespace Example
 			{
 				string[] part = prefabField.Split('=');
 				var prefab = (GameObject)Resources.Load(part[0]);
-				prefab.AddComponent(TypeOf(part[1]));
+				prefab.GetComponent(TypeOf(part[1])); // adds the script once: the prefab is cached, the scene may load again
 				var script = scripts.First(c => c.GetType().GetField(part[0]) != null);
 				script.GetType().GetField(part[0]).SetValue(script, prefab);
 			}

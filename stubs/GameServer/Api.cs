@@ -18,7 +18,7 @@ namespace GameServer
 		public uint Id, SizeupFlag;
 		public string Udid, Session = "0", Name = "", InviteCode, DeviceToken;
 		public bool Created;
-		public int InviteFlag, Tutorial, Level = 1, LoginCount, ReviewIos, ReviewAndroid, LastTweetLv, LastFeedLv, LastLineLv, SizeupPos, NextPresent = 1;
+		public int InviteFlag, RewardFlag, Tutorial, Level = 1, LoginCount, ReviewIos, ReviewAndroid, LastTweetLv, LastFeedLv, LastLineLv, SizeupPos, NextPresent = 1;
 		public long Money = 1000, Tickets = 10, TicketPiece, Exp, LoginDay, TweetDay, FeedDay, LineDay, LastFriendTapTime, SizeupStart, SizeupEnd;
 		public List<Placed> Placed = new List<Placed>();
 		public Dictionary<uint, int> Back = new Dictionary<uint, int>();
@@ -50,10 +50,13 @@ namespace GameServer
 		public Player Friend;
 		/// <summary>When set, login answers ERROR_MAINTENANCE and get_maintenance an hour from now.</summary>
 		public bool Maintenance;
+		/// <summary>When set, login answers ERR_ACCOUNT_MISMATCH: the device's account (gid) and this one (uuid) both match; use_gid / use_uuid keep one.</summary>
+		public Player Mismatch;
+		string mismatchKey;
 		uint nextId = 1;
 		readonly Dictionary<string, Rule> rules;
 		static readonly HashSet<string> Known = new HashSet<string>(Enum.GetValues(typeof(TalroraNetCommand)).Cast<TalroraNetCommand>().Select(c => c.ToRequest().ApiName));
-		static readonly string[] LoginApis = { "login_player_udid", "login_player_gid_uuid", "login_player_email" }, NoPlayerApis = { "get_maintenance", "get_server_time" };
+		static readonly string[] LoginApis = { "login_player_udid", "login_player_gid_uuid", "login_player_email" }, NoPlayerApis = { "get_maintenance", "get_server_time", "get_player_info_gid_uuid", "use_gid", "use_uuid" };
 		static readonly object[][] AndroidShop = { R(0x900000u, "ticket_010", 10u, 0L, (long)Never, (byte)1, (byte)0, (byte)0), R(0x900001u, "ticket_055", 55u, 0L, (long)Never, (byte)1, (byte)1, (byte)0) };
 
 		public Server()
@@ -95,7 +98,7 @@ namespace GameServer
 			var form = ParseForm(raw);
 			lock (Players)
 			{
-				Requests.Add(new KeyValuePair<string, F>(api, form));
+				lock (Requests) Requests.Add(new KeyValuePair<string, F>(api, form));
 				return Encode(Answer(api, raw, form));
 			}
 		}
@@ -125,6 +128,7 @@ namespace GameServer
 		{
 			if (Maintenance) throw new Fail(ServerResultCode.ERROR_MAINTENANCE);
 			string key = api + ":" + (api == "login_player_udid" ? S(f, "udid") : api == "login_player_email" ? S(f, "mail") : S(f, "gid") + "/" + S(f, "uuid"));
+			if (Mismatch != null) { mismatchKey = key; throw new Fail(ServerResultCode.ERR_ACCOUNT_MISMATCH); }
 			p = Players.Values.FirstOrDefault(x => x.Udid == key) ?? NewPlayer(key);
 			p.Session = Guid.NewGuid().ToString("N");
 			var bonus = new List<object[]>();
@@ -143,7 +147,7 @@ namespace GameServer
 		static IEnumerable<object[]> Info(Player p) => new[] { PlayerInfo(p) };
 		static int Today(long day) => day == Day(Now) ? 1 : 0;
 
-		static object[] PlayerInfo(Player p) => E(ServerClassCode.roc_player_info, p.Id, p.Name, (uint)p.Money, (uint)p.Tickets, (uint)p.TicketPiece, p.Level, 0,
+		static object[] PlayerInfo(Player p) => E(ServerClassCode.roc_player_info, p.Id, p.Name, (uint)p.Money, (uint)p.Tickets, (uint)p.TicketPiece, p.Level, p.RewardFlag,
 			p.ReviewIos, (byte)p.ReviewAndroid, Today(p.TweetDay), Today(p.FeedDay), Today(p.LineDay), (short)p.LastTweetLv, (short)p.LastFeedLv, (short)p.LastLineLv, (int)p.LastFriendTapTime);
 
 		static object[] TownInfo(Player p) => E(ServerClassCode.roc_town_info, (short)p.Level, (uint)p.Exp, (uint)LevelExp(p.Level), (uint)LevelExp(p.Level + 1),
@@ -232,7 +236,9 @@ namespace GameServer
 			r["get_server_time"] = (p, f) => new[] { E(ServerClassCode.roc_server_time, Now) };
 			r["get_maintenance"] = (p, f) => new[] { E(ServerClassCode.roc_maintenance_info, Maintenance ? (ulong)Now : 0UL, Maintenance ? (ulong)Now + 3600 : 0UL) };
 			r["get_invite_info"] = (p, f) => new[] { E(ServerClassCode.roc_invite_info, p.InviteCode, p.InviteFlag) };
-			r["get_player_info_gid_uuid"] = (p, f) => new[] { PlayerInfo(p), PlayerInfo(new Player { Id = 0 }) };
+			r["get_player_info_gid_uuid"] = (p, f) => new[] { PlayerInfo(Players.Values.FirstOrDefault(x => x.Udid == mismatchKey) ?? new Player()), PlayerInfo(Mismatch ?? new Player()) };
+			r["use_gid"] = (p, f) => { Mismatch = null; return new object[0][]; };
+			r["use_uuid"] = (p, f) => { foreach (var x in Players.Values.Where(x => x.Udid == mismatchKey)) x.Udid = ""; Mismatch.Udid = mismatchKey; Mismatch = null; return new object[0][]; };
 			r["update_device_token_android"] = r["update_device_token_ios"] = Do((p, f) => p.DeviceToken = S(f, "device_token"));
 			// presents
 			r["get_present_list"] = (p, f) => new[] { L(ServerClassCode.roc_present_list, p.Presents.Select(PresentRow)) };
@@ -296,6 +302,7 @@ namespace GameServer
 				if (row == null) return;
 				Pay(p, tickets ? 0 : Col(row, 3), tickets ? Col(row, 2) : 0);
 				o.Id = (uint)Col(row, 4);
+				if (Item(o.Id)[3] > 0) { o.Status = 1; o.Start = T(f); o.End = Item(o.Id)[3]; }
 			});
 			r["lvup_shop"] = rankUp(false);
 			r["payment_lvup_shop"] = rankUp(true);

@@ -30,7 +30,7 @@ namespace GameServer
 				R(0x100001, 0, 1, 4, 1, 1, 0), R(0x130000, 3, 1, 5, 0, 0, 10), R(0x110000, 1, 1, 6, 0, 0, 50), R(0x150001, 5, 1, 7, 0, 0, 300),
 				R(0x150002, 5, 1, 8, 1, 2, 0), R(0x200000, 6, 1, 9, 0, 0, 10), R(0x200001, 6, 1, 10, 1, 1, 0) },
 			// item_template_id, area_type, map_type, payment, price, sell_flag, back_flag, set_max, set_exp, set_time, end_payment, next, way_type, pretty_type, pretty_value
-			["tm_object_info"] = new[] { R(0x100000, 0x11, 1, 0, 30, 1, 0, 999, 1, 0, 0, 0, 0, 3, 1), R(0x100001, 0x11, 1, 1, 0, 1, 0, 999, 2, 0, 0, 0, 0, 3, 3),
+			["tm_object_info"] = new[] { R(0x100000, 0x11, 1, 0, 30, 1, 0, 999, 1, 0, 0, 0, 1, 3, 1), R(0x100001, 0x11, 1, 1, 0, 1, 0, 999, 2, 0, 0, 0, 0, 3, 3),
 				R(0x108000, 0x33, 0, 0, 0, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0) },
 			// item_template_id, area_type, map_type, payment, price, sell_flag, back_flag, set_max, set_exp, set_time, next, way_type, pretty_type, pretty_value
 			["tm_planter_info"] = new[] { R(0x110000, 0x22, 0, 0, 50, 1, 0, 10, 2, 0, 0, 0, 5, 2) },
@@ -40,7 +40,7 @@ namespace GameServer
 			["tm_seed_info"] = new[] { R(0x200000, 0, 0, 10, 30, 3600, 1, 30, 3), R(0x200001, 0, 1, 0, 120, 7200, 2, 200, 10) },
 			// as tm_puzzle_info, then get_time, get_now_payment, get_ticket, get_money, get_exp
 			["tm_shop_info"] = new[] { R(0x120000, 0x22, 0, 0, 0, 0, 100, 1, 0, 5, 5, 10, 1, 0x120001, 0, 2, 5, 60, 1, 0, 50, 5),
-				R(0x120001, 0x22, 0, 0, 0, 0, 0, 1, 0, 5, 10, 10, 1, 0, 0, 2, 10, 60, 2, 0, 120, 10) },
+				R(0x120001, 0x22, 0, 0, 0, 0, 200, 1, 0, 5, 10, 10, 1, 0, 0, 2, 10, 60, 2, 0, 120, 10) },
 			// item_template_id, unlock_lv, payment, price, next_item_template_id
 			["tm_shop_levelup_info"] = new[] { R(0x120000, 1, 0, 200, 0x120001) },
 			// lv, exp, town_size, add_ticket, add_money, add_item_template_id_0..2, add_count_0..2
@@ -108,7 +108,7 @@ namespace GameServer
 				case "gacha": names = new[] { "GachaThumbnail" }.Concat(Ids("tm_gacha_list").Select(i => i.ToString("X8"))); break;
 				case "map":
 					var placed = new[] { "tm_house_info", "tm_object_info", "tm_planter_info", "tm_puzzle_info", "tm_shop_info" }.SelectMany(Ids).ToList();
-					names = new[] { "bg00", "bg01", "bg02", "Thm_Building_Atlas", "Thm_Gardening_Atlas", "Thm_RoofDeco_Atlas", "0011tane", "0011me", "0011kare" }
+					names = new[] { "bg00", "bg01", "bg02", "Thm_Building_Atlas", "Thm_Gardening_Atlas", "Thm_RoofDeco_Atlas", "0011tane", "0011me", "0011kare", "bld00" }
 						.Concat(placed.SelectMany(i => new[] { i.ToString("X8"), i.ToString("X8") + "_R", (i & 0xFFFFFFF0).ToString("X8") + "_0" }))
 						.Concat(Ids("tm_decoration_info").Concat(new long[] { 0x151001 }).Select(i => (i & 0xFFFF0FFF).ToString("X8")))
 						.Concat(Ids("tm_seed_info").Select(i => i.ToString("X8")));

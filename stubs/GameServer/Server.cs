@@ -19,7 +19,7 @@ namespace GameServer
 		public Action<string> Log;
 		/// <summary>Every API request served, in order: api name and its form.</summary>
 		public List<KeyValuePair<string, Dictionary<string, string>>> Requests = new List<KeyValuePair<string, Dictionary<string, string>>>();
-		/// <summary>The version row's app / android numbers; a test may raise them to ask for an update.</summary>
+		/// <summary>The version row's app / android numbers; a raised android asks for an update (the client reads only the row whose app is its own).</summary>
 		public int AppVersion = (int)Talrora.ClientVersion.CurrentVersion, AndroidVersion = (int)Talrora.ClientVersion.AndroidVersion;
 
 		public void Start(int port = 0)

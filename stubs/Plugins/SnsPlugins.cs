@@ -1,5 +1,6 @@
 // Stand-ins for the SNS plugins (Twitter, Game Center, LINE, mail composer): no account or app here, so sign-in ends
 // "cancelled / not logged in", requests fail, friend lists are empty and mail dialogs end without sending.
+using System;
 using System.Collections;
 
 public class Twitter
@@ -10,6 +11,10 @@ public class Twitter
 	bool bError;
 	public string responseJsonData = null;
 
+	// No account unless a test's own call signs in: it sets this to answer the REST calls (url, parameters -> JSON,
+	// null = failed) as the service would for that account; signIn then ends logged in.
+	public static Func<string, Hashtable, string> Account;
+
 	public void init(string consumerKey, string consumerSecret, string callbackUrl, string keychainName)
 	{
 		PluginCalls.Record("Twitter.init", callbackUrl, keychainName);
@@ -18,7 +23,7 @@ public class Twitter
 	public void signIn()
 	{
 		PluginCalls.Record("Twitter.signIn");
-		loginWork = LoginStatus.Cancel;
+		loginWork = Account != null ? LoginStatus.Login : LoginStatus.Cancel;
 	}
 
 	public void signOut()
@@ -34,15 +39,15 @@ public class Twitter
 
 	public bool IsLogin()
 	{
-		return false;
+		return Account != null && loginWork == LoginStatus.Login;
 	}
 
-	// Not logged in: every request ends at once as an error with no response.
+	// Not logged in (or no answer): the request ends at once as an error with no response.
 	public IEnumerator SendHttpRequest(string url, Hashtable parameters, int requestType, bool withImage)
 	{
 		PluginCalls.Record("Twitter.SendHttpRequest", url, requestType);
-		bError = true;
-		responseJsonData = null;
+		responseJsonData = IsLogin() ? Account(url, parameters) : null;
+		bError = responseJsonData == null;
 		yield break;
 	}
 

@@ -25,7 +25,11 @@ namespace UnityEngine
 			}
 			return done();
 		}
-		public static void Reset() => Engine.Reset();
+		public static void Reset() { LaunchUrl = null; Engine.Reset(); }
+		/// <summary>The URL the app was opened with (the launch intent's VIEW data); null for a plain start.</summary>
+		public static string LaunchUrl;
+		// What the engine sends every live script on an application event, e.g. ("OnApplicationPause", false) on resume.
+		public static void SendToAll(string message, object arg) { foreach (MonoBehaviour b in Engine.LiveBehaviours()) Engine.Send(b, message, arg); }
 
 		static string dataFolder, serverAddress;
 		public static string DataFolder
@@ -106,7 +110,7 @@ namespace UnityEngine
 
 		static bool Live(MonoBehaviour b) => b.awoken && b.enabledState && !b.isDestroyed && b.go.activeInHierarchy;
 
-		static List<MonoBehaviour> LiveBehaviours()
+		internal static List<MonoBehaviour> LiveBehaviours()
 		{
 			var list = new List<MonoBehaviour>();
 			foreach (GameObject g in objects.ToArray())
