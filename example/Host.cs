@@ -31,7 +31,7 @@ namespace Example
 					"SubWindowHousePrefab=SubWindowHouse", "SubWindowSowingPrefab=SubWindowSowing", "SubWindowGrowFlowerPrefab=SubWindowGrowFlower",
 					"SubWindowCharacterPrefab=SubWindowCharacter", "storageBoxPrefab=StorageBox", "storageBoxMultiSelectPrefab=StorageBoxMultiBox",
 					"BuildingScenePrefab=BuildingScene", "friendHistoryPrefab=FriendHistory", "screenShotPrefab=ScreenShotController",
-					"PresentReceivePrefab=PresentGet", "LoginBonusPrefab=LoginBonus" },
+					"PresentReceivePrefab=PresentGet", "LoginBonusPrefab=LoginBonus", "tutorialPrefab=TutorialCompletion" },
 				new[] { "Effect", "Effect" } } },
 			{ "Scene_Levelup", new[] { new[] { "Levelup", "Levelup" } } },
 			{ "Scene_Gacha", new[] { new[] { "Gacha", "Gacha" } } },

@@ -50,6 +50,8 @@ namespace GameServer
 		public Player Friend;
 		/// <summary>When set, login answers ERROR_MAINTENANCE and get_maintenance an hour from now.</summary>
 		public bool Maintenance;
+		/// <summary>The tutorial count a new account starts with (0: the tutorial plays).</summary>
+		public int NewPlayerTutorial;
 		/// <summary>When set, login answers ERR_ACCOUNT_MISMATCH: the device's account (gid) and this one (uuid) both match; use_gid / use_uuid keep one.</summary>
 		public Player Mismatch;
 		string mismatchKey;
@@ -80,7 +82,7 @@ namespace GameServer
 		/// <summary>A new account: a house, an empty planter and the airship in world 0, two open quests, two presents.</summary>
 		Player NewPlayer(string udid)
 		{
-			var p = new Player { Id = nextId++, Udid = udid };
+			var p = new Player { Id = nextId++, Udid = udid, Tutorial = NewPlayerTutorial };
 			p.InviteCode = "T" + p.Id.ToString("D6");
 			p.Placed.Add(new Placed { Id = 0x140000, Pos = P(0, 100, 100), Status = 2 });
 			p.Placed.Add(new Placed { Id = 0x110000, Pos = P(0, 95, 100), Status = 2 });

@@ -112,9 +112,7 @@ namespace Talrora.Tests
 			Host.Start();
 			Assert.True(Host.RunUntilScene("Scene_Title"));
 			Game.Tap("Scene_Title", "Title", "OnClickStart");
-			Game.Tap("Scene_News", "Scene_News", "OnClickCancel");
-			Assert.True(Host.RunUntilScene("Scene_GameMain"), "stopped in " + Application.loadedLevelName);
-			Host.Run(() => false, 60);
+			Game.ToTownMap();
 		}
 
 		[Fact]

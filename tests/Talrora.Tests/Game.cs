@@ -30,9 +30,13 @@ namespace Talrora.Tests
 			}
 		}
 
-		/// <summary>Starts the program on a new device and runs it to Scene_Title.</summary>
-		public static void Boot(string until = "Scene_Title")
+		/// <summary>
+		/// Starts the program on a new device and runs it to Scene_Title. A new account made from it
+		/// starts at that tutorial count (7: past the tutorial, so the other jobs' buttons are open).
+		/// </summary>
+		public static void Boot(string until = "Scene_Title", int tutorial = 7)
 		{
+			Server.NewPlayerTutorial = tutorial;
 			EngineHost.ServerAddress = Server.BaseAddress;
 			EngineHost.DataFolder = Path.Combine(Path.GetTempPath(), "talrora-tests", Guid.NewGuid().ToString("N"));
 			Host.Print = s => { };
@@ -41,12 +45,20 @@ namespace Talrora.Tests
 		}
 
 		/// <summary>A new player, from the title through name entry to the town map.</summary>
-		public static void NewPlayer(string name = "Alice")
+		public static void NewPlayer(string name = "Alice", int tutorial = 7)
 		{
-			Boot();
+			Boot(tutorial: tutorial);
 			Tap("Scene_Title", "Title", "OnClickStart");
 			Tap("Scene_NickName", "NickNameController", "OnClickOK", name);
 			Tap("Scene_NickName", "PopUpWindowYesNo", "DidTapYes");
+			ToTownMap();
+		}
+
+		/// <summary>Runs on to the town map, closing the day's news if it comes first (past the tutorial it does).</summary>
+		public static void ToTownMap()
+		{
+			Host.Run(() => Application.loadedLevelName is "Scene_News" or "Scene_GameMain", 3000);
+			if (Application.loadedLevelName == "Scene_News") Tap("Scene_News", "Scene_News", "OnClickCancel");
 			Assert.True(Host.RunUntilScene("Scene_GameMain"), "stopped in " + Application.loadedLevelName);
 			Host.Run(() => false, 60);
 		}

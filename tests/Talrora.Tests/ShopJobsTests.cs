@@ -47,16 +47,7 @@ namespace Talrora.Tests
 			lock (Game.Server.Players) setup(Game.Player);
 			Game.Tap("Scene_NickName", "NickNameController", "OnClickOK", "Shop");
 			Yes("Scene_NickName");
-			ToTownMap();
-		}
-
-		/// <summary>Runs on to the town map, closing the daily news if it opens (past the tutorial).</summary>
-		static void ToTownMap()
-		{
-			Assert.True(Host.Run(() => Application.loadedLevelName is "Scene_News" or "Scene_GameMain", 3000), "stopped in " + Application.loadedLevelName);
-			if (Application.loadedLevelName == "Scene_News") Game.Tap("Scene_News", "Scene_News", "OnClickCancel");
-			Assert.True(Host.RunUntilScene("Scene_GameMain"));
-			Frames(60);
+			Game.ToTownMap();
 		}
 
 		/// <summary>Starts the app again on the same device and logs in.</summary>
@@ -64,7 +55,7 @@ namespace Talrora.Tests
 		{
 			Host.Start();
 			Game.Tap("Scene_Title", "Title", "OnClickStart");
-			ToTownMap();
+			Game.ToTownMap();
 		}
 
 		static GameServer.Present FriendPresent(GameServer.Player p, int money = 0, int exp = 0) => new GameServer.Present

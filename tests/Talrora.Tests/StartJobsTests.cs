@@ -56,15 +56,6 @@ namespace Talrora.Tests
 			Host.Run(() => false, 10);
 		}
 
-		/// <summary>The town map's tutorial prefab, as the scene file gives MainMenuController (the host's table leaves it out).</summary>
-		static void WithTutorialPrefab()
-		{
-			Assert.True(Host.RunUntilScene("Scene_GameMain"));
-			var prefab = (GameObject)Resources.Load("tutorialPrefab");
-			prefab.GetComponent<TutorialCompletion>();
-			Find<MainMenuController>().tutorialPrefab = prefab;
-		}
-
 		// ---- J01-J03 ----
 
 		[Fact]
@@ -149,7 +140,7 @@ namespace Talrora.Tests
 			Host.Run(() => Sent("get_player_info_gid_uuid"), 300);
 			FromNative("Title", "AlertCallback", "1");   // Bob's slot
 			FromNative("Title", "AlertCallback", "1");   // confirm
-			Assert.True(Host.RunUntilScene("Scene_GameMain"));
+			Game.ToTownMap();
 			Assert.Equal("", Game.LastRequest("use_uuid")["uuid"]);
 			Assert.Equal("Bob", Talrora.GameDataManager.PlayerInfo.player_name);
 		}
@@ -229,7 +220,7 @@ namespace Talrora.Tests
 		[Fact]
 		public void J08_NewsOpensOnceADayAndItsShareButtonsGiveNoBonusWhileSnsIsNotLoggedIn()
 		{
-			Game.NewPlayer("Alice");
+			Game.NewPlayer("Alice", tutorial: 0);
 			Game.Player.Tutorial = 7;
 			LogInAgain();
 			Assert.True(Host.RunUntilScene("Scene_News"));
@@ -323,14 +314,13 @@ namespace Talrora.Tests
 		[Fact]
 		public void J45_TutorialPlaysTheFirstQuestCountsTheStepAndLocksAllButTheGuidedButton()
 		{
-			Game.Boot();
+			Game.Boot(tutorial: 0);
 			Game.Tap("Scene_Title", "Title", "OnClickStart");
 			Game.Tap("Scene_NickName", "NickNameController", "OnClickOK", "Alice");
 			Game.Tap("Scene_NickName", "PopUpWindowYesNo", "DidTapYes");
-			WithTutorialPrefab();
 			Assert.True(Host.RunUntilScene("Scene_MainQuest"));
 			Assert.Equal("00800000", TalroraApp.SharedInstance.SceneManager.sceneOptions["Path"]);
-			WithTutorialPrefab();
+			Assert.True(Host.RunUntilScene("Scene_GameMain"));
 			Assert.Equal(1, Game.Player.Tutorial);
 			Game.Tap("Scene_GameMain", "TutorialCompletion", "OnMessage");   // TUTORIAL_000 read
 			Host.Run(() => TutorialCompletion.unlockButtonID == TutorialCompletion.ButtonID.MapWaitFlower, 300);
@@ -342,11 +332,11 @@ namespace Talrora.Tests
 		public void J45_TutorialResumesAtTheSavedStepAndEndsAtSeven()
 		{
 			Game.NewPlayer("Alice");
-			Game.Player.Tutorial = 4;
+			var player = Game.Player;
+			player.Tutorial = 4;
 			LogInAgain();
-			WithTutorialPrefab();
-			Host.Run(() => Game.Player.Tutorial == 7 && TutorialCompletion.instance == null, 600);
-			Assert.Equal(7, Game.Player.Tutorial);
+			Host.Run(() => player.Tutorial == 7 && TutorialCompletion.instance == null, 600);
+			Assert.Equal(7, player.Tutorial);
 			Assert.Equal(3, Game.Server.Requests.Count(r => r.Key == "add_tutorial_count"));
 			Assert.True(TutorialCompletion.UnlockButton(TutorialCompletion.ButtonID.Market));
 		}
