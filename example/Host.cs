@@ -66,7 +66,6 @@ namespace Example
 
 		static void LoadScene(string scene)
 		{
-			Print("scene: " + scene);
 			if (!Scenes.TryGetValue(scene, out var roots)) { Print("no such scene: " + scene); return; }
 			foreach (var root in roots) Build(root);
 		}

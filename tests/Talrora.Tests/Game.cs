@@ -74,6 +74,10 @@ namespace Talrora.Tests
 			lock (Server.Requests) return Server.Requests.LastOrDefault(r => r.Key == api).Value;
 		}
 
+		public static void Frames(int n = 30) => Host.Run(() => false, n);
+
+		public static T Find<T>() where T : Component => (T)UnityEngine.Object.FindObjectOfType(typeof(T));
+
 		public static GameServer.Player Player => Server.Players[Talrora.Net.ReqApiBase.CurrentPlayerID];
 	}
 }

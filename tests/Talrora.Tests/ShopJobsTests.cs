@@ -23,9 +23,7 @@ namespace Talrora.Tests
 			Host.LastPopUp = null;
 		}
 
-		static void Frames(int n = 30) => Host.Run(() => false, n);
-		static T Find<T>() where T : Component => (T)UnityEngine.Object.FindObjectOfType(typeof(T));
-		static void Ok(string scene = "Scene_GameMain") { Game.Tap(scene, "PopUpWindowOk", "DidTap"); Frames(); }
+		static void Ok(string scene = "Scene_GameMain") { Game.Tap(scene, "PopUpWindowOk", "DidTap"); Game.Frames(); }
 		static void Yes(string scene = "Scene_GameMain") => Game.Tap(scene, "PopUpWindowYesNo", "DidTapYes");
 		static string[] Calls(string prefix) { lock (PluginCalls.Calls) return PluginCalls.Calls.Where(c => c.StartsWith(prefix)).ToArray(); }
 
@@ -34,7 +32,7 @@ namespace Talrora.Tests
 		{
 			TalroraRequestManager.SharedInstance.ForceRequestAsync();
 			Assert.True(Host.Run(() => Game.LastRequest(api) != null, 600), api + " not sent");
-			Frames();
+			Game.Frames();
 			return Game.LastRequest(api);
 		}
 
@@ -67,7 +65,7 @@ namespace Talrora.Tests
 			var go = GameObject.Find("IABReceiver") ?? new GameObject("IABReceiver");
 			if (go.GetComponent<IABReceiver>() == null) go.AddComponent<IABReceiver>();
 			go.SendMessage(message, json);
-			Frames(10);
+			Game.Frames(10);
 		}
 
 		static string Purchase(string product, string receipt) =>
@@ -76,9 +74,9 @@ namespace Talrora.Tests
 		static Market OpenMarket(Action selectTab)
 		{
 			Game.Tap("Scene_GameMain", "Menus", "OnClickMarket");
-			Frames();
+			Game.Frames();
 			selectTab();
-			Frames();
+			Game.Frames();
 			return Market.instance;
 		}
 
@@ -88,14 +86,14 @@ namespace Talrora.Tests
 			FromStore("billingSupported", "true");
 			OpenMarket(Market.SelectTabTicket);
 			Assert.True(Host.Run(() => Game.LastRequest("get_android_shop_list") != null, 300));
-			Frames();
+			Game.Frames();
 			return Market.itemObject.Select(o => o.GetComponent<MarketItemPurchase>()).ToArray();
 		}
 
 		static PresentGetItem[] OpenPresentBox()
 		{
 			Game.Tap("Scene_GameMain", "Menus", "OnClickPresent");
-			Frames();
+			Game.Frames();
 			return PresentGet.instance.GetComponentsInChildren<PresentGetItem>();
 		}
 
@@ -104,13 +102,13 @@ namespace Talrora.Tests
 		{
 			Assert.True(Host.Run(() => GameObject.Find("GachaListBox_00" + box) != null, 60));
 			GameObject.Find("GachaListBox_00" + box).SendMessage("OnClick");
-			Frames();
+			Game.Frames();
 			Game.Tap("Scene_Gacha", "Gacha", "OnClickEnter");
 			Yes("Scene_Gacha");
-			Assert.True(Host.Run(() => Find<GachaGetPop>() != null, 600));
+			Assert.True(Host.Run(() => Game.Find<GachaGetPop>() != null, 600));
 			var info = (roc_get_gacha_info)TalroraNetCache.SharedInstance.Get(ServerClassCode.roc_get_gacha_info);
-			for (int i = 0; i < 6 && Find<GachaGetPop>() is GachaGetPop pop; i++) { pop.SendMessage("OnClickOk"); Frames(); }
-			Frames(60);
+			for (int i = 0; i < 6 && Game.Find<GachaGetPop>() is GachaGetPop pop; i++) { pop.SendMessage("OnClickOk"); Game.Frames(); }
+			Game.Frames(60);
 			return info;
 		}
 
@@ -175,8 +173,8 @@ namespace Talrora.Tests
 				Assert.Equal(new[] { wall }, Calls("AppDriverManager.OpenWebWindow"));
 			}
 			finally { FromStore("billingSupported", "false"); }
-			Find<Market>().SendMessage("ButtonReturn");
-			Frames();
+			Game.Find<Market>().SendMessage("ButtonReturn");
+			Game.Frames();
 			OpenPresentBox();
 			Game.Tap("Scene_GameMain", "PresentGet", "OnClickReward");
 			Assert.Equal(new[] { wall, wall }, Calls("AppDriverManager.OpenWebWindow"));
@@ -199,7 +197,7 @@ namespace Talrora.Tests
 			Assert.Equal(10 - 1 + tickets.get_ticket, (int)GameDataManager.PlayerInfo.total_ticket);
 			Assert.Equal(Game.Player.Tickets, GameDataManager.PlayerInfo.total_ticket);
 			if (tickets.get_item > 0) Assert.Equal(tickets.get_item_count, Stored(tickets.get_item));
-			Assert.Equal("3", Find<Gacha>().labelButtonEnterNum.Text);
+			Assert.Equal("3", Game.Find<Gacha>().labelButtonEnterNum.Text);
 			Assert.NotNull(GameDataManager.GachaPlayList.GetItem(2, tickets.get_index));
 
 			Game.Tap("Scene_Gacha", "Gacha", "OnClickBack");
@@ -212,10 +210,10 @@ namespace Talrora.Tests
 			NewPlayer(p => p.Quests[0x320000][1] = 1);   // the server has counted the one object it asks for
 			Game.Tap("Scene_GameMain", "Menus", "OnClickQuest");
 			Assert.True(Host.RunUntilScene("Scene_Quest"));
-			Frames();
-			var row = Find<Quest>().scrollView.GetComponentsInChildren<QuestListItem>().Single(q => q.QuestInfo.quest_id == 0x320000);
+			Game.Frames();
+			var row = Game.Find<Quest>().scrollView.GetComponentsInChildren<QuestListItem>().Single(q => q.QuestInfo.quest_id == 0x320000);
 			row.SendMessage("OnClickDone");
-			Frames();
+			Game.Frames();
 			Assert.Equal("QUEST_003", Host.LastPopUp);   // 50 coins
 			Ok("Scene_Quest");
 			Assert.Equal("QUEST_005", Host.LastPopUp);   // 5 exp
@@ -232,9 +230,9 @@ namespace Talrora.Tests
 		{
 			Game.NewPlayer();
 			Game.Tap("Scene_GameMain", "Menus", "OnClickQuest");
-			Assert.True(Host.Run(() => Find<MainQuest>() != null, 300));
-			Find<MainQuest>().questText[0] = new TextAsset("Wait 1") { name = "00300000" };
-			Frames(15);
+			Assert.True(Host.Run(() => Game.Find<MainQuest>() != null, 300));
+			Game.Find<MainQuest>().questText[0] = new TextAsset("Wait 1") { name = "00300000" };
+			Game.Frames(15);
 			Assert.Equal("Scene_MainQuest", Application.loadedLevelName);
 			Assert.True(Host.RunUntilScene("Scene_Quest", 60));
 			Assert.True(SaveDataManager.SaveData.questList.IsShowProduction(0x300000));
@@ -255,17 +253,17 @@ namespace Talrora.Tests
 			OpenPresentBox().Single(i => i.itemInfo.get_exp == 5).SendMessage("OnSelectItem");
 			Ok();
 			Assert.True(Host.RunUntilScene("Scene_Levelup"));
-			Frames();
+			Game.Frames();
 			Assert.NotNull(Sent("lvup_town"));
 			Assert.Equal(2, GameDataManager.TownInfo.level);
 			Assert.Equal((1200u, 11u), (GameDataManager.PlayerInfo.money, GameDataManager.PlayerInfo.total_ticket));   // level 2: 200 coins, 1 ticket
 			Assert.Equal((2, 1200L, 11L), (Game.Player.Level, Game.Player.Money, Game.Player.Tickets));
-			Assert.Equal(4, Find<Levelup>().scrollView.ItemCount);   // two objects, a quest, the ticket
+			Assert.Equal(4, Game.Find<Levelup>().scrollView.ItemCount);   // two objects, a quest, the ticket
 			Assert.Contains(GameDataManager.QuestList.Displays(), q => q.quest_id == 0x320001);
 
 			Game.Tap("Scene_Levelup", "Levelup", "OnClickTwitter");
 			Game.Tap("Scene_Levelup", "SnsContributionDialog", "OnClickOk");
-			Frames();
+			Game.Frames();
 			Assert.Equal("SNS_008", Host.LastPopUp);
 			Ok("Scene_Levelup");
 			Game.Tap("Scene_Levelup", "Levelup", "OnClickLine");
@@ -282,15 +280,15 @@ namespace Talrora.Tests
 			Game.NewPlayer();
 			lock (Game.Server.Players) { Game.Player.Tutorial = 7; Game.Player.LoginDay = 0; }
 			Relogin();
-			var bonus = Find<LoginBonus>();
+			var bonus = Game.Find<LoginBonus>();
 			Assert.NotNull(bonus);
 			Assert.Equal((2, 100, 0), (LoginBonus.loginCount, LoginBonus.getMoney, LoginBonus.getTicket));
 			Assert.Equal("LOGIN_001", bonus.transform.Find("Wnd/Sprite_Message/Message001").GetComponent<UISysFontLabel>().Text);
-			Assert.False(Find<MainMenuController>().cockpitGo.active);
+			Assert.False(Game.Find<MainMenuController>().cockpitGo.active);
 			bonus.SendMessage("OnDecide");
-			Frames();
-			Assert.Null(Find<LoginBonus>());
-			Assert.True(Find<MainMenuController>().cockpitGo.active);
+			Game.Frames();
+			Assert.Null(Game.Find<LoginBonus>());
+			Assert.True(Game.Find<MainMenuController>().cockpitGo.active);
 		}
 
 		[Fact]
@@ -302,12 +300,12 @@ namespace Talrora.Tests
 			var ticket = rows.Single(i => i.itemInfo.get_ticket == 5).itemInfo;
 			PresentGetItem Row(present_info x) => PresentGet.instance.GetComponentsInChildren<PresentGetItem>().Single(i => i.itemInfo == x);
 			Row(ticket).SendMessage("OnSelectItem");
-			Frames();
+			Game.Frames();
 			Ok();
 			Assert.Equal(ticket.item_index.ToString(), Game.LastRequest("receive_present")["item_index"]);
 			Assert.Equal((15u, 15L), (GameDataManager.PlayerInfo.total_ticket, Game.Player.Tickets));
 			Row(rows.Single(i => i.itemInfo.type == 5).itemInfo).SendMessage("OnSelectItem");
-			Frames();
+			Game.Frames();
 			Ok();
 			Assert.Equal(1050u, GameDataManager.PlayerInfo.money);
 
@@ -317,7 +315,7 @@ namespace Talrora.Tests
 			Vector3 cell = Map.GridToWorld(new Map.Grid(90, 90));
 			camera.localPosition = new Vector3(cell.x, cell.y, camera.localPosition.z);
 			Ok();
-			Find<PutMenuController>().SendMessage("OnClickDecide");
+			Game.Find<PutMenuController>().SendMessage("OnClickDecide");
 			var form = Sent("receive_present_object");
 			Assert.Equal((obj.item_index.ToString(), 0x100000.ToString(), (90 << 12 | 90).ToString()), (form["item_index"], form["item_template_id"], form["item_index_x_y"]));
 			Assert.Contains(Game.Player.Placed, o => o.Id == 0x100000 && o.Pos == (90 << 12 | 90));
@@ -325,7 +323,7 @@ namespace Talrora.Tests
 
 			Game.Tap("Scene_GameMain", "Menus", "OnClickPresent");
 			Game.Tap("Scene_GameMain", "PresentGet", "OnHistroy");
-			Frames();
+			Game.Frames();
 			var history = PresentGet.instance.GetComponentsInChildren<PresentHistoryItem>();
 			Assert.Single(history);
 			Assert.Equal(("Friend", (short)50), (SaveDataManager.SaveData.presentLog.GetItem(0).target_name, SaveDataManager.SaveData.presentLog.GetItem(0).get_money));
@@ -347,7 +345,7 @@ namespace Talrora.Tests
 			Assert.Equal(3, OpenPresentBox().Length);
 			Game.Tap("Scene_GameMain", "PresentGet", "OnReview");
 			Assert.True(Host.Run(() => Game.Server.Requests.Count(r => r.Key == "get_present_list") == 2, 300));
-			Frames();
+			Game.Frames();
 			Assert.NotNull(Game.LastRequest("review_android"));
 			Assert.Contains("OpenURL http://play.google.com/store/apps/details?id=com.example.giftapp", trace);
 			Assert.Equal(1, GameDataManager.PlayerInfo.is_review_android);
@@ -389,17 +387,17 @@ namespace Talrora.Tests
 			NewPlayer(p => p.Tickets = 3);
 			OpenMarket(Market.SelectTabCoin);
 			Market.itemObject[1].SendMessage("SelectItem");   // costs 5 tickets
-			Frames();
+			Game.Frames();
 			Assert.Equal("MARKET_005", Host.LastPopUp);
 			Yes();
-			Frames();
+			Game.Frames();
 			Assert.Equal("MARKET_007", Host.LastPopUp);   // sent to the ticket tab: billing not available
 			Ok();
 			GameDataManager.PlayerInfo.money = 99999000;
 			Market.SelectTabCoin();
-			Frames();
+			Game.Frames();
 			Market.itemObject[0].SendMessage("SelectItem");
-			Frames();
+			Game.Frames();
 			Assert.Equal("MARKET_014", Host.LastPopUp);
 			Assert.Null(Game.LastRequest("payment_change"));
 		}
@@ -434,23 +432,23 @@ namespace Talrora.Tests
 			Game.Tap("Scene_GameMain", "LoginBonus", "OnDecide");
 			Game.Tap("Scene_GameMain", "Menus", "OnClickGacha");
 			Assert.True(Host.RunUntilScene("Scene_Gacha"));
-			Frames();
+			Game.Frames();
 			GameObject.Find("GachaListBox_000").SendMessage("OnClick");   // 300 coins
-			Frames();
+			Game.Frames();
 			Game.Tap("Scene_Gacha", "Gacha", "OnClickEnter");
-			Frames();
+			Game.Frames();
 			Assert.Equal("MARKET_016", Host.LastPopUp);
 			Game.Tap("Scene_Gacha", "PopUpWindowYesNo", "DidTapNo");
 			GameObject.Find("GachaListBox_001").SendMessage("OnClick");   // 1 ticket on the first draw
-			Frames();
-			Assert.Equal("GACHA_015", Find<Gacha>().labelButtonEnterNum.Text);
+			Game.Frames();
+			Assert.Equal("GACHA_015", Game.Find<Gacha>().labelButtonEnterNum.Text);
 			Game.Tap("Scene_Gacha", "Gacha", "OnClickEnter");
-			Frames();
+			Game.Frames();
 			Assert.Equal("MARKET_005", Host.LastPopUp);
 			Yes("Scene_Gacha");
 			Assert.True(Host.RunUntilScene("Scene_GameMain"));
 			Assert.True(Host.Run(() => Market.instance != null, 300));
-			Frames();
+			Game.Frames();
 			Assert.Equal("MARKET_007", Host.LastPopUp);   // the ticket tab, billing not available
 			Assert.Null(Game.LastRequest("buy_gacha") ?? Game.LastRequest("payment_gacha"));
 		}

@@ -44,7 +44,6 @@ namespace Talrora.Tests
 
 		static bool Sent(string api) => Game.LastRequest(api) != null;
 
-		static T Find<T>() where T : Component => (T)UnityEngine.Object.FindObjectOfType(typeof(T));
 
 		/// <summary>A message from the native side (billing plugin, system alert) to the object it names.</summary>
 		static void FromNative(string target, string message, string arg)
@@ -179,7 +178,7 @@ namespace Talrora.Tests
 				Game.Tap("Scene_NickName", "PopUpWindowOk", "DidTap");
 			}
 			Assert.False(Sent("create_player_info"));
-			Find<NickNameController>().inputInviteCode.text = Game.Server.Friend.InviteCode;
+			Game.Find<NickNameController>().inputInviteCode.text = Game.Server.Friend.InviteCode;
 			Game.Tap("Scene_NickName", "NickNameController", "OnClickOK", "Carol");
 			Game.Tap("Scene_NickName", "PopUpWindowYesNo", "DidTapYes");
 			Assert.True(Host.RunUntilScene("Scene_LoadingGameData"));

@@ -13,8 +13,6 @@ namespace Talrora.Tests
 	{
 		const int Object = 0x100000, TicketObject = 0x100001, Planter = 0x110000, Shop = 0x120000, House = 0x140000, Seed = 0x200000;
 
-		static void Frames(int n = 30) => Host.Run(() => false, n);
-		static T Find<T>() where T : Component => (T)UnityEngine.Object.FindObjectOfType(typeof(T));
 		static MapObject At(int x, int y) => Map.GetCell(x, y).mapObject;
 		static Camera GameCamera => UICamera.FindCameraForLayer(9).cachedCamera;
 		static Vector2 Screen(int x, int y) => GameCamera.WorldToScreenPoint(Map.GridToWorld(new Map.Grid(x, y)));
@@ -23,13 +21,13 @@ namespace Talrora.Tests
 		static void Send(Component target, string handler, object value = null)
 		{
 			target.gameObject.SendMessage(handler, value, SendMessageOptions.DontRequireReceiver);
-			Frames();
+			Game.Frames();
 		}
 
 		/// <summary>A press and release on a row or map cell (OnPress handlers).</summary>
 		static void Press(Component target) { Send(target, "OnPress", true); Send(target, "OnPress", false); }
 
-		static void Tap(string target, string handler) { Game.Tap("Scene_GameMain", target, handler); Frames(); }
+		static void Tap(string target, string handler) { Game.Tap("Scene_GameMain", target, handler); Game.Frames(); }
 		static void Yes() => Tap("PopUpWindowYesNo", "DidTapYes");
 
 		/// <summary>Index of the first server request that Sent has not yet looked at; each test starts afresh.</summary>
@@ -56,12 +54,12 @@ namespace Talrora.Tests
 			lock (Game.Server.Players) { }
 			var last = Mine(api, mark).Last();
 			mark = last.index + 1;
-			Frames();
+			Game.Frames();
 			return last.form;
 		}
 
 		/// <summary>Server time moves on by that many seconds.</summary>
-		static void Later(int seconds) { MCSystem.ServerTimeGap += seconds; Frames(); }
+		static void Later(int seconds) { MCSystem.ServerTimeGap += seconds; Game.Frames(); }
 
 		/// <summary>The user pans the map so the cell is in the middle of the screen.</summary>
 		static void Pan(int x, int y)
@@ -83,7 +81,7 @@ namespace Talrora.Tests
 			var item = OpenMarketItem(id, tab);
 			Pan(x, y);
 			Send(item, "SelectItem");
-			Send(Find<PutMenuController>(), "OnClickDecide");
+			Send(Game.Find<PutMenuController>(), "OnClickDecide");
 			return At(x, y);
 		}
 
@@ -92,9 +90,9 @@ namespace Talrora.Tests
 		{
 			UICamera.lastTouchPosition = Screen(x, y);
 			Send(TouchWorld.instance, "OnPress", true);
-			Frames(60);
+			Game.Frames(60);
 			Send(TouchWorld.instance, "OnPress", false);
-			return Find<PutMenuController>();
+			return Game.Find<PutMenuController>();
 		}
 
 		/// <summary>One finger drags the object on the put menu from one cell to another.</summary>
@@ -102,11 +100,11 @@ namespace Talrora.Tests
 		{
 			Vector2 from = Screen(x, y), to = Screen(toX, toY);
 			Input.HostTouches.Add(new Touch { position = from });
-			Frames(2);
+			Game.Frames(2);
 			Input.HostTouches[0] = new Touch { position = to };
-			Frames(2);
+			Game.Frames(2);
 			Input.HostTouches.Clear();
-			Frames(2);
+			Game.Frames(2);
 		}
 
 		[Fact]
@@ -121,7 +119,7 @@ namespace Talrora.Tests
 			Assert.Equal(12, Map.GetPrettyValue(0));
 			Assert.Equal(10, Map.GetPrettyValue(1));
 			Assert.Equal(2, Map.GetPrettyValue(5));
-			var header = Find<PlayerInfoController>();
+			var header = Game.Find<PlayerInfoController>();
 			Assert.Equal("Town", header.labelPlayerName.Text);
 			Assert.Equal("1000", header.labelMoney.Text);
 			Assert.Equal("10", header.labelTicket.Text);
@@ -155,7 +153,7 @@ namespace Talrora.Tests
 			Assert.Equal(9u, GameDataManager.PlayerInfo.total_ticket);
 			Assert.Equal(9, Game.Player.Tickets);
 			Assert.Equal(1000u, GameDataManager.PlayerInfo.money);
-			Assert.Null(Find<PutMenuController>());
+			Assert.Null(Game.Find<PutMenuController>());
 		}
 
 		[Fact]
@@ -163,7 +161,7 @@ namespace Talrora.Tests
 		{
 			Game.NewPlayer();
 			var obj = Buy(Object, 90, 90);
-			Send(Find<PutMenuController>(), "OnClickCancel");
+			Send(Game.Find<PutMenuController>(), "OnClickCancel");
 			var menu = LongPress(90, 90);
 			Drag(90, 90, 85, 88);
 			Send(menu, "OnClickRotate");
@@ -183,7 +181,7 @@ namespace Talrora.Tests
 		{
 			Game.NewPlayer();
 			Buy(Object, 90, 90);
-			Send(Find<PutMenuController>(), "OnClickCancel");
+			Send(Game.Find<PutMenuController>(), "OnClickCancel");
 			var menu = LongPress(90, 90);
 			Send(menu, "OnClickRemove");
 			Send(menu, "RemoveYes");
@@ -200,7 +198,7 @@ namespace Talrora.Tests
 		{
 			Game.NewPlayer();
 			Buy(Object, 90, 90);
-			Send(Find<PutMenuController>(), "OnClickCancel");
+			Send(Game.Find<PutMenuController>(), "OnClickCancel");
 			Send(LongPress(90, 90), "OnClickWarehouse");
 			Assert.Equal((90 << 12 | 90).ToString(), Sent("push_object")["item_index_x_y"]);
 			Assert.Null(At(90, 90));
@@ -208,10 +206,10 @@ namespace Talrora.Tests
 			Assert.Equal(1, Game.Player.Back[(uint)Object]);
 
 			Tap("Menus", "OnClickStorageBox");
-			Send(Find<StorageBox>(), "OnSelectTabNormal");
+			Send(Game.Find<StorageBox>(), "OnSelectTabNormal");
 			Pan(80, 92);
-			Press(Find<StorageBoxItem>());
-			Send(Find<PutMenuController>(), "OnClickDecide");
+			Press(Game.Find<StorageBoxItem>());
+			Send(Game.Find<PutMenuController>(), "OnClickDecide");
 			var req = Sent("pop_object");
 			Assert.Equal((80 << 12 | 92).ToString(), req["item_index_x_y"]);
 			Assert.Equal(Object, At(80, 92).id);
@@ -250,12 +248,12 @@ namespace Talrora.Tests
 			Game.NewPlayer();
 			var shop = BuildShop();
 			Send(shop, "SelectObject");
-			Send(Find<SubWindowBuilding>(), "OnEndTime");
+			Send(Game.Find<SubWindowBuilding>(), "OnEndTime");
 			Yes();
 			Assert.Equal(Shop.ToString(), Sent("payment_end_set_object")["item_template_id"]);
 			Sent("end_set_object");
 			Assert.Equal(MapObjectPutList.State.ShopSale, shop.state);
-			Assert.Null(Find<SubWindowBuilding>());
+			Assert.Null(Game.Find<SubWindowBuilding>());
 			Assert.Equal(9u, GameDataManager.PlayerInfo.total_ticket);
 			Assert.Equal(9, Game.Player.Tickets);
 			Assert.Equal(5, Game.Player.Exp);
@@ -268,7 +266,7 @@ namespace Talrora.Tests
 			var shop = BuildShop();
 			Later(11);
 			Send(shop, "SelectObject");
-			Send(Find<SubWindowStore>(), "OnEndTime");
+			Send(Game.Find<SubWindowStore>(), "OnEndTime");
 			Yes();
 			Assert.Equal(Shop.ToString(), Sent("payment_receive_proceeds")["item_template_id"]);
 			Assert.Equal(MapObjectPutList.State.ShopSales, shop.state);
@@ -290,7 +288,7 @@ namespace Talrora.Tests
 			var shop = BuildShop();
 			Later(11);
 			Send(shop, "SelectObject");
-			var window = Find<SubWindowStore>();
+			var window = Game.Find<SubWindowStore>();
 			Send(window, "OnRankUP");
 			Send(window, "RankupOK");
 			Assert.Equal(Shop.ToString(), Sent("lvup_shop")["item_template_id"]);
@@ -311,8 +309,8 @@ namespace Talrora.Tests
 		static void Sow(int seed = Seed, bool magicCan = false)
 		{
 			Send(Planted, "SelectObject");
-			if (magicCan) Send(Find<SubWindowSowing_MagicWateringCan_Check>(), "OnActivateWateringCanCheck", true);
-			var rows = Find<SubWindowSowing>().GetComponentsInChildren<SubWindowSowingItem>();
+			if (magicCan) Send(Game.Find<SubWindowSowing_MagicWateringCan_Check>(), "OnActivateWateringCanCheck", true);
+			var rows = Game.Find<SubWindowSowing>().GetComponentsInChildren<SubWindowSowingItem>();
 			Press(rows.Single(r => r.itemID == seed));
 		}
 
@@ -331,7 +329,7 @@ namespace Talrora.Tests
 			Assert.Equal(990u, GameDataManager.PlayerInfo.money);
 			Assert.Equal(990, Game.Player.Money);
 			Assert.Equal(3, Game.Player.Placed.Single(o => o.Id == Planter).Status);
-			Assert.Null(Find<SubWindowSowing>());
+			Assert.Null(Game.Find<SubWindowSowing>());
 		}
 
 		[Fact]
@@ -372,7 +370,7 @@ namespace Talrora.Tests
 			Game.NewPlayer();
 			Sow();
 			Send(Planted, "SelectObject");
-			Send(Find<SubWindowGrowFlower>(), "OnEndTime");
+			Send(Game.Find<SubWindowGrowFlower>(), "OnEndTime");
 			Yes();
 			Assert.Equal(Seed.ToString(), Sent("payment_harvest_flower")["seed_id"]);
 			Assert.Equal(MapObjectPutList.State.BlowFlower, Planted.state);
@@ -395,8 +393,8 @@ namespace Talrora.Tests
 
 		static CharacterObjectKitty Kitty()
 		{
-			Assert.True(Host.Run(() => Find<CharacterObjectKitty>() != null && Find<CharacterObjectKitty>().IsInit, 600), "Kitty did not come out");
-			return Find<CharacterObjectKitty>();
+			Assert.True(Host.Run(() => Game.Find<CharacterObjectKitty>() != null && Game.Find<CharacterObjectKitty>().IsInit, 600), "Kitty did not come out");
+			return Game.Find<CharacterObjectKitty>();
 		}
 
 		[Fact]
@@ -420,7 +418,7 @@ namespace Talrora.Tests
 			Assert.True(Host.Run(() => GameObject.Find("MagicWateringCan") != null, 3000), "no watering can in " + Application.loadedLevelName);
 			UICamera.lastTouchPosition = Screen(95, 100);
 			Game.Tap("Scene_FriendTown", "FriendWatering", "OnClick");
-			Frames();
+			Game.Frames();
 			var req = Sent("friend_tap_bonus");
 			Assert.Equal(friend.Id.ToString(), req["target_player_id"]);
 			Assert.Equal("11", req["item_template_id"]);
@@ -437,7 +435,7 @@ namespace Talrora.Tests
 			SubWindowHouseItem Row(int id)
 			{
 				Send(house, "SelectObject");
-				return Find<SubWindowHouse>().GetComponentsInChildren<SubWindowHouseItem>().Single(r => r.itemID == id);
+				return Game.Find<SubWindowHouse>().GetComponentsInChildren<SubWindowHouseItem>().Single(r => r.itemID == id);
 			}
 			Press(Row(0x150002));
 			Yes();
@@ -469,7 +467,7 @@ namespace Talrora.Tests
 			Assert.Equal(1000 + (int)bonus[3], (int)GameDataManager.PlayerInfo.money);
 			Assert.Equal(1000 + (int)bonus[3], Game.Player.Money);
 			Assert.Equal((int)bonus[4], Game.Player.Exp);
-			Assert.NotNull(Find<SubWindowCharacter>());
+			Assert.NotNull(Game.Find<SubWindowCharacter>());
 		}
 
 		// ---- the rules these jobs rest on ----
@@ -481,7 +479,7 @@ namespace Talrora.Tests
 			var item = OpenMarketItem(Object);
 			Pan(101, 101);
 			Send(item, "SelectItem");
-			var menu = Find<PutMenuController>();
+			var menu = Game.Find<PutMenuController>();
 			Send(menu, "OnClickDecide");
 			Map.BgFlagSetup((80 * Map.mapGridX + 90).ToString());
 			Drag(101, 101, 90, 80);
@@ -519,9 +517,9 @@ namespace Talrora.Tests
 			GameDataManager.PlayerInfo.money = money;
 			GameDataManager.PlayerInfo.total_ticket = tickets;
 			Send(OpenMarketItem(id), "SelectItem");
-			Frames();
+			Game.Frames();
 			Assert.Equal(popUp, Host.LastPopUp);
-			Assert.Null(Find<PutMenuController>());
+			Assert.Null(Game.Find<PutMenuController>());
 		}
 
 		[Fact]
@@ -532,7 +530,7 @@ namespace Talrora.Tests
 			Later(20);
 			Assert.Equal(MapObjectPutList.State.GrowFlower, Planted.state);
 			Send(Planted, "SelectObject");
-			Assert.NotNull(Find<SubWindowGrowFlower>());
+			Assert.NotNull(Game.Find<SubWindowGrowFlower>());
 			Assert.Empty(Mine("harvest_flower"));
 		}
 
@@ -561,9 +559,9 @@ namespace Talrora.Tests
 			Later(11);
 			Game.Tap("Scene_FriendList", "FriendList", "OnClickBack");
 			Assert.True(Host.RunUntilScene("Scene_GameMain"));
-			Assert.True(Host.Run(() => Find<BuildingScene>() != null, 300), "no BuildingScene");
+			Assert.True(Host.Run(() => Game.Find<BuildingScene>() != null, 300), "no BuildingScene");
 			Assert.Equal((90 << 12 | 90).ToString(), Sent("end_set_object")["item_index_x_y"]);
-			Assert.True(Host.Run(() => Find<BuildingScene>() == null, 3000), "BuildingScene did not end");
+			Assert.True(Host.Run(() => Game.Find<BuildingScene>() == null, 3000), "BuildingScene did not end");
 			Assert.Equal(MapObjectPutList.State.ShopSale, At(90, 90).state);
 			Assert.Equal(5u, GameDataManager.TownInfo.experience);
 			Assert.True(UICamera.allowInput);
@@ -576,8 +574,8 @@ namespace Talrora.Tests
 			BuildShop();
 			Sow();
 			Tap("Menus", "OnClickStorageBox");
-			Send(Find<StorageBox>(), "OnClickMultiSelect");
-			var multi = Find<StorageBoxMultiBox>();
+			Send(Game.Find<StorageBox>(), "OnClickMultiSelect");
+			var multi = Game.Find<StorageBoxMultiBox>();
 			UICamera.lastTouchPosition = Screen(90, 90);
 			Press(multi);
 			Assert.Equal("CONSTRUCTION_005", Host.LastPopUp);
