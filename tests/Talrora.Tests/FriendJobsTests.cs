@@ -57,7 +57,7 @@ namespace Talrora.Tests
 			GoFriendList();
 			Game.Tap("Scene_FriendList", "OnClickDelegate", "OnClick");
 			Assert.True(Host.RunUntilScene("Scene_FriendTown"), "stopped in " + Application.loadedLevelName);
-			Host.Run(() => false, 60);
+			Game.Frames(60);
 		}
 
 		[Fact]
@@ -149,7 +149,7 @@ namespace Talrora.Tests
 			Assert.Contains("Java jp.co.meldavel.pasteboardplugin.PasteBoardPlugin.Set(INVITE_ID_002" + code + ")", PluginCalls.Calls);
 			Game.Tap("Scene_FriendInvitation", "PopUpWindowOk", "DidTap");
 			Game.Tap("Scene_FriendInvitation", "FriendInvitation", "OnClickMail");
-			Host.Run(() => false, 30);
+			Game.Frames(30);
 			Assert.Contains("MailClient.showPopUpMailDialog(, INVITE_NAME, INVITE_MAIL, icon01_tw.png)", PluginCalls.Calls);
 		}
 
@@ -208,7 +208,7 @@ namespace Talrora.Tests
 			Assert.True(Host.RunUntilScene("Scene_Airship"));
 			Press(GameObject.Find("Airship"));
 			Assert.True(Host.RunUntilScene("Scene_GameMain"), "stopped in " + Application.loadedLevelName);
-			Host.Run(() => false, 60);
+			Game.Frames(60);
 			Assert.Equal(1, Map.world);
 			Assert.Equal(1, SaveDataManager.SaveData.lastWorld);
 		}
@@ -301,7 +301,7 @@ namespace Talrora.Tests
 			GoFriendList();
 			Host.LastPopUp = null;
 			Game.Tap("Scene_FriendList", "FriendList", handler);
-			Host.Run(() => false, 60);
+			Game.Frames(60);
 			Assert.Contains(login, PluginCalls.Calls);
 			Assert.Equal(0, Sent(api));
 			Assert.Null(Host.LastPopUp);
@@ -373,7 +373,7 @@ namespace Talrora.Tests
 			SaveDataManager.SaveData.friendList.addFriendInfoByTwitter(999999, "Nobody", 1, "t1", "nobody");
 			GoFriendList();
 			Game.Tap("Scene_FriendList", "OnClickDelegate", "OnClick");
-			Host.Run(() => false, 120);
+			Game.Frames(120);
 			Assert.Equal("Scene_LoadingFriendGameData", Application.loadedLevelName);
 			Assert.Equal(1, Sent("get_friend_player_info"));
 			Assert.Equal(0, Sent("get_friend_town_info"));
@@ -387,7 +387,7 @@ namespace Talrora.Tests
 			Game.Tap("Scene_FriendTown", "FriendTown", "OnBackButton");
 			Game.Tap("Scene_FriendList", "FriendList", "OnClickBack");
 			Assert.True(Host.RunUntilScene("Scene_GameMain"));
-			Host.Run(() => false, 30);
+			Game.Frames(30);
 			Assert.Single(Map.GetMapObjectFromID(0x140000));
 			Assert.Empty(Map.GetMapObjectFromID(0x120000));
 			Assert.Equal("Quinn", GameDataManager.PlayerInfo.player_name);
@@ -407,7 +407,7 @@ namespace Talrora.Tests
 			Game.Tap("Scene_FriendList", "OnClickDelegate", "OnClick");
 			Assert.True(Host.RunUntilScene("Scene_FriendTown"));
 			Game.Tap("Scene_FriendTown", "FriendTown", "OnClickPresent");
-			Host.Run(() => false, 30);
+			Game.Frames(30);
 			Assert.Equal("FRIENDTOWN_009", Host.LastPopUp);
 			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(FriendSendPresent)));
 			Assert.Equal(1, Sent("buy_friend_present"));
@@ -425,7 +425,7 @@ namespace Talrora.Tests
 			Game.Tap("Scene_FriendTown", "FriendTown", "OnClickPresent");
 			Host.LastPopUp = null;
 			Game.Tap("Scene_FriendTown", row, "OnClickItem");
-			Host.Run(() => false, 30);
+			Game.Frames(30);
 			Assert.Equal(message, Host.LastPopUp);
 			Assert.Equal(0, Sent("buy_friend_present") + Sent("payment_friend_present"));
 		}
@@ -441,7 +441,7 @@ namespace Talrora.Tests
 			}
 			Restart();
 			Game.Tap("Scene_GameMain", "FriendHistory", "OnClickBack");
-			Host.Run(() => false, 30);
+			Game.Frames(30);
 			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(FriendHistory)));
 		}
 
@@ -453,7 +453,7 @@ namespace Talrora.Tests
 			GoFriendList();
 			Game.Tap("Scene_FriendList", "FriendList", "OnClickInvitation");
 			Game.Tap("Scene_FriendInvitation", "FriendInvitation", "OnClickMail");
-			Host.Run(() => false, 30);
+			Game.Frames(30);
 			Assert.Contains("MailClient.showPopUpMailDialog(, INVITE_NAME, INVITE_NO_ID_MAIL, icon01_tw.png)", PluginCalls.Calls);
 			Game.Tap("Scene_FriendInvitation", "FriendInvitation", "CopyInvitationId");
 			Assert.Contains("Java jp.co.meldavel.pasteboardplugin.PasteBoardPlugin.Set(INVITE_ID_002)", PluginCalls.Calls);
@@ -486,7 +486,7 @@ namespace Talrora.Tests
 			Map.GetMapObjectFromID(0x108000)[0].gameObject.SendMessage("SelectObject");
 			Host.LastPopUp = null;
 			Press(WorldItem(1).gameObject);
-			Host.Run(() => false, 30);
+			Game.Frames(30);
 			Assert.Null(Host.LastPopUp);
 			Assert.Equal(0, Sent("buy_sizeup_town"));
 		}
@@ -502,7 +502,7 @@ namespace Talrora.Tests
 			Game.Tap("Scene_GameMain", "PopUpWindowYesNo", "DidTapYes");
 			Host.LastPopUp = null;
 			Press(WorldItem(2).gameObject);
-			Host.Run(() => false, 30);
+			Game.Frames(30);
 			Assert.Equal("WORLD_SELECT_001", Host.LastPopUp);
 			Assert.True(Host.Run(() => Sent("buy_sizeup_town") == 1, 300));
 			lock (Game.Server.Players) Assert.Equal(1, Game.Player.SizeupPos);
@@ -518,11 +518,11 @@ namespace Talrora.Tests
 			Game.Tap("Scene_GameMain", "Market", "OnClickCamera");
 			Game.Tap("Scene_GameMain", "ScreenShot_Sec0", "OnClickCapture");
 			Game.Tap("Scene_GameMain", "ScreenShot_Sec1", "OnClickLine");
-			Host.Run(() => false, 30);
+			Game.Frames(30);
 			Assert.DoesNotContain(PluginCalls.Calls, c => c.StartsWith("Line."));
 			Game.Tap("Scene_GameMain", "ScreenShot_Sec1", "OnClickFacebook");
 			Game.Tap("Scene_GameMain", "SnsContributionDialog", "OnClickOk");
-			Host.Run(() => false, 60);
+			Game.Frames(60);
 			Assert.Contains("Java jp.co.meldavel.facebookplugin.FacebookPlugin.login()", PluginCalls.Calls);
 			Assert.Equal(0, SaveDataManager.SaveData.pictureUploadCount);
 			var sec2 = (ScreenShot_Sec2)UnityEngine.Object.FindObjectOfType(typeof(ScreenShot_Sec2));
@@ -566,7 +566,7 @@ namespace Talrora.Tests
 			Game.Tap("Scene_GameMain", "PopUpWindowOk", "DidTap");
 			// The log page is redrawn while a finger is on the screen.
 			Input.HostTouches.Add(new Touch());
-			try { Host.Run(() => false, 2); } finally { Input.HostTouches.Clear(); }
+			try { Game.Frames(2); } finally { Input.HostTouches.Clear(); }
 			Assert.StartsWith("player_id = " + Game.Player.Id + "\n", info.GetComponent<UISysFontLabel>().Text);
 			Assert.Equal("ver." + Talrora.ClientVersion.CurrentVersion + "." + Talrora.ClientVersion.AndroidVersion, version.GetComponent<UISysFontLabel>().Text);
 			Assert.Contains("tapped ok button.", log.transform.Find("Log").GetComponent<UISysFontLabel>().Text);
@@ -578,7 +578,7 @@ namespace Talrora.Tests
 			Game.NewPlayer("Bea");
 			var menu = new GameObject("DebugMenuKino").AddComponent<DebugMenuKino>();
 			menu.OnPressSaveData();
-			Host.Run(() => false, 2);
+			Game.Frames(2);
 			Assert.False(menu);
 			SaveDataManager.Load((int)Game.Player.Id);
 			Assert.Equal(new[] { "hoge", "fooo", "yahoo" }, SaveDataManager.SaveData.friendList.items.Select(i => i.playerName).ToArray());

@@ -60,7 +60,7 @@ namespace Talrora.Tests
 			Host.Run(() => Application.loadedLevelName is "Scene_News" or "Scene_GameMain", 3000);
 			if (Application.loadedLevelName == "Scene_News") Tap("Scene_News", "Scene_News", "OnClickCancel");
 			Assert.True(Host.RunUntilScene("Scene_GameMain"), "stopped in " + Application.loadedLevelName);
-			Host.Run(() => false, 60);
+			Game.Frames(60);
 		}
 
 		public static void Tap(string scene, string target, string handler, string value = null)

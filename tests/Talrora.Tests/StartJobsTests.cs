@@ -48,11 +48,11 @@ namespace Talrora.Tests
 		/// <summary>A message from the native side (billing plugin, system alert) to the object it names.</summary>
 		static void FromNative(string target, string message, string arg)
 		{
-			Host.Run(() => false, 10);
+			Game.Frames(10);
 			var go = GameObject.Find(target) ?? new GameObject(target);
 			if (target == "IABReceiver" && go.GetComponent<IABReceiver>() == null) go.AddComponent<IABReceiver>();
 			go.SendMessage(message, arg);
-			Host.Run(() => false, 10);
+			Game.Frames(10);
 		}
 
 		// ---- J01-J03 ----
@@ -86,7 +86,7 @@ namespace Talrora.Tests
 		public void J03_TitleShowsTheAnnouncementAndOpensItsLinksFullScreen()
 		{
 			Game.Boot();
-			Host.Run(() => false, 30);
+			Game.Frames(30);
 			var page = GameObject.Find("WebViewObject").GetComponent<WebViewObject>();
 			Assert.StartsWith(Game.Server.BaseAddress + "/site/web/menu.php?language_id=", page.Url);
 			Assert.Contains("&gid_uuid=", page.Url);
@@ -95,7 +95,7 @@ namespace Talrora.Tests
 			Assert.Equal("http://help.example/faq", full.Url);
 			Assert.False(UICamera.allowInput);
 			full.Callback("WebViewClose");
-			Host.Run(() => false, 2);
+			Game.Frames(2);
 			Assert.True(UICamera.allowInput);
 			Assert.Null(GameObject.Find("FullScreenWebView WebViewObject"));
 			Game.Tap("Scene_Title", "Title", "OnClickOption");
@@ -223,7 +223,7 @@ namespace Talrora.Tests
 			Game.Player.Tutorial = 7;
 			LogInAgain();
 			Assert.True(Host.RunUntilScene("Scene_News"));
-			Host.Run(() => false, 30);
+			Game.Frames(30);
 			Assert.Equal("http://appinfo.news-host.example/9/android/", GameObject.Find("WebViewObject").GetComponent<WebViewObject>().Url);
 			Assert.True(Sent("get_tweet_time_text"));
 			Game.Tap("Scene_News", "Scene_News", "OnClickTwitter");
@@ -231,7 +231,7 @@ namespace Talrora.Tests
 			Game.Tap("Scene_News", "PopUpWindowOk", "DidTap");
 			Game.Tap("Scene_News", "Scene_News", "OnClickLine");
 			Game.Tap("Scene_News", "PopUpWindowOk", "DidTap");
-			Host.Run(() => false, 10);
+			Game.Frames(10);
 			Assert.Contains(PluginCalls.Calls, c => c.StartsWith("Line.SendText(Alice"));
 			Assert.False(Sent("tweet_time_bonus") || Sent("line_time_bonus"));
 
@@ -255,7 +255,7 @@ namespace Talrora.Tests
 				Assert.StartsWith("CONNECTION_ERROR_011\n\n", PopUpAfter(() => Game.Tap("Scene_Title", "Title", "OnClickStart")));
 				Assert.Equal(((int)NCLanguage.Japanese).ToString(), Game.LastRequest("get_maintenance")["language_id"]);
 				Game.Tap("Scene_Title", "PopUpWindowOk", "DidTap");
-				Host.Run(() => false, 10);
+				Game.Frames(10);
 				Assert.Equal("Scene_Title", Application.loadedLevelName);
 				Assert.True(UICamera.allowInput);
 			}
@@ -270,7 +270,7 @@ namespace Talrora.Tests
 			EngineHost.SendToAll("OnApplicationPause", true);
 			EngineHost.SendToAll("OnApplicationPause", false);
 			Host.Run(() => Sent("get_server_time"), 100);
-			Host.Run(() => false, 10);
+			Game.Frames(10);
 			Assert.InRange(MCSystem.ServerTimeGap, -5, 5);
 			Assert.Equal("Scene_GameMain", Application.loadedLevelName);
 		}
