@@ -65,7 +65,9 @@ public static class MapObjectPutList
 		GrowFlower,         // フラワー育成
         BlowFlower,         // フラワー咲いた
         DeadFlower,         // フラワー枯れた
-        rebuild, repair, hiduke_repair, // only tested by PutMenuController's sell button; nothing sets them
+		rebuild,            // 再建築
+		repair,             // 修理
+		hiduke_repair,      // 日付修理
 	}
 
 	public static List<Item> items { get; private set; }

@@ -61,5 +61,14 @@ public static class UrlScheme
 
 	public static void Remove(string scheme)
 	{
+		using (AndroidJavaClass playerClass = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+			using (AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject> ("currentActivity")) {
+				// Clearing the VIEW action makes Get answer the empty string from now on.
+				AndroidJavaObject intent = activity.Call<AndroidJavaObject> ("getIntent"); 
+				if (intent != null) { 
+					intent.Call<AndroidJavaObject> ("setAction", ""); 
+				}
+			}
+		}
 	}
 }

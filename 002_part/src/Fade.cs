@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Full-screen fade kept across scene loads. Out covers the screen with color, In uncovers it;
 /// each runs from the current cover over the duration in game time, then calls the callback.
-/// Starting a fade replaces the running one, whose callback is then never called.
+/// Starting a fade replaces the running one; its callback is then called, before the new one's,
+/// when the new fade ends.
 /// </summary>
 public class Fade : MonoBehaviour
 {
@@ -44,7 +45,7 @@ public class Fade : MonoBehaviour
 		this.endAlpha = to;
 		this.duration = duration;
 		this.time = 0f;
-		this.didFinish = didFinish;
+		this.didFinish += didFinish;
 		this.isFading = true;
 	}
 

@@ -115,7 +115,7 @@ public class FlowerObject : MonoBehaviour
 			flowerModel.transform.parent = this.gameObject.transform;
 			flowerModel.transform.localPosition = Vector3.zero;
 			flowerModel.transform.localScale = Vector3.one;
-			SetLayerRecursively(flowerModel, (int)TalroraLayer.FlowerObject);
+			SetLayerRecursively(flowerModel, (int)ClientDefine.Layer.FlowerObject);
 		});
 	}
 	private void SetLayerRecursively(GameObject go,int layer)
@@ -131,7 +131,7 @@ public class FlowerObject : MonoBehaviour
 		GameObject go = new GameObject();
 		go.transform.parent = parent;
 		go.transform.localPosition = new Vector3(0,0,1);
-		go.layer = (int)TalroraLayer.FlowerObject;
+		go.layer = (int)ClientDefine.Layer.FlowerObject;
 		go.name = "FlowerObject";
 
 		FlowerObject flowerObject = go.AddComponent("FlowerObject") as FlowerObject;

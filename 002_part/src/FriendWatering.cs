@@ -68,8 +68,7 @@ public class FriendWatering : MonoBehaviour
         MapObject[] planters = Map.GetMapObjectFromType(MapObjectInfo.Type.Planter);
         foreach (MapObject o in planters)
         {
-            // Only planters that are half dry or dry and whose grid is not already recorded get a
-            // can.
+            // Only planters with a growing flower and whose grid is not already recorded get a can.
             if (!IsWatering(o)) continue;
             GameObject go = Instantiate(magicWateringCan) as GameObject;
             go.name = "MagicWateringCan";

@@ -52,7 +52,7 @@ namespace GameServer
 			["tm_unlock_trigger_info"] = new[] { R(0x140000, 0, 1), R(0x120000, 0, 1), R(0x100000, 0, 1), R(0x110000, 0, 1), R(0x130000, 0, 2),
 				R(0x150001, 0, 2), R(0x140001, 0, 3), R(0x200001, 0, 3), R(0x320001, 0, 2) },
 			// quest_id, quest_level, quest_type (0 main, 1 normal), text_type, draw_flag, get_ticket, get_money, get_exp, get_ticket_piece, get_item, get_item_count, clear_type, value_0..5
-			["tm_quest_list"] = new[] { R(0x300000, 1, 0, 0, 1, 1, 100, 10, 0, 0, 0, 15, 1, 0, 0, 0, 0, 0), R(0x320000, 1, 1, 0, 1, 0, 50, 5, 0, 0, 0, 0, 1, 0, 0, 0, 0, 0),
+			["tm_quest_list"] = new[] { R(0x300000, 1, 0, 0, 1, 1, 100, 10, 0, 0, 0, 15, 0x200000, 1, 0, 0, 0, 0), R(0x320000, 1, 1, 0, 1, 0, 50, 5, 0, 0, 0, 0, 0x100000, 1, 0, 0, 0, 0),
 				R(0x320001, 2, 1, 0, 1, 1, 0, 10, 0, 0, 0, 9, 100, 0, 0, 0, 0, 0) },
 			// bonus_id, bonus_type, rate, get_money, get_exp
 			["tm_character_tap_bonus_info"] = new[] { R(1, 0, 70, 10, 1), R(2, 0, 30, 30, 2) },

@@ -124,9 +124,9 @@ namespace UnityEngine
 	{
 		readonly string className;
 		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
-		public void Call(string methodName, params object[] args) => PluginCalls.Record("Java " + className + "." + methodName, args);
+		public void Call(string methodName, params object[] args) { PluginCalls.Record("Java " + className + "." + methodName, args); if (methodName == "setAction" && !Equals(args[0], "android.intent.action.VIEW")) EngineHost.LaunchUrl = null; }
 		public T Call<T>(string methodName, params object[] args) { Call(methodName, args); return Intent(methodName) is object o ? (T)o : Result<T>(); }
-		// The launch intent answers EngineHost.LaunchUrl as a VIEW action and its data.
+		// The launch intent answers EngineHost.LaunchUrl as a VIEW action and its data; setting another action drops it.
 		object Intent(string methodName) => EngineHost.LaunchUrl == null ? null : methodName == "getAction" ? "android.intent.action.VIEW"
 			: methodName == "getData" ? new AndroidJavaObject("android.net.Uri") : methodName == "toString" && className == "android.net.Uri" ? EngineHost.LaunchUrl : null;
 		public void CallStatic(string methodName, params object[] args) => Call(methodName, args);

@@ -207,11 +207,12 @@ namespace Talrora.Tests
 		[Fact]
 		public void J24_QuestListClearsADoneQuestWithItsReward()
 		{
-			NewPlayer(p => p.Quests[0x320000][1] = 1);   // the server has counted the one object it asks for
+			NewPlayer(p => p.Quests[0x320000][1] = 1);   // the server has counted the one object (value_1) it asks for
 			Game.Tap("Scene_GameMain", "Menus", "OnClickQuest");
 			Assert.True(Host.RunUntilScene("Scene_Quest"));
 			Game.Frames();
 			var row = Game.Find<Quest>().scrollView.GetComponentsInChildren<QuestListItem>().Single(q => q.QuestInfo.quest_id == 0x320000);
+			Assert.False(row.expGo.active);   // the reward button in place of the progress bar
 			row.SendMessage("OnClickDone");
 			Game.Frames();
 			Assert.Equal("QUEST_003", Host.LastPopUp);   // 50 coins
@@ -226,12 +227,12 @@ namespace Talrora.Tests
 		}
 
 		[Fact]
-		public void J25_MainQuestPlaysItsScriptOnceThenGoesOnToTheQuestList()
+		public void J25_MainQuestPlaysItsScriptFromAFadeOnceThenGoesOnToTheQuestList()
 		{
 			Game.NewPlayer();
 			Game.Tap("Scene_GameMain", "Menus", "OnClickQuest");
 			Assert.True(Host.Run(() => Game.Find<MainQuest>() != null, 300));
-			Game.Find<MainQuest>().questText[0] = new TextAsset("Wait 1") { name = "00300000" };
+			Game.Find<MainQuest>().questText[0] = new TextAsset("FadeOUT 0.5\nWait 1") { name = "00300000" };   // begins with a fade
 			Game.Frames(15);
 			Assert.Equal("Scene_MainQuest", Application.loadedLevelName);
 			Assert.True(Host.RunUntilScene("Scene_Quest", 60));
@@ -330,11 +331,18 @@ namespace Talrora.Tests
 		}
 
 		[Fact]
-		public void J29_PresentCodeFromTheLaunchUrlIsSentAtTheTownMap()
+		public void J29_PresentCodeFromTheLaunchUrlIsSentOnceAtTheTownMap()
 		{
 			NewPlayer(p => EngineHost.LaunchUrl = "kittykawaii://present?id=GIFT42");
 			Assert.Equal("GIFT42", Sent("start_up_present")["present_code"]);
 			Assert.Contains(Game.Player.Presents, x => x.Type == 7 && x.Ticket == 1);
+			Game.Tap("Scene_GameMain", "Menus", "OnClickQuest");   // the town map loads again
+			Assert.True(Host.RunUntilScene("Scene_Quest"));
+			Game.Tap("Scene_Quest", "Quest", "OnClickBack");
+			Assert.True(Host.RunUntilScene("Scene_GameMain"));
+			TalroraRequestManager.SharedInstance.ForceRequestAsync();
+			Game.Frames(120);
+			lock (Game.Server.Requests) Assert.Single(Game.Server.Requests, r => r.Key == "start_up_present");
 		}
 
 		[Fact]

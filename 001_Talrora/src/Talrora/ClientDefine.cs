@@ -80,6 +80,7 @@ namespace Talrora
 			CameraMenu = 8,
 			CameraGame = 9,
 			MapBG = 10,
+			FlowerObject = 11,
 		}
 		
 		//--ここからAssetBUndleに必要なもの

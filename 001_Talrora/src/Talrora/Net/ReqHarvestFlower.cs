@@ -46,11 +46,26 @@ namespace Talrora.Net
 		/// </summary>
 		public override bool IsValid()
 		{
-			if (!base.IsValid()) { return false; }
-			if (!IsValid_uint(this.item_template_id, true, 0, uint.MaxValue)) { return false; }
-			if (!IsValid_int(this.item_index_x_y, true, int.MinValue, int.MaxValue)) { return false; }
-			if (!IsValid_uint(this.seed_id, true, 0, uint.MaxValue)) { return false; }
-			if (!IsValid_uint(this.time, true, 0, uint.MaxValue)) { return false; }
+			if (!base.IsValid())
+			{
+				return false;
+			}
+			if (!IsValid_uint(this.item_template_id, true, 0, uint.MaxValue))
+			{
+				return false;
+			}
+			if (!IsValid_int(this.item_index_x_y, true, int.MinValue, int.MaxValue))
+			{
+				return false;
+			}
+			if (!IsValid_uint(this.seed_id, true, 0, uint.MaxValue))
+			{
+				return false;
+			}
+			if (!IsValid_uint(this.time, true, 0, uint.MaxValue))
+			{
+				return false;
+			}
 			return true;
 		}
 

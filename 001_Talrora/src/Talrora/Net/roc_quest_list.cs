@@ -161,7 +161,25 @@ namespace Talrora.Net
 		}
 
 		/// <summary>
-		/// Percent of the goal (TemplateData.value_0) reached; may exceed 100.
+		/// The count asked for, as QuestListItem.SetText reads the fields: value_1 where value_0 names an
+		/// item or character (value_1 - value_2 for GROW_COUNT), 1 where both name items (a decoration
+		/// on an object), else value_0.
+		/// </summary>
+		int Goal()
+		{
+			switch ( (ServerDefine)TemplateData.clear_type )
+			{
+			case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_OBJECT_SET:
+			case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_OBJECT_LV:
+			case ServerDefine.QUEST_CLEAR_TYPE_CHARACTER_COMMENT:		return TemplateData.value_1;
+			case ServerDefine.QUEST_CLEAR_TYPE_TOTAL_DECORATION_SET:	return 1;
+			case ServerDefine.QUEST_CLEAR_TYPE_GROW_COUNT:				return TemplateData.value_1 - TemplateData.value_2;
+			}
+			return TemplateData.value_0;
+		}
+
+		/// <summary>
+		/// Percent of the goal reached; may exceed 100.
 		/// </summary>
 		public int GetProgress()
 		{
@@ -169,11 +187,11 @@ namespace Talrora.Net
 			{
 				return 0;
 			}
-			if ( TemplateData.value_0 <= 0 )
+			if ( Goal() <= 0 )
 			{
 				return 100;
 			}
-			return Count() * 100 / TemplateData.value_0;
+			return Count() * 100 / Goal();
 		}
 
 		/// <summary>
@@ -185,7 +203,7 @@ namespace Talrora.Net
 			{
 				return 0;
 			}
-			return Math.Max( 0, TemplateData.value_0 - Count() );
+			return Math.Max( 0, Goal() - Count() );
 		}
 	}
 }
