@@ -18,8 +18,14 @@ namespace GameServer
 		public uint Id, SizeupFlag;
 		public string Udid, Session = "0", Name = "", InviteCode, DeviceToken;
 		public bool Created;
-		public int InviteFlag, RewardFlag, Tutorial, Level = 1, LoginCount, ReviewIos, ReviewAndroid, LastTweetLv, LastFeedLv, LastLineLv, SizeupPos, NextPresent = 1;
-		public long Money = 1000, Tickets = 10, TicketPiece, Exp, LoginDay, TweetDay, FeedDay, LineDay, LastFriendTapTime, SizeupStart, SizeupEnd;
+		/// <summary>The player whose invite code this one typed at name entry (0: none).</summary>
+		public uint InvitedBy;
+		/// <summary>get_invite_info's flag: 1 shows the player's own code on the invitation screen.</summary>
+		public int InviteFlag = 1;
+		public int RewardFlag, Tutorial, Level = 1, LoginCount, ReviewAndroid, LastTweetLv, LastLineLv, SizeupPos, NextPresent = 1;
+		public long Money = 1000, Tickets = 10, TicketPiece, Exp, LoginDay, TweetDay, LineDay, LastFriendTapTime, SizeupStart, SizeupEnd;
+		/// <summary>Seed id -> how many of it the player has harvested.</summary>
+		public Dictionary<uint, int> Harvested = new Dictionary<uint, int>();
 		public List<Placed> Placed = new List<Placed>();
 		public Dictionary<uint, int> Back = new Dictionary<uint, int>();
 		public List<uint> Decorations = new List<uint>(), Gachas = new List<uint>();
@@ -57,8 +63,7 @@ namespace GameServer
 		string mismatchKey;
 		uint nextId = 1;
 		readonly Dictionary<string, Rule> rules;
-		static readonly HashSet<string> Known = new HashSet<string>(Enum.GetValues(typeof(TalroraNetCommand)).Cast<TalroraNetCommand>().Select(c => c.ToRequest().ApiName));
-		static readonly string[] LoginApis = { "login_player_udid", "login_player_gid_uuid", "login_player_email" }, NoPlayerApis = { "get_maintenance", "get_server_time", "get_player_info_gid_uuid", "use_gid", "use_uuid" };
+		static readonly string[] NoPlayerApis = { "get_maintenance", "get_server_time", "get_player_info_gid_uuid", "use_gid", "use_uuid" };
 		static readonly object[][] AndroidShop = { R(0x900000u, "ticket_010", 10u, 0L, (long)Never, (byte)1, (byte)0, (byte)0), R(0x900001u, "ticket_055", 55u, 0L, (long)Never, (byte)1, (byte)1, (byte)0) };
 
 		public Server()
@@ -107,8 +112,8 @@ namespace GameServer
 
 		object[] Answer(string api, string raw, F f)
 		{
-			if (!Known.Contains(api)) return Result(ServerResultCode.ERR_CALL_API, null);
-			bool login = LoginApis.Contains(api);
+			bool login = api == "login_player_udid";
+			if (!login && !rules.ContainsKey(api)) return Result(ServerResultCode.ERR_CALL_API, null);
 			Players.TryGetValue(U(f, "player_id"), out Player p);
 			string sid = login || U(f, "player_id") == 0 ? "0" : p?.Session;
 			int cut = raw.LastIndexOf("&secret_key=", StringComparison.Ordinal);
@@ -117,8 +122,8 @@ namespace GameServer
 			try
 			{
 				IEnumerable<object[]> entries;
-				if (login) entries = Login(api, f, out p);
-				else entries = rules.TryGetValue(api, out Rule rule) ? rule(p, f) : Info(p);
+				if (login) entries = Login(f, out p);
+				else entries = rules[api](p, f);
 				return new[] { Result(ServerResultCode.SUCCESS, p)[0] }.Concat(entries.ToList()).ToArray();
 			}
 			catch (Fail e) { return Result(e.Code, p); }
@@ -126,10 +131,10 @@ namespace GameServer
 
 		static object[] Result(ServerResultCode code, Player p) => new object[] { new object[] { (int)code.ToHexCode(), p?.Id ?? 0u, p?.Session ?? "0" } };
 
-		IEnumerable<object[]> Login(string api, F f, out Player p)
+		IEnumerable<object[]> Login(F f, out Player p)
 		{
 			if (Maintenance) throw new Fail(ServerResultCode.ERROR_MAINTENANCE);
-			string key = api + ":" + (api == "login_player_udid" ? S(f, "udid") : api == "login_player_email" ? S(f, "mail") : S(f, "gid") + "/" + S(f, "uuid"));
+			string key = S(f, "udid");
 			if (Mismatch != null) { mismatchKey = key; throw new Fail(ServerResultCode.ERR_ACCOUNT_MISMATCH); }
 			p = Players.Values.FirstOrDefault(x => x.Udid == key) ?? NewPlayer(key);
 			p.Session = Guid.NewGuid().ToString("N");
@@ -140,7 +145,7 @@ namespace GameServer
 				bonus.Add(R(++p.LoginCount, (short)0, 100));
 				Give(p, 3, null, money: 100);
 			}
-			return new[] { E(ServerClassCode.roc_login_player, p.Created ? 1 : 0, p.Tutorial, p.InviteFlag, Now), L(ServerClassCode.roc_loginbonus_list, bonus) };
+			return new[] { E(ServerClassCode.roc_login_player, p.Created ? 1 : 0, p.Tutorial, p.Created ? 0 : 1, Now), L(ServerClassCode.roc_loginbonus_list, bonus) };
 		}
 
 		// ---- entries ----
@@ -150,7 +155,7 @@ namespace GameServer
 		static int Today(long day) => day == Day(Now) ? 1 : 0;
 
 		static object[] PlayerInfo(Player p) => E(ServerClassCode.roc_player_info, p.Id, p.Name, (uint)p.Money, (uint)p.Tickets, (uint)p.TicketPiece, p.Level, p.RewardFlag,
-			p.ReviewIos, (byte)p.ReviewAndroid, Today(p.TweetDay), Today(p.FeedDay), Today(p.LineDay), (short)p.LastTweetLv, (short)p.LastFeedLv, (short)p.LastLineLv, (int)p.LastFriendTapTime);
+			0, (byte)p.ReviewAndroid, Today(p.TweetDay), 0, Today(p.LineDay), (short)p.LastTweetLv, (short)0, (short)p.LastLineLv, (int)p.LastFriendTapTime);
 
 		static object[] TownInfo(Player p) => E(ServerClassCode.roc_town_info, (short)p.Level, (uint)p.Exp, (uint)LevelExp(p.Level), (uint)LevelExp(p.Level + 1),
 			p.SizeupFlag, (short)p.SizeupPos, (int)p.SizeupStart, (int)p.SizeupEnd);
@@ -173,7 +178,12 @@ namespace GameServer
 		static uint U(F f, string k) => uint.TryParse(S(f, k), out uint v) ? v : 0;
 		static long T(F f) => I(f, "time") > 0 ? I(f, "time") : Now;
 
-		static void Pay(Player p, long money, long tickets) { p.Money = Math.Max(0, p.Money - money); p.Tickets = Math.Max(0, p.Tickets - tickets); }
+		static void Pay(Player p, long money, long tickets)
+		{
+			if (p.Money < money) throw new Fail(ServerResultCode.ERR_MONEY_00);
+			if (p.Tickets < tickets) throw new Fail(ServerResultCode.ERR_TICKET_00);
+			p.Money -= money; p.Tickets -= tickets;
+		}
 		static void Gain(Player p, long money, long tickets, long exp, long piece = 0) { p.Money += money; p.Tickets += tickets; p.Exp += exp; p.TicketPiece += piece; }
 
 		static void Give(Player to, int type, Player from, int ticket = 0, int money = 0, int exp = 0, int piece = 0, uint item = 0, int count = 0) =>
@@ -218,9 +228,10 @@ namespace GameServer
 			{
 				p.Name = S(f, "player_name"); p.Created = true;
 				var inviter = Players.Values.FirstOrDefault(x => x != p && x.InviteCode == S(f, "invite_code"));
-				if (inviter != null && p.InviteFlag == 0) { p.InviteFlag = 1; Give(inviter, 9, p, ticket: 1); Give(p, 10, inviter, ticket: 1); }
+				if (inviter != null && p.InvitedBy == 0) { p.InvitedBy = inviter.Id; Give(inviter, 9, p, ticket: 1); Give(p, 10, inviter, ticket: 1); }
 			});
 			r["add_tutorial_count"] = Do((p, f) => p.Tutorial++);
+			r["get_player_info"] = (p, f) => Info(p);
 			r["get_town_info"] = (p, f) => new[] { TownInfo(p) };
 			r["get_decoration_list"] = (p, f) => new[] { L(ServerClassCode.roc_decoration_list, p.Decorations.Select(d => R(d))) };
 			r["get_house_list"] = (p, f) => new[] { Houses(p) };
@@ -230,7 +241,7 @@ namespace GameServer
 			r["get_shop_list"] = (p, f) => new[] { Shops(p) };
 			r["get_quest_list"] = (p, f) => new[] { L(ServerClassCode.roc_quest_list, p.Quests.Select(q => R(q.Key, q.Value[0], q.Value[1]))) };
 			r["get_total_info"] = (p, f) => new[] { E(ServerClassCode.roc_total_info, p.Total.Cast<object>().ToArray()) };
-			r["get_harvest_list"] = (p, f) => new[] { E(ServerClassCode.roc_picture_book_list) };
+			r["get_harvest_list"] = (p, f) => new[] { L(ServerClassCode.roc_picture_book_list, p.Harvested.Select(h => R(h.Key, h.Value))) };
 			r["get_friend_tap_player_list"] = (p, f) => new[] { L(ServerClassCode.roc_friend_tap_player_list, p.TappedBy) };
 			r["get_back_object_list"] = (p, f) => new[] { L(ServerClassCode.roc_back_object_list, p.Back.Where(b => b.Value > 0).Select(b => R(b.Key, b.Value))) };
 			r["get_gacha_list"] = (p, f) => new[] { L(ServerClassCode.roc_gacha_list, p.Gachas.Select(g => R(g))) };
@@ -241,18 +252,16 @@ namespace GameServer
 			r["get_player_info_gid_uuid"] = (p, f) => new[] { PlayerInfo(Players.Values.FirstOrDefault(x => x.Udid == mismatchKey) ?? new Player()), PlayerInfo(Mismatch ?? new Player()) };
 			r["use_gid"] = (p, f) => { Mismatch = null; return new object[0][]; };
 			r["use_uuid"] = (p, f) => { foreach (var x in Players.Values.Where(x => x.Udid == mismatchKey)) x.Udid = ""; Mismatch.Udid = mismatchKey; Mismatch = null; return new object[0][]; };
-			r["update_device_token_android"] = r["update_device_token_ios"] = Do((p, f) => p.DeviceToken = S(f, "device_token"));
+			r["update_device_token_android"] = Do((p, f) => p.DeviceToken = S(f, "device_token"));
 			// presents
 			r["get_present_list"] = (p, f) => new[] { L(ServerClassCode.roc_present_list, p.Presents.Select(PresentRow)) };
 			Present Take(Player p, F f) { var x = p.Presents.FirstOrDefault(y => y.Index == I(f, "item_index")) ?? throw new Fail(ServerResultCode.ERR_PRESENT_GET); p.Presents.Remove(x); return x; }
 			r["receive_present"] = Do((p, f) => { var x = Take(p, f); Gain(p, x.Money, x.Ticket, x.Exp, x.Piece); });
 			r["receive_present_object"] = Do((p, f) => { Take(p, f); Place(p, U(f, "item_template_id"), I(f, "item_index_x_y"), I(f, "way"), Now, false); });
-			r["receive_present_decoration"] = Do((p, f) => { Take(p, f); p.Decorations.Add(U(f, "decoration_id")); SetDecoration(p, U(f, "item_template_id"), U(f, "decoration_id")); });
 			r["start_up_present"] = Do((p, f) => { if (p.Used.Add("code:" + S(f, "present_code"))) Give(p, 7, null, ticket: 1); });
-			r["review_android"] = r["review_ios"] = Do((p, f) => { if (p.ReviewAndroid == 0 && p.ReviewIos == 0) Give(p, 1, null, ticket: 2); p.ReviewAndroid = p.ReviewIos = 1; });
+			r["review_android"] = Do((p, f) => { if (p.ReviewAndroid == 0) Give(p, 1, null, ticket: 2); p.ReviewAndroid = 1; });
 			// placing, moving, storing
 			r["buy_object"] = r["payment_object"] = Do((p, f) => { Place(p, U(f, "item_template_id"), I(f, "item_index_x_y"), I(f, "way"), T(f), true); p.Total[0]++; });
-			r["set_object"] = Do((p, f) => Place(p, U(f, "item_template_id"), I(f, "item_index_x_y"), I(f, "way"), T(f), false));
 			r["end_set_object"] = Do((p, f) => { var o = At(p, f); if (o != null && o.Status == 1) { p.Exp += Item(o.Id)[2]; Built(o, T(f)); } });
 			r["payment_end_set_object"] = Do((p, f) => { var o = At(p, f); if (o != null) { Pay(p, 0, EndTicket(Item(o.Id)[4], o, T(f))); o.End = T(f) - o.Start; } });
 			r["move_object"] = Do((p, f) => { var o = At(p, f, "old_item_index_x_y"); if (o != null) { o.Pos = I(f, "new_item_index_x_y"); o.Way = I(f, "way"); p.Total[1]++; } });
@@ -283,11 +292,12 @@ namespace GameServer
 				var o = At(p, f); if (o == null) return;
 				var seed = Row("tm_seed_info", o.Seed);
 				Gain(p, Col(seed, 7), 0, Col(seed, 8));
+				p.Harvested[o.Seed] = p.Harvested.GetValueOrDefault(o.Seed) + 1;
 				foreach (var q in p.Quests.Where(q => Col(Row("tm_quest_list", q.Key), 11) is 6 or 15)) q.Value[1]++;
 				Built(o, T(f));
 			});
 			r["payment_harvest_flower"] = Do((p, f) => { var o = At(p, f); if (o != null) { Pay(p, 0, EndTicket(Col(Row("tm_seed_info", o.Seed), 6), o, T(f))); o.End = T(f) - o.Start; } });
-			r["dump_dead_flower"] = r["payment_dump_dead_flower"] = Do((p, f) => { var o = At(p, f); if (o != null) { Built(o, T(f)); p.Total[5]++; } });
+			r["dump_dead_flower"] = Do((p, f) => { var o = At(p, f); if (o != null) { Built(o, T(f)); p.Total[5]++; } });
 			// shops
 			r["receive_proceeds"] = Do((p, f) =>
 			{
@@ -359,18 +369,16 @@ namespace GameServer
 				}
 				return new[] { PlayerInfo(p), TownInfo(p) };
 			};
-			Rule size(bool start, bool tickets) => (p, f) =>
+			Rule size(bool start) => (p, f) =>
 			{
 				int w = I(f, "size_flag");
 				var row = Row("tm_town_sizeup_info", w) ?? throw new Fail(ServerResultCode.ERR_TOWN_GET);
-				if (start) { Pay(p, tickets ? 0 : Col(row, 2), tickets ? Col(row, 1) : 0); p.SizeupPos = w; p.SizeupStart = T(f); p.SizeupEnd = T(f) + Col(row, 4); }
-				else { Pay(p, 0, tickets ? Col(row, 5) : 0); p.SizeupFlag |= 1u << (w - 1); p.SizeupPos = 0; }
+				if (start) { Pay(p, Col(row, 2), 0); p.SizeupPos = w; p.SizeupStart = T(f); p.SizeupEnd = T(f) + Col(row, 4); }
+				else { p.SizeupFlag |= 1u << (w - 1); p.SizeupPos = 0; }
 				return new[] { PlayerInfo(p), TownInfo(p) };
 			};
-			r["buy_sizeup_town"] = size(true, false);
-			r["payment_sizeup_town"] = size(true, true);
-			r["end_sizeup_town"] = size(false, false);
-			r["payment_end_sizeup_town"] = size(false, true);
+			r["buy_sizeup_town"] = size(true);
+			r["end_sizeup_town"] = size(false);
 			r["character_tap_bonus"] = Do((p, f) => { var row = Row("tm_character_tap_bonus_info", I(f, "bonus_id")); Gain(p, Col(row, 3), 0, Col(row, 4)); p.Total[4] += Col(row, 3); });
 			r["friend_tap_bonus"] = Do((p, f) =>
 			{
@@ -390,7 +398,7 @@ namespace GameServer
 			r["get_friend_planter_list"] = (p, f) => new[] { Planters(Target(f)) };
 			r["get_friend_puzzle_list"] = (p, f) => new[] { Puzzles(Target(f)) };
 			r["get_friend_shop_list"] = (p, f) => new[] { Shops(Target(f)) };
-			r["get_random_player_id"] = r["get_random_player_list"] = r["get_search_name_player_list"] = r["get_gid_player_list"] = OtherPlayers;
+			r["get_random_player_id"] = OtherPlayers;
 			Rule send(bool tickets) => Do((p, f) =>
 			{
 				var t = Target(f); var row = Row("tm_friend_shop_list", U(f, "item_template_id"));
@@ -400,30 +408,24 @@ namespace GameServer
 			});
 			r["buy_friend_present"] = send(false);
 			r["payment_friend_present"] = send(true);
-			foreach (string sns in new[] { "twitter", "facebook" })
+			r["register_twitter"] = Do((p, f) =>
 			{
-				r["register_" + sns] = Do((p, f) =>
-				{
-					if (Players.Values.Any(x => x != p && x.Sns.GetValueOrDefault(sns) == S(f, sns + "_id"))) throw new Fail(ServerResultCode.ERROR_TWFB_OTHER_REGISTER);
-					p.Sns[sns] = S(f, sns + "_id");
-				});
-				r["update_" + sns] = Do((p, f) => { foreach (var x in Players.Values) x.Sns.Remove(sns); p.Sns[sns] = S(f, sns + "_id"); });
-			}
-			foreach (string sns in new[] { "twitter", "facebook", "game_center" })
-				r["select_" + sns + "_player_list"] = (p, f) =>
-				{
-					var ids = S(f, sns + "_ids").Split(',');
-					var rows = Players.Values.Where(x => x.Sns.ContainsKey(sns) && ids.Contains(x.Sns[sns])).Select(x => R(x.Id, x.Sns[sns])).ToList();
-					if (rows.Count == 0) throw new Fail(ServerResultCode.ERROR_TWFB_NO_REGISTER);
-					return new[] { L(ServerClassCode.roc_tw_fb_player_list, rows) };
-				};
+				if (Players.Values.Any(x => x != p && x.Sns.GetValueOrDefault("twitter") == S(f, "twitter_id"))) throw new Fail(ServerResultCode.ERROR_TWFB_OTHER_REGISTER);
+				p.Sns["twitter"] = S(f, "twitter_id");
+			});
+			r["update_twitter"] = Do((p, f) => { foreach (var x in Players.Values.Where(x => x.Sns.GetValueOrDefault("twitter") == S(f, "twitter_id"))) x.Sns.Remove("twitter"); p.Sns["twitter"] = S(f, "twitter_id"); });
+			r["select_twitter_player_list"] = (p, f) =>
+			{
+				var ids = S(f, "twitter_ids").Split(',');
+				var rows = Players.Values.Where(x => x.Sns.ContainsKey("twitter") && ids.Contains(x.Sns["twitter"])).Select(x => R(x.Id, x.Sns["twitter"])).ToList();
+				if (rows.Count == 0) throw new Fail(ServerResultCode.ERROR_TWFB_NO_REGISTER);
+				return new[] { L(ServerClassCode.roc_tw_fb_player_list, rows) };
+			};
 			// SNS share bonuses
 			r["get_tweet_time_text"] = (p, f) => new[] { E(ServerClassCode.roc_tweet_info, p.Name + " - town level " + p.Level) };
 			r["tweet_time_bonus"] = Do((p, f) => { if (p.TweetDay != Day(Now)) { p.TweetDay = Day(Now); Give(p, 12, null, piece: 1); } });
-			r["feed_time_bonus"] = Do((p, f) => { if (p.FeedDay != Day(Now)) { p.FeedDay = Day(Now); Give(p, 14, null, piece: 1); } });
 			r["line_time_bonus"] = Do((p, f) => { if (p.LineDay != Day(Now)) { p.LineDay = Day(Now); Give(p, 16, null, piece: 1); } });
 			r["tweet_lv_bonus"] = Do((p, f) => { p.LastTweetLv = I(f, "town_lv"); Give(p, 13, null, money: 100); });
-			r["feed_lv_bonus"] = Do((p, f) => { p.LastFeedLv = I(f, "town_lv"); Give(p, 15, null, money: 100); });
 			r["line_lv_bonus"] = Do((p, f) => { p.LastLineLv = I(f, "town_lv"); Give(p, 17, null, money: 100); });
 			// ticket purchase: tickets only for a receipt this server handed out, once
 			r["get_android_shop_list"] = (p, f) => new[] { L(ServerClassCode.roc_android_shop_list, AndroidShop) };

@@ -37,7 +37,7 @@ namespace GameServer
 			// item_template_id, area_type, map_type, reserved_x, reserved_y, payment, price, sell_flag, back_flag, set_max, set_exp, set_time, end_payment, next, way_type, pretty_type, pretty_value
 			["tm_puzzle_info"] = new[] { R(0x130000, 0x11, 2, 0, 0, 0, 10, 1, 0, 999, 1, 0, 0, 0, 0, 4, 1) },
 			// item_template_id, type, payment, price, grow_time, dead_time, get_now_payment, get_money, get_exp
-			["tm_seed_info"] = new[] { R(0x200000, 0, 0, 10, 30, 3600, 1, 30, 3), R(0x200001, 0, 1, 0, 120, 7200, 2, 200, 10) },
+			["tm_seed_info"] = new[] { R(0x200000, 0, 0, 10, 30, 3600, 1, 30, 50), R(0x200001, 0, 1, 0, 120, 7200, 2, 200, 10) },
 			// as tm_puzzle_info, then get_time, get_now_payment, get_ticket, get_money, get_exp
 			["tm_shop_info"] = new[] { R(0x120000, 0x22, 0, 0, 0, 0, 100, 1, 0, 5, 5, 10, 1, 0x120001, 0, 2, 5, 60, 1, 0, 50, 5),
 				R(0x120001, 0x22, 0, 0, 0, 0, 200, 1, 0, 5, 10, 10, 1, 0, 0, 2, 10, 60, 2, 0, 120, 10) },
@@ -47,7 +47,7 @@ namespace GameServer
 			["tm_town_levelup_info"] = new[] { R(1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0), R(2, 50, 0, 1, 200, 0, 0, 0, 0, 0, 0), R(3, 150, 1, 1, 300, 0, 0, 0, 0, 0, 0),
 				R(4, 300, 1, 2, 500, 0, 0, 0, 0, 0, 0), R(5, 500, 2, 3, 1000, 0, 0, 0, 0, 0, 0) },
 			// size (world), payment, price, unlock_lv, set_time, end_payment
-			["tm_town_sizeup_info"] = new[] { R(1, 5, 1000, 2, 60, 3), R(2, 10, 5000, 4, 300, 5) },
+			["tm_town_sizeup_info"] = new[] { R(1, 0, 1000, 2, 60, 3), R(2, 0, 5000, 4, 300, 5) },
 			// item_template_id, unlock_type (0 = town level), unlock_value
 			["tm_unlock_trigger_info"] = new[] { R(0x140000, 0, 1), R(0x120000, 0, 1), R(0x100000, 0, 1), R(0x110000, 0, 1), R(0x130000, 0, 2),
 				R(0x150001, 0, 2), R(0x140001, 0, 3), R(0x200001, 0, 3), R(0x320001, 0, 2) },

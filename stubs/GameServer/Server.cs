@@ -38,11 +38,6 @@ namespace GameServer
 			new Thread(Loop) { IsBackground = true }.Start();
 		}
 
-		public void Stop()
-		{
-			try { listener.Stop(); listener.Close(); } catch (Exception) { }
-		}
-
 		void Loop()
 		{
 			while (listener.IsListening)

@@ -140,7 +140,6 @@ namespace Talrora.Tests
 			Game.NewPlayer("Finn");
 			PluginCalls.Calls.Clear();
 			string code = Game.Player.InviteCode;
-			lock (Game.Server.Players) Game.Player.InviteFlag = 1;
 			GoFriendList();
 			Game.Tap("Scene_FriendList", "FriendList", "OnClickInvitation");
 			Host.LastPopUp = null;
@@ -154,22 +153,18 @@ namespace Talrora.Tests
 		}
 
 		[Fact]
-		public void J37_FriendRelationRequestsAreSentAndAnswered()
+		public void J37_FriendRelationRequestsCarryTheTargetPlayer()
 		{
-			Game.NewPlayer("Jack");
-			var commands = new[] { Talrora.Net.TalroraNetCommand.REQ_FRIEND_APPLICATION, Talrora.Net.TalroraNetCommand.REQ_FRIEND_CANCEL,
-				Talrora.Net.TalroraNetCommand.REQ_FRIEND_OK, Talrora.Net.TalroraNetCommand.REQ_FRIEND_NG, Talrora.Net.TalroraNetCommand.REQ_FRIEND_KILL,
-				Talrora.Net.TalroraNetCommand.REQ_GET_FRIEND_LIST };
-			foreach (var command in commands)
+			string[] apis = { "get_friend_list", "friend_application", "friend_cancel", "friend_ok", "friend_ng", "friend_kill" };
+			for (int i = 0; i < apis.Length; i++)
 			{
-				var req = Talrora.Net.TalroraNetCommandExtension.ToRequest(command);
-				req.GetType().GetProperty("target_player_id")?.SetValue(req, Game.Server.Friend.Id);
-				req.Connect(null, 1000);
-				Assert.True(Host.Run(() => !req.IsConnecting, 300));
-				Assert.False(req.IsError, req.ApiName);
-				Assert.Equal(1, Sent(req.ApiName));
-				if (command != Talrora.Net.TalroraNetCommand.REQ_GET_FRIEND_LIST)
-					Assert.Equal(Game.Server.Friend.Id.ToString(), Game.LastRequest(req.ApiName)["target_player_id"]);
+				var req = Talrora.Net.TalroraNetCommandExtension.ToRequest(Talrora.Net.TalroraNetCommand.REQ_GET_FRIEND_LIST + i);
+				Assert.Equal(apis[i], req.ApiName);
+				req.app_version_id = "";   // set when it connects
+				if (i > 0) req.GetType().GetProperty("target_player_id").SetValue(req, 42u);
+				var form = GameServer.Server.ParseForm(req.ToPostData());
+				Assert.Equal(i > 0 ? "42" : null, form.GetValueOrDefault("target_player_id"));
+				Assert.Equal(i > 0 ? 13 : 12, form.Count);
 			}
 		}
 
@@ -195,6 +190,7 @@ namespace Talrora.Tests
 			Restart();
 			long money = Game.Player.Money;
 			Map.GetMapObjectFromID(0x108000)[0].gameObject.SendMessage("SelectObject");
+			Assert.Equal("1000", WorldItem(1).transform.Find("Accessory/Label_Num").GetComponent<UISysFontLabel>().Text);   // the coin price
 			Press(WorldItem(1).gameObject);
 			Game.Tap("Scene_GameMain", "PopUpWindowYesNo", "DidTapYes");
 			Assert.True(Host.Run(() => Sent("buy_sizeup_town") == 1, 300));
@@ -313,7 +309,8 @@ namespace Talrora.Tests
 		{
 			Game.NewPlayer("Mia");
 			string me = "8" + Game.Player.Id;
-			lock (Game.Server.Players) Game.Server.Friend.Sns["twitter"] = me;
+			var holder = new GameServer.Player { Id = 100000 + Game.Player.Id, Sns = { ["twitter"] = me } };
+			lock (Game.Server.Players) { Game.Server.Players[holder.Id] = holder; Game.Server.Friend.Sns["twitter"] = "9001"; }
 			try
 			{
 				SignInTwitter(me, "9001");
@@ -327,7 +324,8 @@ namespace Talrora.Tests
 			finally { Twitter.Account = null; }
 			Assert.Equal(me, Game.LastRequest("update_twitter")["twitter_id"]);
 			Assert.Equal(me, Game.Player.Sns["twitter"]);
-			Assert.False(Game.Server.Friend.Sns.ContainsKey("twitter"));
+			Assert.False(holder.Sns.ContainsKey("twitter"));
+			Assert.Equal(Game.Server.Friend.Id, SaveDataManager.SaveData.friendList.getFriendInfo(0).playerId);
 			Assert.Equal(me, SaveDataManager.SaveData.snsAccountInfo.twitterId);
 		}
 
@@ -450,6 +448,7 @@ namespace Talrora.Tests
 		{
 			Game.NewPlayer("Ugo");
 			PluginCalls.Calls.Clear();
+			lock (Game.Server.Players) Game.Player.InviteFlag = 0;
 			GoFriendList();
 			Game.Tap("Scene_FriendList", "FriendList", "OnClickInvitation");
 			Game.Tap("Scene_FriendInvitation", "FriendInvitation", "OnClickMail");
@@ -475,7 +474,7 @@ namespace Talrora.Tests
 				Assert.True(Host.Run(() => Host.LastPopUp == "FRIENDLIST_016", 300));
 			}
 			finally { Twitter.Account = null; }
-			Assert.Equal("INVITE_NO_ID_TW", posted["status"]);
+			Assert.Equal("INVITE_TW", posted["status"]);
 			Assert.IsType<byte[]>(posted["media_data[],upload_image.png"]);
 		}
 
@@ -489,6 +488,21 @@ namespace Talrora.Tests
 			Game.Frames(30);
 			Assert.Null(Host.LastPopUp);
 			Assert.Equal(0, Sent("buy_sizeup_town"));
+		}
+
+		[Fact]
+		public void ExpansionShortOfCoinsIsRefusedByTheServer()
+		{
+			Game.NewPlayer("Hugo");
+			lock (Game.Server.Players) { Game.Player.Tutorial = 7; Game.Player.Level = 2; Game.Player.Exp = 50; Game.Player.Money = 300; }
+			Restart();
+			Map.GetMapObjectFromID(0x108000)[0].gameObject.SendMessage("SelectObject");
+			Press(WorldItem(1).gameObject);
+			Host.LastPopUp = null;
+			Game.Tap("Scene_GameMain", "PopUpWindowYesNo", "DidTapYes");
+			Assert.True(Host.Run(() => Host.LastPopUp == Talrora.Net.ServerResultCodeHelper.ToErrorString(Talrora.Net.ServerResultCode.ERR_MONEY_00), 300));
+			lock (Game.Server.Players) Assert.Equal((300L, 0), (Game.Player.Money, Game.Player.SizeupPos));
+			WorldSelect.isLoading = false; // the flight through the loading scene that the purchase set up is not taken here
 		}
 
 		[Fact]

@@ -178,13 +178,15 @@ namespace Talrora.Tests
 				Game.Tap("Scene_NickName", "PopUpWindowOk", "DidTap");
 			}
 			Assert.False(Sent("create_player_info"));
+			Assert.Equal(1, GameDataManager.LoginPlayer.invite_flag);   // the name entry with the code field
 			Game.Find<NickNameController>().inputInviteCode.text = Game.Server.Friend.InviteCode;
 			Game.Tap("Scene_NickName", "NickNameController", "OnClickOK", "Carol");
 			Game.Tap("Scene_NickName", "PopUpWindowYesNo", "DidTapYes");
 			Assert.True(Host.RunUntilScene("Scene_LoadingGameData"));
 			var form = Game.LastRequest("create_player_info");
 			Assert.Equal(("Carol", Game.Server.Friend.InviteCode), (form["player_name"], form["invite_code"]));
-			Assert.Equal(1, Game.Player.InviteFlag);
+			Assert.Single(Game.Server.Friend.Presents, x => x.Type == 9 && x.From == Game.Player.Id);
+			Assert.Single(Game.Player.Presents, x => x.Type == 10 && x.From == Game.Server.Friend.Id);
 		}
 
 		// ---- J07-J08 ----
@@ -311,20 +313,38 @@ namespace Talrora.Tests
 		}
 
 		[Fact]
-		public void J45_TutorialPlaysTheFirstQuestCountsTheStepAndLocksAllButTheGuidedButton()
+		public void J45_NewPlayersTutorialRunsThroughTheFirstHarvestsLevelUpToItsEnd()
 		{
-			Game.Boot(tutorial: 0);
-			Game.Tap("Scene_Title", "Title", "OnClickStart");
-			Game.Tap("Scene_NickName", "NickNameController", "OnClickOK", "Alice");
-			Game.Tap("Scene_NickName", "PopUpWindowYesNo", "DidTapYes");
-			Assert.True(Host.RunUntilScene("Scene_MainQuest"));
-			Assert.Equal("00800000", TalroraApp.SharedInstance.SceneManager.sceneOptions["Path"]);
-			Assert.True(Host.RunUntilScene("Scene_GameMain"));
+			Game.NewPlayer("Alice", tutorial: 0);
 			Assert.Equal(1, Game.Player.Tutorial);
 			Game.Tap("Scene_GameMain", "TutorialCompletion", "OnMessage");   // TUTORIAL_000 read
-			Host.Run(() => TutorialCompletion.unlockButtonID == TutorialCompletion.ButtonID.MapWaitFlower, 300);
-			Assert.True(TutorialCompletion.UnlockButton(TutorialCompletion.ButtonID.MapWaitFlower));
+			Assert.True(Host.Run(() => TutorialCompletion.unlockButtonID == TutorialCompletion.ButtonID.MapWaitFlower, 300));
 			Assert.False(TutorialCompletion.UnlockButton(TutorialCompletion.ButtonID.Market));
+			var planter = Map.GetMapObjectFromID(0x110000)[0].gameObject;
+			planter.SendMessage("SelectObject");
+			Game.Frames();
+			var seed = Game.Find<SubWindowSowing>().GetComponentsInChildren<SubWindowSowingItem>().Single(r => r.itemID == 0x200000);
+			seed.SendMessage("OnPress", true);
+			seed.SendMessage("OnPress", false);
+			MCSystem.ServerTimeGap += 31;   // the flower blooms
+			Assert.True(Host.Run(() => TutorialCompletion.unlockButtonID == TutorialCompletion.ButtonID.MapBlowFlower, 300));
+			planter.SendMessage("SelectObject");   // the harvest levels the player up
+			Assert.True(Host.RunUntilScene("Scene_Levelup"));
+			Game.Tap("Scene_Levelup", "Levelup", "OnClickBack");
+			Assert.True(Host.Run(() => TutorialCompletion.unlockButtonID == TutorialCompletion.ButtonID.Market, 600));
+			Game.Tap("Scene_GameMain", "MainMenuController", "OnClickMarket");   // the stall
+			Game.Frames();
+			Market.GetItemObjectFromID(0x120000).SendMessage("SelectItem");
+			Game.Frames();
+			Game.Find<PutMenuController>().SendMessage("OnClickDecide");
+			foreach (string key in new[] { "TUTORIAL_005", "TUTORIAL_008", "TUTORIAL_009", "TUTORIAL_010", "TUTORIAL_011" })
+			{
+				Assert.True(Host.Run(() => TutorialCompletion.instance?.GetComponentsInChildren<UISysFontLabel>().Any(l => l.Text == key) == true, 600), key);
+				Game.Tap("Scene_GameMain", "TutorialCompletion", "OnMessage");
+			}
+			Assert.True(Host.Run(() => TutorialCompletion.instance == null, 600));
+			Assert.Equal(7, Game.Player.Tutorial);
+			Assert.True(TutorialCompletion.UnlockButton(TutorialCompletion.ButtonID.Market));
 		}
 
 		[Fact]

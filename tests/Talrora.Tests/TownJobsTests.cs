@@ -354,13 +354,12 @@ namespace Talrora.Tests
 			Later(31);
 			Assert.Equal(MapObjectPutList.State.BlowFlower, Planted.state);
 			Send(Planted, "SelectObject");
-			var req = Sent("harvest_flower");
-			Assert.Equal(Seed.ToString(), req["seed_id"]);
 			Assert.Equal(MapObjectPutList.State.WaitFlower, Planted.state);
-			Assert.Equal(1020u, GameDataManager.PlayerInfo.money);
-			Assert.Equal(3u, GameDataManager.TownInfo.experience);
-			Assert.Equal(1020, Game.Player.Money);
-			Assert.Equal(3, Game.Player.Exp);
+			Assert.Equal(50u, GameDataManager.TownInfo.experience);
+			Assert.Equal(Seed.ToString(), Sent("harvest_flower")["seed_id"]);
+			Assert.True(Host.RunUntilScene("Scene_Levelup"));   // 50 exp: level 2, 200 coins
+			Sent("lvup_town");
+			Assert.Equal((1220u, 1220L, 50L), (GameDataManager.PlayerInfo.money, Game.Player.Money, Game.Player.Exp));
 			Assert.Equal(2, Game.Player.Placed.Single(o => o.Id == Planter).Status);
 		}
 
