@@ -110,6 +110,7 @@ namespace GameServer
 					var placed = new[] { "tm_house_info", "tm_object_info", "tm_planter_info", "tm_puzzle_info", "tm_shop_info" }.SelectMany(Ids).ToList();
 					names = new[] { "bg00", "bg01", "bg02", "Thm_Building_Atlas", "Thm_Gardening_Atlas", "Thm_RoofDeco_Atlas", "0011tane", "0011me", "0011kare", "bld00" }
 						.Concat(placed.SelectMany(i => new[] { i.ToString("X8"), i.ToString("X8") + "_R", (i & 0xFFFFFFF0).ToString("X8") + "_0" }))
+						// 0x151001: the default roof of house 0x140001 (MapObject.GetRoofDefaultID)
 						.Concat(Ids("tm_decoration_info").Concat(new long[] { 0x151001 }).Select(i => (i & 0xFFFF0FFF).ToString("X8")))
 						.Concat(Ids("tm_seed_info").Select(i => i.ToString("X8")));
 					break;

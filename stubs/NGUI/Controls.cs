@@ -17,12 +17,9 @@ public class UIButtonMessage : MonoBehaviour
 
 public class UICheckbox : MonoBehaviour
 {
-	public delegate void OnStateChange(bool state);
-
 	public bool startsChecked = true;
 	public GameObject eventReceiver;
 	public string functionName = "OnActivate";
-	public OnStateChange onStateChange;
 
 	bool mChecked = true;
 	bool mStarted;
@@ -36,7 +33,6 @@ public class UICheckbox : MonoBehaviour
 			if (!mStarted) { startsChecked = mChecked = value; return; }
 			if (mChecked == value) return;
 			mChecked = value;
-			if (onStateChange != null) onStateChange(value);
 			if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
 				eventReceiver.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
 		}

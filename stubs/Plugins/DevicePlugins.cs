@@ -1,34 +1,15 @@
-// Stand-ins for the device plugins: key chain (a small file store), GCM push (no registration id), photo album,
+// Stand-ins for the device plugins: key chain (holds no item), GCM push (no registration id), photo album,
 // network reachability (always reachable), and the ad SDKs GREE Ads Reward and AppDriver (calls recorded only).
-using System;
-using System.IO;
 
-// Values live in "<path given to Init>/items.txt", UTF-8, one item a line: Uri.EscapeDataString(key) TAB
-// Uri.EscapeDataString(value), stored plainly. The DES / preference key strings are kept as opaque inputs.
 public static class KeyChainBinding
 {
-	static string folder;
-
 	public static void Init(string path, string desKey, string preferenceKey)
 	{
 		PluginCalls.Record("KeyChainBinding.Init", path);
-		folder = path;
 	}
 
-	// null when the item (or the store) is missing.
-	public static string GetItem(string key)
-	{
-		if (folder == null) return null;
-		var file = Path.Combine(folder, "items.txt");
-		if (!File.Exists(file)) return null;
-		foreach (var line in File.ReadAllLines(file))
-		{
-			int tab = line.IndexOf('\t');
-			if (tab > 0 && Uri.UnescapeDataString(line.Substring(0, tab)) == key)
-				return Uri.UnescapeDataString(line.Substring(tab + 1));
-		}
-		return null;
-	}
+	// The code never stores an item, so the key chain holds none.
+	public static string GetItem(string key) => null;
 }
 
 public static class GCMManager

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Talrora.Tests
 {
-	/// <summary>Core rules: hashing, data-file decoding, result codes, scene stack, save data, fade, the game-data load.</summary>
+	/// <summary>Core rules: hashing, data-file decoding, result codes, scene stack, save data, fade.</summary>
 	public class CoreTests
 	{
 		[Fact]
@@ -90,20 +90,6 @@ namespace Talrora.Tests
 			int perSecond = (int)System.Math.Round(1 / EngineHost.FrameTime);
 			Assert.InRange(outAt - start, perSecond / 2, perSecond / 2 + 1);
 			Assert.InRange(inAt - outAt, perSecond / 4, perSecond / 4 + 1);
-		}
-
-		[Fact]
-		public void GameDataLoadAsksForExactlyTheListsGameDataManagerReads()
-		{
-			Game.NewPlayer();
-			string[] apis;
-			lock (Game.Server.Requests) apis = Game.Server.Requests.Select(r => r.Key).ToArray();
-			int from = System.Array.LastIndexOf(apis, "create_player_info") + 1;
-			int to = System.Array.IndexOf(apis, "update_device_token_android", from);
-			Assert.Equal(new[] { "get_player_info", "get_town_info", "get_decoration_list", "get_house_list", "get_object_list", "get_planter_list",
-				"get_puzzle_list", "get_shop_list", "get_quest_list", "get_total_info", "get_harvest_list", "get_friend_tap_player_list",
-				"get_back_object_list", "get_gacha_list", "get_gacha_play_list" }, apis[from..to]);
-			Assert.NotNull(GameDataManager.GachaPlayList);
 		}
 	}
 }

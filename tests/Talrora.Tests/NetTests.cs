@@ -161,7 +161,7 @@ namespace Talrora.Tests
 			Assert.True(Host.RunUntilScene("Scene_Title"));
 			Assert.Equal(ServerResultCode.ERROR_MEM_SESSION_ID, req.Response.ResultCode);
 		}
-	
+
 		[Fact]
 		public void RequestWithoutAnApiHostShowsTheConnectionErrorAndRestartsFromBoot()
 		{

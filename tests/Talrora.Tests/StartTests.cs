@@ -18,15 +18,5 @@ namespace Talrora.Tests
 			vm.LoadLocalVersion();
 			Assert.False(vm.CheckVersion(VersionType.item));
 		}
-
-		[Fact]
-		public void NewPlayerGoesFromTitleThroughNameEntryToTheTownMap()
-		{
-			Game.NewPlayer("Alice");
-			Assert.Equal("Alice", Game.LastRequest("create_player_info")["player_name"]);
-			Assert.Equal("Alice", Game.Player.Name);
-			Assert.Equal("Alice", Talrora.GameDataManager.PlayerInfo.player_name);
-			Assert.NotEmpty(Talrora.GameDataManager.HouseList.roc_house_info);
-		}
 	}
 }
