@@ -2,6 +2,8 @@
 // resident objects, runs frames and delivers taps. The tests drive the program through it too.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -11,6 +13,12 @@ namespace Example
 	public static class Host
 	{
 		public static Action<string> Print = Console.WriteLine;
+
+		/// <summary>The version-file host that the code names (VersionManager.VersionUrl); its requests go to <see cref="Server"/>.</summary>
+		public const string VersionHost = "app.game.example";
+		/// <summary>Settings: the game-server stand-in's base address (TALRORA_SERVER) and the data folder (TALRORA_DATA).</summary>
+		public static string Server = Env("TALRORA_SERVER") ?? "http://127.0.0.1:8765", DataFolder = Env("TALRORA_DATA") ?? Path.Combine(Path.GetTempPath(), "talrora-data");
+		static string Env(string name) { string v = Environment.GetEnvironmentVariable(name); return string.IsNullOrEmpty(v) ? null : v; }
 
 		/// <summary>Each scene name, its root objects (named as the code finds them) and their scripts.</summary>
 		static readonly Dictionary<string, string[][]> Scenes = new Dictionary<string, string[][]> {
@@ -22,8 +30,8 @@ namespace Example
 			{ "Scene_LoadingGameData", new[] { new[] { "Loading_GameData", "RequestHelper", "Loading_GameData" } } },
 			{ "Scene_News", new[] { new[] { "Scene_News", "Scene_News" } } },
 			{ "Scene_GameMain", new[] {
-				new[] { "Camera (Default)", "Camera" },
-				new[] { "Camera (Game)", "Camera", "CameraController", "TouchWorld" },
+				new[] { "Camera (Default)", "Camera", "UICamera" },
+				new[] { "Camera (Game)", "Camera", "UICamera", "CameraController", "TouchWorld" },
 				new[] { "SimpleWorldSelect", "SimpleWorldSelect" },
 				new[] { "Scene_GameMain", "Map", "CharaManager", "BallonManager", "GameMainManager", "worldSelectPrefab=WorldSelect" },
 				new[] { "Menus", "MainMenuController", "Cockpit", "PlayerInfoController",
@@ -34,26 +42,31 @@ namespace Example
 					"PresentReceivePrefab=PresentGet", "LoginBonusPrefab=LoginBonus", "tutorialPrefab=TutorialCompletion" },
 				new[] { "Effect", "Effect" } } },
 			{ "Scene_Levelup", new[] { new[] { "Levelup", "Levelup" } } },
-			{ "Scene_Gacha", new[] { new[] { "Gacha", "Gacha" } } },
+			{ "Scene_Gacha", new[] { new[] { "Gacha", "Gacha", "ChangeInput", "ChangeInput.EnableInput@0.5" } } },
 			{ "Scene_Quest", new[] { new[] { "Quest", "Quest" } } },
-			{ "Scene_MainQuest", new[] { new[] { "Camera (Default)", "Camera" }, new[] { "MainQuest", "MainQuest" } } },
-			{ "Scene_FriendList", new[] { new[] { "FriendList_ScrollView", "ScrollViewController" }, new[] { "FriendList", "FriendList" } } },
+			{ "Scene_MainQuest", new[] { new[] { "Camera (Default)", "Camera", "UICamera" }, new[] { "MainQuest", "MainQuest" } } },
+			{ "Scene_FriendList", new[] { new[] { "FriendList_ScrollView", "ScrollViewController" }, new[] { "FriendList", "FriendList", "friendHistoryPrefab=FriendHistory" } } },
 			{ "Scene_FriendInvitation", new[] { new[] { "FriendInvitation", "FriendInvitation" } } },
 			{ "Scene_LoadingFriendGameData", new[] { new[] { "Loading_FriendGameData", "Loading_FriendGameData" } } },
 			{ "Scene_FriendTown", new[] {
-				new[] { "Camera (Game)", "Camera", "CameraController", "TouchWorld" },
+				new[] { "Camera (Game)", "Camera", "UICamera", "CameraController", "TouchWorld" },
 				new[] { "SimpleWorldSelect", "SimpleWorldSelect" },
 				new[] { "Map", "Map", "FriendWatering", "BallonManager" },
 				new[] { "Scene_FriendTown", "FriendTown", "friendPresentPrefab=FriendSendPresent" } } },
-			{ "Scene_Airship", new[] { new[] { "Camera (Game)", "Camera" }, new[] { "Airship", "Airship", "AirshipUI", "AirshipChara" } } },
+			{ "Scene_Airship", new[] { new[] { "Camera (Game)", "Camera", "UICamera" }, new[] { "Airship", "Airship", "AirshipUI", "AirshipChara" } } },
 			{ "Scene_ReLogin", new[] { new[] { "ReLogin", "ReLogin" } } },
 		};
+
+		/// <summary>The scene's layer of root objects not on the default layer (0).</summary>
+		static readonly Dictionary<string, int> Layers = new Dictionary<string, int> { { "Camera (Game)", 9 } };
 
 		static readonly Assembly Game = typeof(TalroraApp).Assembly, Stubs = typeof(Camera).Assembly;
 
 		/// <summary>Resets the engine, creates the resident objects and loads Scene_Boot.</summary>
 		public static void Start()
 		{
+			EngineHost.DataFolder = DataFolder;
+			EngineHost.Addresses[VersionHost] = Server;
 			EngineHost.Reset();
 			EngineHost.SceneLoader = LoadScene;
 			EngineHost.Trace = s => Print(s);
@@ -72,13 +85,15 @@ namespace Example
 
 		/// <summary>
 		/// A root object: its name, then its scripts; "field=Script" gives a script's prefab field a
-		/// prefab that carries that script, as the scene file would.
+		/// prefab that carries that script, as the scene file would; "Script.Method@seconds" is an event of the
+		/// scene's animation that calls that script's method at that time.
 		/// </summary>
 		static GameObject Build(params string[] root)
 		{
 			var go = GameObject.CreatePlaceholder(root[0]);
+			go.layer = Layers.GetValueOrDefault(root[0]);
 			go.SetActive(false);
-			var scripts = root.Skip(1).Where(s => !s.Contains('=')).Select(s => go.AddComponent(TypeOf(s))).ToList();
+			var scripts = root.Skip(1).Where(s => !s.Contains('=') && !s.Contains('@')).Select(s => go.AddComponent(TypeOf(s))).ToList();
 			foreach (var prefabField in root.Where(s => s.Contains('=')))
 			{
 				string[] part = prefabField.Split('=');
@@ -87,6 +102,8 @@ namespace Example
 				var script = scripts.First(c => c.GetType().GetField(part[0]) != null);
 				script.GetType().GetField(part[0]).SetValue(script, prefab);
 			}
+			foreach (string[] ev in root.Where(s => s.Contains('@')).Select(s => s.Split('.', '@')))
+				((MonoBehaviour)scripts.First(c => c.GetType().Name == ev[0])).Invoke(ev[1], float.Parse(ev[2], CultureInfo.InvariantCulture));
 			go.SetActive(true);
 			return go;
 		}
@@ -96,7 +113,8 @@ namespace Example
 		/// <summary>
 		/// Runs frames until <paramref name="target"/> (an object name or a script type) is there in
 		/// <paramref name="scene"/>, then calls its handler as a button would. A value goes into the
-		/// script's first text input field first.
+		/// script's first text input field first. A tap waits for the program to allow input; it is not
+		/// delivered (false) when the target never comes, input stays locked or the script has no text input.
 		/// </summary>
 		public static bool Tap(string scene, string target, string handler, string value = null, int maxFrames = 3000)
 		{
@@ -107,14 +125,23 @@ namespace Example
 				return false;
 			}
 			Run(() => false, 30);
+			if (!Run(() => UICamera.allowInput, maxFrames))
+			{
+				Print("tap: input stays locked in " + scene + ", " + target + "." + handler + " not delivered");
+				return false;
+			}
 			if (value != null)
 			{
 				var input = found.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)
 					.FirstOrDefault(f => f.FieldType == typeof(UISysFontInput));
+				if (input == null)
+				{
+					Print("tap: " + target + " has no text input for \"" + value + "\"");
+					return false;
+				}
 				((UISysFontInput)input.GetValue(found)).text = value;
 			}
 			Print("tap: " + scene + " " + target + "." + handler + (value != null ? " \"" + value + "\"" : ""));
-			UICamera.allowInput = true;
 			found.gameObject.SendMessage(handler, found.gameObject, SendMessageOptions.DontRequireReceiver);
 			return true;
 		}

@@ -9,6 +9,11 @@ namespace Example
 	{
 		public static int Main(string[] args)
 		{
+			if (Array.Exists(args, a => a.Split('/', 3).Length < 3))
+			{
+				Console.WriteLine("usage: Example [scene/target/handler[=value] ...]   (see README.md)");
+				return 1;
+			}
 			Host.Start();
 			foreach (string arg in args)
 			{

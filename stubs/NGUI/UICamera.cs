@@ -31,7 +31,7 @@ public class UICamera : MonoBehaviour
 
 	void OnDestroy() { mList.Remove(this); }
 
-	// The UI camera on the given layer; a scene built without one gets a plain one made on first ask.
+	// The UI camera on the given layer; null when the scene holds none.
 	public static UICamera FindCameraForLayer(int layer)
 	{
 		for (int i = 0; i < mList.Count; ++i)
@@ -39,8 +39,6 @@ public class UICamera : MonoBehaviour
 			UICamera c = mList[i];
 			if (c != null && c.gameObject.layer == layer) return c;
 		}
-		GameObject go = new GameObject("UICamera " + layer);
-		go.layer = layer;
-		return go.AddComponent<UICamera>();
+		return null;
 	}
 }

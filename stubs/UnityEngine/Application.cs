@@ -17,13 +17,8 @@ namespace UnityEngine
 		public static void LoadLevel(string name) => Engine.loads.Add((name, false));
 		public static void LoadLevelAdditive(string name) => Engine.loads.Add((name, true));
 
-		public static void OpenURL(string url) => Tell("OpenURL " + url);
-		public static void Quit() => Tell("Quit");
-		static void Tell(string what)
-		{
-			Console.WriteLine("[Application] " + what);
-			EngineHost.Note(what);
-		}
+		public static void OpenURL(string url) => EngineHost.Note("OpenURL " + url);
+		public static void Quit() => EngineHost.Note("Quit");
 
 		// As on a device, a bare file name is written under persistentDataPath; the picture is a blank PNG.
 		public static void CaptureScreenshot(string filename)

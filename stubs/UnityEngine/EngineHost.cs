@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 
 namespace UnityEngine
@@ -12,7 +11,6 @@ namespace UnityEngine
 		public static Action<string> SceneLoader;
 		public static float FrameTime = 1f / 30f;
 		public static Action<string> Trace;
-		const string VersionHost = "app.game.example";
 
 		public static void RunFrame() => Engine.RunFrame();
 		public static void RunFrames(int n) { for (int i = 0; i < n; i++) Engine.RunFrame(); }
@@ -31,24 +29,16 @@ namespace UnityEngine
 		// What the engine sends every live script on an application event, e.g. ("OnApplicationPause", false) on resume.
 		public static void SendToAll(string message, object arg) { foreach (MonoBehaviour b in Engine.LiveBehaviours()) Engine.Send(b, message, arg); }
 
-		static string dataFolder, serverAddress;
-		public static string DataFolder
-		{
-			get => dataFolder ??= Env("TALRORA_DATA") ?? Path.Combine(Path.GetTempPath(), "talrora-data");
-			set => dataFolder = value;
-		}
-		public static string ServerAddress
-		{
-			get => serverAddress ??= Env("TALRORA_SERVER") ?? "http://127.0.0.1:8765";
-			set => serverAddress = value;
-		}
-		static string Env(string name) { string v = Environment.GetEnvironmentVariable(name); return string.IsNullOrEmpty(v) ? null : v; }
+		/// <summary>The data folder (caches, PlayerPrefs, key chain, save data); the host sets it.</summary>
+		public static string DataFolder;
+		/// <summary>Host name -> base address, set by the host: a URL for such a host goes to that address instead.</summary>
+		public static readonly Dictionary<string, string> Addresses = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
-		// The version-file host goes to ServerAddress; loopback passes; anything else is refused (null).
+		// A mapped host goes to its base address; loopback passes; anything else is refused (null).
 		public static string MapUrl(string url)
 		{
 			if (url == null || !Uri.TryCreate(url, UriKind.Absolute, out Uri u) || (u.Scheme != "http" && u.Scheme != "https")) return null;
-			if (string.Equals(u.Host, VersionHost, StringComparison.OrdinalIgnoreCase)) return ServerAddress.TrimEnd('/') + u.PathAndQuery;
+			if (Addresses.TryGetValue(u.Host, out string to)) return to.TrimEnd('/') + u.PathAndQuery;
 			return u.IsLoopback ? url : null;
 		}
 

@@ -6,6 +6,8 @@
 //   project declares (not the stand-ins' own fields) are filled: GameObject -> placeholder child named after the field; Component type ->
 //   an active scene instance of the project's own script type if one exists, else a placeholder child with that component; other assets
 //   (Texture2D, AudioClip, TextAsset ...) -> a new blank one; arrays -> 16 elements (64 for plain assets). Children made this way are one level deeper.
+// - At any depth, a component added to a placeholder gets what the engine gives its other null public serialisable fields:
+//   strings "", arrays of other element types empty.
 // - Resources.Load / AssetBundle give placeholder assets: objects outside the scene (no Awake/Update) until instantiated.
 using System;
 using System.Collections.Generic;
@@ -185,13 +187,15 @@ namespace UnityEngine
 		internal static void Fill(Component c)
 		{
 			GameObject go = c.gameObject;
-			if (go.placeholderDepth >= 2) return;
 			for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
 				{
 					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(c) != null) continue;
 					Type ft = f.FieldType, et = ft.IsArray ? ft.GetElementType() : null;
-					if (et != null && typeof(Object).IsAssignableFrom(et))
+					if (ft == typeof(string)) f.SetValue(c, "");
+					else if (et != null && !typeof(Object).IsAssignableFrom(et)) f.SetValue(c, Array.CreateInstance(et, 0));
+					else if (go.placeholderDepth >= 2) continue;
+					else if (et != null)
 					{
 						bool plain = et != typeof(GameObject) && et != typeof(Object) && !typeof(Component).IsAssignableFrom(et);
 						var a = Array.CreateInstance(et, plain ? AssetArrayLength : ObjectArrayLength);

@@ -119,18 +119,23 @@ namespace UnityEngine
 
 	// No Java VM: constructors succeed and calls do nothing but are recorded in PluginCalls ("Java <class>.<method>(args)");
 	// results are default values, except that an AndroidJavaObject result is an empty object (so chained calls reach the
-	// same answer instead of failing).
+	// same answer instead of failing) and a static getInstance gives the class's own. The billing plugin's calls are answered
+	// by its stand-in (stubs/Plugins/Billing.cs).
 	public class AndroidJavaObject : IDisposable
 	{
 		readonly string className;
 		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
-		public void Call(string methodName, params object[] args) => PluginCalls.Record("Java " + className + "." + methodName, args);
+		public void Call(string methodName, params object[] args)
+		{
+			PluginCalls.Record("Java " + className + "." + methodName, args);
+			if (className == InAppBilling.JavaClass) InAppBilling.Call(methodName, args);
+		}
 		public T Call<T>(string methodName, params object[] args) { Call(methodName, args); return Intent(methodName) is object o ? (T)o : Result<T>(); }
 		// The launch intent answers EngineHost.LaunchUrl as a VIEW action and its data.
 		object Intent(string methodName) => EngineHost.LaunchUrl == null ? null : methodName == "getAction" ? "android.intent.action.VIEW"
 			: methodName == "getData" ? new AndroidJavaObject("android.net.Uri") : methodName == "toString" && className == "android.net.Uri" ? EngineHost.LaunchUrl : null;
 		public void CallStatic(string methodName, params object[] args) => Call(methodName, args);
-		public T CallStatic<T>(string methodName, params object[] args) { Call(methodName, args); return Result<T>(); }
+		public T CallStatic<T>(string methodName, params object[] args) { Call(methodName, args); return methodName == "getInstance" ? (T)(object)new AndroidJavaObject(className) : Result<T>(); }
 		public T GetStatic<T>(string fieldName) => Result<T>();
 		public void Dispose() { }
 		static T Result<T>() => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("") : default;

@@ -109,7 +109,7 @@ namespace Talrora.Tests
 		/// <summary>The app starts again on the same device and the player taps Start: his data is loaded anew.</summary>
 		static void Restart()
 		{
-			Host.Start();
+			Game.Start();
 			Assert.True(Host.RunUntilScene("Scene_Title"));
 			Game.Tap("Scene_Title", "Title", "OnClickStart");
 			Game.ToTownMap();
@@ -443,6 +443,9 @@ namespace Talrora.Tests
 			Game.Tap("Scene_GameMain", "FriendHistory", "OnClickBack");
 			Game.Frames(30);
 			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(FriendHistory)));
+			Game.Tap("Scene_GameMain", "MainMenuController", "OnClickFriendList");
+			Game.Tap("Scene_FriendList", "FriendList", "OnClickFriendHistory");   // its History button opens it on demand
+			Assert.NotNull(Game.Find<FriendHistory>());
 		}
 
 		[Fact]

@@ -37,11 +37,18 @@ namespace Talrora.Tests
 		public static void Boot(string until = "Scene_Title", int tutorial = 7)
 		{
 			Server.NewPlayerTutorial = tutorial;
-			EngineHost.ServerAddress = Server.BaseAddress;
-			EngineHost.DataFolder = Path.Combine(Path.GetTempPath(), "talrora-tests", Guid.NewGuid().ToString("N"));
+			Host.Server = Server.BaseAddress;
+			Host.DataFolder = Path.Combine(Path.GetTempPath(), "talrora-tests", Guid.NewGuid().ToString("N"));
 			Host.Print = s => { };
-			Host.Start();
+			Start();
 			Assert.True(Host.RunUntilScene(until), "did not reach " + until + ", stopped in " + Application.loadedLevelName);
+		}
+
+		/// <summary>Starts the app anew, with the billing receiver that IABReceiver's static constructor makes once in each new process.</summary>
+		public static void Start()
+		{
+			Host.Start();
+			if (GameObject.Find("IABReceiver") == null) new GameObject("IABReceiver").AddComponent<IABReceiver>();
 		}
 
 		/// <summary>A new player, from the title through name entry to the town map.</summary>

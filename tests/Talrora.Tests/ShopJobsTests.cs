@@ -13,7 +13,7 @@ namespace Talrora.Tests
 	/// <summary>Coins, tickets, gacha, quests, level-up, login bonus, presents, review and notifications (J20-J30, J41, J42).</summary>
 	public class ShopJobsTests
 	{
-		const string Notifier = "Java jp.co.meldavel.localnotificationplugin.LocalNotificationPlugin.";
+		const string Notifier = "Java jp.co.meldavel.localnotificationplugin.LocalNotificationPlugin.", Billing = "Java jp.co.nowpro.inappbillingplugin.InAppBillingPlugin.";
 		readonly List<string> trace = new List<string>();
 
 		public ShopJobsTests()
@@ -51,7 +51,7 @@ namespace Talrora.Tests
 		/// <summary>Starts the app again on the same device and logs in.</summary>
 		static void Relogin()
 		{
-			Host.Start();
+			Game.Start();
 			Game.Tap("Scene_Title", "Title", "OnClickStart");
 			Game.ToTownMap();
 		}
@@ -59,12 +59,10 @@ namespace Talrora.Tests
 		static GameServer.Present FriendPresent(GameServer.Player p, int money = 0, int exp = 0) => new GameServer.Present
 			{ Index = p.NextPresent++, Type = 5, From = Game.Server.Friend.Id, FromName = "Friend", Money = money, Exp = exp, Time = GameServer.Server.Now };
 
-		/// <summary>A message from the billing plugin to its receiver object, as the Java side sends it.</summary>
+		/// <summary>A message to the billing receiver object, as the Java side sends it: this test's own, not the stand-in's.</summary>
 		static void FromStore(string message, string json)
 		{
-			var go = GameObject.Find("IABReceiver") ?? new GameObject("IABReceiver");
-			if (go.GetComponent<IABReceiver>() == null) go.AddComponent<IABReceiver>();
-			go.SendMessage(message, json);
+			GameObject.Find("IABReceiver").SendMessage(message, json);
 			Game.Frames(10);
 		}
 
@@ -80,10 +78,10 @@ namespace Talrora.Tests
 			return Market.instance;
 		}
 
-		/// <summary>The market's ticket tab with the store's billing available; the list comes from the server.</summary>
+		/// <summary>The market's ticket tab (the billing stand-in supports billing); the list comes from the server.</summary>
 		static MarketItemPurchase[] TicketTab()
 		{
-			FromStore("billingSupported", "true");
+			lock (Game.Server.Requests) Game.Server.Requests.Clear();
 			OpenMarket(Market.SelectTabTicket);
 			Assert.True(Host.Run(() => Game.LastRequest("get_android_shop_list") != null, 300));
 			Game.Frames();
@@ -133,31 +131,26 @@ namespace Talrora.Tests
 		public void J21_TicketPurchaseShowsTheProductsEndsUnpaidAndAddsTicketsOnlyWhenTheStorePays()
 		{
 			Game.NewPlayer();
-			try
-			{
-				var items = TicketTab();
-				Assert.Equal(new uint[] { 10, 55 }, items.Select(i => i.TicketNum));
-				items[0].SendMessage("SelectItem");
-				Assert.Equal(0x900000.ToString(), Sent("android_payment_start")["item_template_id"]);
-				string receipt = Game.Player.Receipts.Keys.Single();
-				Assert.Equal(new[] { "Java .purchaseProduct(ticket_010, " + receipt + ")" }, Calls("Java .purchase"));
-				FromStore("purchaseFailed", "{\"response\":-1005}");   // the store did not take payment
-				Assert.True(UICamera.allowInput);
-				Assert.Null(Game.LastRequest("android_payment_end"));
-				Assert.Equal((10u, 10L), (GameDataManager.PlayerInfo.total_ticket, Game.Player.Tickets));
+			var items = TicketTab();
+			Assert.Equal(new uint[] { 10, 55 }, items.Select(i => i.TicketNum));
+			items[0].SendMessage("SelectItem");
+			Assert.Equal(0x900000.ToString(), Sent("android_payment_start")["item_template_id"]);
+			string receipt = Game.Player.Receipts.Keys.Single();
+			Assert.Equal(new[] { Billing + "purchaseProduct(ticket_010, " + receipt + ")" }, Calls(Billing + "purchase"));
+			Assert.True(UICamera.allowInput);   // the buyer cancelled in the store
+			Assert.Null(Game.LastRequest("android_payment_end"));
+			Assert.Equal((10u, 10L), (GameDataManager.PlayerInfo.total_ticket, Game.Player.Tickets));
 
-				items[0].SendMessage("SelectItem");
-				Sent("android_payment_start");
-				receipt = Game.Player.Receipts.Keys.Last();
-				FromStore("purchaseSucceeded", Purchase("ticket_010", receipt));   // this test's own call makes the store pay
-				var end = Sent("android_payment_end");
-				Assert.Equal(("ticket_010", receipt), (end["productId"], end["talrora_receipt_id"]));
-				Assert.Contains("Java .consumeProduct(ticket_010)", PluginCalls.Calls);
-				FromStore("consumePurchaseSucceeded", Purchase("ticket_010", receipt));
-				Assert.Equal("MARKET_010", Host.LastPopUp);
-				Assert.Equal((20u, 20L), (GameDataManager.PlayerInfo.total_ticket, Game.Player.Tickets));
-			}
-			finally { FromStore("billingSupported", "false"); }
+			items[0].SendMessage("SelectItem");
+			Sent("android_payment_start");
+			receipt = Game.Player.Receipts.Keys.Last();
+			FromStore("purchaseSucceeded", Purchase("ticket_010", receipt));   // this test's own call makes the store pay
+			var end = Sent("android_payment_end");
+			Assert.Equal(("ticket_010", receipt), (end["productId"], end["talrora_receipt_id"]));
+			Assert.Contains(Billing + "consumeProduct(ticket_010)", PluginCalls.Calls);
+			FromStore("consumePurchaseSucceeded", Purchase("ticket_010", receipt));
+			Assert.Equal("MARKET_010", Host.LastPopUp);
+			Assert.Equal((20u, 20L), (GameDataManager.PlayerInfo.total_ticket, Game.Player.Tickets));
 		}
 
 		[Fact]
@@ -165,14 +158,10 @@ namespace Talrora.Tests
 		{
 			NewPlayer(p => p.RewardFlag = 1);
 			string wall = "AppDriverManager.OpenWebWindow(" + ClientDefine.AppDriverMediaId + ", " + Game.Player.Id + ")";
-			try
-			{
-				var reward = TicketTab()[0];
-				Assert.True(reward.IsRewardItem);
-				reward.SendMessage("SelectItemReward");
-				Assert.Equal(new[] { wall }, Calls("AppDriverManager.OpenWebWindow"));
-			}
-			finally { FromStore("billingSupported", "false"); }
+			var reward = TicketTab()[0];
+			Assert.True(reward.IsRewardItem);
+			reward.SendMessage("SelectItemReward");
+			Assert.Equal(new[] { wall }, Calls("AppDriverManager.OpenWebWindow"));
 			Game.Find<Market>().SendMessage("ButtonReturn");
 			Game.Frames();
 			OpenPresentBox();
@@ -391,8 +380,7 @@ namespace Talrora.Tests
 			Assert.Equal("MARKET_005", Host.LastPopUp);
 			Yes();
 			Game.Frames();
-			Assert.Equal("MARKET_007", Host.LastPopUp);   // sent to the ticket tab: billing not available
-			Ok();
+			Assert.Equal(10u, Market.itemObject[0].GetComponent<MarketItemPurchase>().TicketNum);   // sent to the ticket tab
 			GameDataManager.PlayerInfo.money = 99999000;
 			Market.SelectTabCoin();
 			Game.Frames();
@@ -406,23 +394,19 @@ namespace Talrora.Tests
 		public void BillingFailuresReleaseTheScreenAndOnlyAnErrorShowsAPopUp()
 		{
 			Game.NewPlayer();
-			try
-			{
-				var items = TicketTab();
-				items[1].SendMessage("SelectItem");
-				Sent("android_payment_start");
-				Assert.False(UICamera.allowInput);
-				FromStore("purchaseFailed", "{\"response\":6}");
-				Assert.True(UICamera.allowInput);
-				Assert.Equal("MARKET_008(6)", Host.LastPopUp);
-				Ok();
-				// A receipt the server never handed out is refused: nothing is consumed or added.
-				FromStore("purchaseSucceeded", Purchase("ticket_055", "forged"));
-				Sent("android_payment_end");
-				Assert.Empty(Calls("Java .consume"));
-				Assert.Equal((10u, 10L), (GameDataManager.PlayerInfo.total_ticket, Game.Player.Tickets));
-			}
-			finally { FromStore("billingSupported", "false"); }
+			var items = TicketTab();
+			items[1].SendMessage("SelectItem");
+			Sent("android_payment_start");
+			Assert.True(UICamera.allowInput);   // the buyer's cancel shows nothing
+			Assert.Null(Game.Find<PopUpWindowOk>());
+			FromStore("purchaseFailed", "{\"response\":6}");
+			Assert.Equal("MARKET_008(6)", Host.LastPopUp);
+			Ok();
+			// A receipt the server never handed out is refused: nothing is consumed or added.
+			FromStore("purchaseSucceeded", Purchase("ticket_055", "forged"));
+			Sent("android_payment_end");
+			Assert.Empty(Calls(Billing + "consume"));
+			Assert.Equal((10u, 10L), (GameDataManager.PlayerInfo.total_ticket, Game.Player.Tickets));
 		}
 
 		[Fact]
@@ -449,7 +433,7 @@ namespace Talrora.Tests
 			Assert.True(Host.RunUntilScene("Scene_GameMain"));
 			Assert.True(Host.Run(() => Market.instance != null, 300));
 			Game.Frames();
-			Assert.Equal("MARKET_007", Host.LastPopUp);   // the ticket tab, billing not available
+			Assert.Equal(10u, Market.itemObject[0].GetComponent<MarketItemPurchase>().TicketNum);   // the ticket tab
 			Assert.Null(Game.LastRequest("buy_gacha") ?? Game.LastRequest("payment_gacha"));
 		}
 

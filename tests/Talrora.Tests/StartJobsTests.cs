@@ -26,7 +26,7 @@ namespace Talrora.Tests
 		/// <summary>Starts the app again on the same device (data folder) and taps Start on the title.</summary>
 		void LogInAgain()
 		{
-			Host.Start();
+			Game.Start();
 			Host.Print = trace.Add;
 			Game.Tap("Scene_Title", "Title", "OnClickStart");
 		}
@@ -45,13 +45,11 @@ namespace Talrora.Tests
 		static bool Sent(string api) => Game.LastRequest(api) != null;
 
 
-		/// <summary>A message from the native side (billing plugin, system alert) to the object it names.</summary>
+		/// <summary>A message from the native side (system alert) to the object it names.</summary>
 		static void FromNative(string target, string message, string arg)
 		{
 			Game.Frames(10);
-			var go = GameObject.Find(target) ?? new GameObject(target);
-			if (target == "IABReceiver" && go.GetComponent<IABReceiver>() == null) go.AddComponent<IABReceiver>();
-			go.SendMessage(message, arg);
+			GameObject.Find(target).SendMessage(message, arg);
 			Game.Frames(10);
 		}
 
@@ -195,25 +193,19 @@ namespace Talrora.Tests
 			Game.NewPlayer("Alice");
 			PlayerPrefs.SetInt("PushNotifDisable", 1);
 			PlayerPrefs.Save();
-			FromNative("IABReceiver", "billingSupported", "true");
-			try
-			{
-				long tickets = Game.Player.Tickets;
-				LogInAgain();
-				Assert.True(Host.Run(() => StoreKitEventListener.IsInventoryProccessing, 600));
-				FromNative("IABReceiver", "queryInventorySucceeded", "[]");   // the store holds no purchase
-				Assert.True(Host.RunUntilScene("Scene_GameMain"));
-				string[] lists = { "get_player_info", "get_town_info", "get_decoration_list", "get_house_list", "get_object_list", "get_planter_list", "get_puzzle_list",
-					"get_shop_list", "get_quest_list", "get_total_info", "get_harvest_list", "get_friend_tap_player_list", "get_back_object_list", "get_gacha_list", "get_gacha_play_list" };
-				lock (Game.Server.Requests) Assert.Equal(lists, Game.Server.Requests.Select(r => r.Key).Where(lists.Contains).Take(lists.Length));
-				Assert.Equal("0", Game.LastRequest("update_device_token_android")["is_push_notification"]);
-				Assert.True(Sent("get_android_shop_list"));
-				Assert.False(Sent("android_payment_end"));
-				Assert.Equal(tickets, Game.Player.Tickets);
-				Assert.Equal(Game.Player.Placed.Count, MapObjectPutList.ToArray().Length);
-				Assert.NotNull(Talrora.GameDataManager.QuestList);
-			}
-			finally { FromNative("IABReceiver", "billingSupported", "false"); }
+			long tickets = Game.Player.Tickets;
+			LogInAgain();
+			Assert.True(Host.RunUntilScene("Scene_GameMain"));   // the billing stand-in's inventory is empty: the wait for it ends
+			string[] lists = { "get_player_info", "get_town_info", "get_decoration_list", "get_house_list", "get_object_list", "get_planter_list", "get_puzzle_list",
+				"get_shop_list", "get_quest_list", "get_total_info", "get_harvest_list", "get_friend_tap_player_list", "get_back_object_list", "get_gacha_list", "get_gacha_play_list" };
+			lock (Game.Server.Requests) Assert.Equal(lists, Game.Server.Requests.Select(r => r.Key).Where(lists.Contains).Take(lists.Length));
+			Assert.Equal("0", Game.LastRequest("update_device_token_android")["is_push_notification"]);
+			Assert.True(Sent("get_android_shop_list"));
+			Assert.Contains(PluginCalls.Calls, c => c.EndsWith(".queryInventory(System.String[])"));
+			Assert.False(Sent("android_payment_end"));
+			Assert.Equal(tickets, Game.Player.Tickets);
+			Assert.Equal(Game.Player.Placed.Count, MapObjectPutList.ToArray().Length);
+			Assert.NotNull(Talrora.GameDataManager.QuestList);
 		}
 
 		[Fact]
@@ -371,8 +363,8 @@ namespace Talrora.Tests
 		public void FailedVersionDownloadShowsTheErrorAndRetriesFromTheOtherHost()
 		{
 			Game.Boot("Scene_Loading");
-			Assert.StartsWith("CONNECTION_ERROR_003\n(", PopUpAfter(() => EngineHost.ServerAddress = "http://127.0.0.1:1"));
-			EngineHost.ServerAddress = Game.Server.BaseAddress;
+			Assert.StartsWith("CONNECTION_ERROR_003\n(", PopUpAfter(() => EngineHost.Addresses[Host.VersionHost] = "http://127.0.0.1:1"));
+			EngineHost.Addresses[Host.VersionHost] = Game.Server.BaseAddress;
 			Game.Tap("Scene_Loading", "PopUpWindowOk", "DidTap");
 			Assert.True(Host.RunUntilScene("Scene_Title"));
 			Assert.True(TalroraApp.SharedInstance.VersionManager.IsCdnError);

@@ -124,6 +124,11 @@ namespace Talrora.Tests
 			Assert.Equal("1000", header.labelMoney.Text);
 			Assert.Equal("10", header.labelTicket.Text);
 			Assert.Equal("1", header.labelLevel.Text);
+			BuildShop();
+			Later(11);
+			Sent("end_set_object");
+			Assert.True(Host.Run(() => Game.Find<CharacterObjectGuest>()?.State == CharaData.State.InShop, 300000), "no guest went into the shop");
+			Assert.True(Host.Run(() => Game.Find<CharacterObjectGuest>().State != CharaData.State.InShop, 60), "the guest stayed in the shop");
 		}
 
 		[Fact]
@@ -458,10 +463,17 @@ namespace Talrora.Tests
 		}
 
 		[Fact]
-		public void J19_TappingACharacterGivesTheTapBonus()
+		public void J19_TappingAGuestsBalloonGivesTheTapBonus()
 		{
 			Game.NewPlayer();
-			Send(Kitty(), "TouchBalloon");
+			lock (Game.Server.Players)   // seven shops selling: a guest goes from shop to shop and now and then comes out with a balloon
+				for (int i = 0; i < 7; i++) Game.Player.Placed.Add(new GameServer.Placed { Id = Shop, Pos = (80 + 4 * i) << 12 | 90, Status = 2, Start = GameServer.Server.Now, End = 86400 });
+			Game.Start();
+			Game.Tap("Scene_Title", "Title", "OnClickStart");
+			Game.ToTownMap();
+			UIButtonMessage balloon = null;
+			Assert.True(Host.Run(() => (balloon = Game.Find<CharacterObjectGuest>()?.GetComponentsInChildren<UIButtonMessage>().FirstOrDefault(b => b.functionName == "TouchBalloon")) != null, 900000), "no guest's balloon");
+			Send(balloon, "OnClick");
 			var req = Sent("character_tap_bonus");
 			var bonus = (object[])GameServer.Server.Row("tm_character_tap_bonus_info", int.Parse(req["bonus_id"]));
 			Assert.Equal(1000 + (int)bonus[3], (int)GameDataManager.PlayerInfo.money);
