@@ -1,6 +1,7 @@
 // The engine host's part: builds each scene's root objects on placeholders, creates Scene_Boot's
 // resident objects, runs frames and delivers taps. The tests drive the program through it too.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -102,10 +103,16 @@ namespace Example
 				var script = scripts.First(c => c.GetType().GetField(part[0]) != null);
 				script.GetType().GetField(part[0]).SetValue(script, prefab);
 			}
-			foreach (string[] ev in root.Where(s => s.Contains('@')).Select(s => s.Split('.', '@')))
-				((MonoBehaviour)scripts.First(c => c.GetType().Name == ev[0])).Invoke(ev[1], float.Parse(ev[2], CultureInfo.InvariantCulture));
 			go.SetActive(true);
+			foreach (string[] ev in root.Where(s => s.Contains('@')).Select(s => s.Split('.', '@')))
+				((MonoBehaviour)scripts.First(c => c.GetType().Name == ev[0])).StartCoroutine(AnimationEvent(go, ev[1], float.Parse(ev[2], CultureInfo.InvariantCulture)));
 			return go;
+		}
+
+		static IEnumerator AnimationEvent(GameObject go, string method, float seconds)
+		{
+			yield return new WaitForSeconds(seconds);
+			go.SendMessage(method);
 		}
 
 		static Type TypeOf(string script) => Game.GetType(script) ?? Stubs.GetType(script) ?? Stubs.GetType("UnityEngine." + script);

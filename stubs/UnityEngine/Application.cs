@@ -12,8 +12,7 @@ namespace UnityEngine
 
 		public static void RegisterLogCallback(LogCallback handler) => logCallback = handler;
 		public static string loadedLevelName => Engine.levelName;
-		public static int loadedLevel => Engine.levelIndex;
-		// Both take effect at the end of the frame (see EngineHost.RunFrame).
+		// Both take effect at the end of the frame (see Engine.RunFrame).
 		public static void LoadLevel(string name) => Engine.loads.Add((name, false));
 		public static void LoadLevelAdditive(string name) => Engine.loads.Add((name, true));
 
@@ -29,7 +28,6 @@ namespace UnityEngine
 		}
 
 		public static string persistentDataPath => Folder("persistent");
-		public static string temporaryCachePath => Folder("cache");
 		static string Folder(string name)
 		{
 			string path = Path.Combine(EngineHost.DataFolder, name);
@@ -50,7 +48,6 @@ namespace UnityEngine
 		public static float time => (float)Engine.time;
 		public static float deltaTime => Engine.deltaTime;
 		public static int frameCount => Engine.frame;
-		public static float realtimeSinceStartup => (float)Engine.time;
 	}
 
 	public sealed class Screen

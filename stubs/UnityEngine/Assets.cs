@@ -1,14 +1,11 @@
 // Stand-in for the Unity engine's assets (Texture2D, AudioClip, TextAsset, AnimationClip), Resources and AssetBundle: blank placeholders for missing art and prefabs.
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine
 {
 	public class Texture : Object
 	{
-		public int width { get; protected set; }
-		public int height { get; protected set; }
 	}
 
 	public sealed class Texture2D : Texture
@@ -17,8 +14,7 @@ namespace UnityEngine
 		internal static readonly byte[] BlankPng = Convert.FromHexString(
 			"89504E470D0A1A0A0000000D49484452000000010000000108060000001F15C4890000000A49444154789C63000100000500010D0A2DB40000000049454E44AE426082");
 
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		Texture2D() : this(1, 1) { }
+		Texture2D() { }
 		public byte[] EncodeToPNG() => (byte[])BlankPng.Clone();
 	}
 
@@ -33,7 +29,6 @@ namespace UnityEngine
 		public TextAsset() : this("") { }
 		public TextAsset(string text) { this.text = text ?? ""; }
 		public string text { get; }
-		public byte[] bytes => Encoding.UTF8.GetBytes(text);
 	}
 
 	public sealed class AnimationClip : Object
@@ -71,8 +66,6 @@ namespace UnityEngine
 		Object main;
 
 		public Object mainAsset => main ??= Placeholders.Asset("mainAsset");
-		public Object Load(string name) => Load(name, typeof(Object));
-		public Object Load(string name, Type type) => Resources.Placeholder(name, type);
 		public void Unload(bool unloadAllLoadedObjects)
 		{
 			if (unloadAllLoadedObjects && main is not null) main.isDestroyed = true;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Component, Behaviour, MonoBehaviour (coroutines, Invoke) and Collider/BoxCollider.
+// Stand-in for the Unity engine's Component, Behaviour, MonoBehaviour (coroutines) and Collider/BoxCollider.
 using System;
 using System.Collections;
 
@@ -10,7 +10,6 @@ namespace UnityEngine
 		public GameObject gameObject => go;
 		public Transform transform => go?.transform;
 		public override string name { get => go?.name; set { if (go is not null) go.name = value; } }
-		public string tag { get => go.tag; set => go.tag = value; }
 		public bool active { get => go.active; set => go.active = value; }
 		public Animation animation => go.animation;
 		public Collider collider => go.collider;
@@ -23,7 +22,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component => go.GetComponentsInChildren<T>(includeInactive);
 		public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, null, options);
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(methodName, value, options);
 
 		internal virtual void OnCloned() { }
 	}
@@ -57,15 +55,6 @@ namespace UnityEngine
 		}
 		public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, methodName);
 		public void StopAllCoroutines() => Engine.StopCoroutines(this, null);
-
-		public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, due = Engine.time + time, rate = -1 });
-		public void InvokeRepeating(string methodName, float time, float repeatRate) =>
-			Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, due = Engine.time + time, rate = repeatRate });
-		public void CancelInvoke() => Engine.invokes.RemoveAll(i => ReferenceEquals(i.owner, this));
-		public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName);
-		public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => ReferenceEquals(i.owner, this) && i.method == methodName);
-
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class Collider : Component

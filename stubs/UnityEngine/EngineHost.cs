@@ -12,7 +12,6 @@ namespace UnityEngine
 		public static float FrameTime = 1f / 30f;
 		public static Action<string> Trace;
 
-		public static void RunFrame() => Engine.RunFrame();
 		public static void RunFrames(int n) { for (int i = 0; i < n; i++) Engine.RunFrame(); }
 		public static bool RunUntil(Func<bool> done, int maxFrames)
 		{
@@ -47,11 +46,8 @@ namespace UnityEngine
 
 	internal static class Engine
 	{
-		internal sealed class Invocation { public MonoBehaviour owner; public string method; public double due; public float rate; }
-
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		internal static readonly List<Object> toDestroy = new List<Object>();
 		internal static readonly List<(string name, bool additive)> loads = new List<(string, bool)>();
 		internal static readonly List<WWW> requests = new List<WWW>();
@@ -78,13 +74,6 @@ namespace UnityEngine
 					if (Send(b, "Start") is IEnumerator e) StartCoroutine(b, e, "Start");
 				}
 			foreach (MonoBehaviour b in live) if (b.started && Live(b)) Send(b, "Update");
-			foreach (Invocation inv in invokes.ToArray())
-			{
-				if (!inv.owner) { invokes.Remove(inv); continue; }
-				if (time + 1e-6 < inv.due || !inv.owner.go.activeInHierarchy) continue;
-				if (inv.rate > 0) inv.due += inv.rate; else invokes.Remove(inv);
-				Send(inv.owner, inv.method);
-			}
 			foreach (Coroutine c in coroutines.ToArray())
 			{
 				if (c.done) continue;
@@ -288,7 +277,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject g in objects.ToArray())
 				if (g.transform.parentT is null) DestroyNow(g);
-			objects.Clear(); coroutines.Clear(); invokes.Clear(); toDestroy.Clear(); loads.Clear(); requests.Clear();
+			objects.Clear(); coroutines.Clear(); toDestroy.Clear(); loads.Clear(); requests.Clear();
 			time = 0; deltaTime = 0; frame = 0;
 			levelName = ""; levelIndex = 0; levels.Clear();
 			Input.HostTouches.Clear();

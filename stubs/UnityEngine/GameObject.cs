@@ -22,7 +22,6 @@ namespace UnityEngine
 		public bool isPlaceholder;
 		internal int placeholderDepth;
 		public int layer;
-		public string tag = "Untagged";
 		public Transform transform { get; }
 
 		public GameObject() : this("New Game Object") { }
@@ -131,21 +130,6 @@ namespace UnityEngine
 					}
 			if (!found && options == SendMessageOptions.RequireReceiver)
 				Debug.LogWarning("SendMessage " + methodName + " has no receiver! (" + name + ")");
-		}
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool found = false;
-			foreach (GameObject g in Subtree())
-				if (g.activeInHierarchy)
-					foreach (Component c in g.components.ToArray())
-						if (c is MonoBehaviour b && c && Engine.FindMethod(b.GetType(), methodName) is MethodInfo m)
-						{
-							found = true;
-							Engine.Call(b, m, value);
-						}
-			if (!found && options == SendMessageOptions.RequireReceiver)
-				Debug.LogWarning("BroadcastMessage " + methodName + " has no receiver! (" + name + ")");
 		}
 	}
 

@@ -81,7 +81,7 @@ namespace UnityEngine
 		{
 			var g = new GameObject(src.name, true)
 			{
-				activeSelf = src.activeSelf, layer = src.layer, tag = src.tag,
+				activeSelf = src.activeSelf, layer = src.layer,
 				isPlaceholder = src.isPlaceholder, placeholderDepth = src.placeholderDepth,
 			};
 			map[src] = g;

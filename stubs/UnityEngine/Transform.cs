@@ -42,7 +42,6 @@ namespace UnityEngine
 			p?.children.Add(this);
 		}
 
-		public Transform root { get { Transform t = this; while (t.parentT is not null) t = t.parentT; return t; } }
 		public int childCount => children.Count;
 		// On a placeholder, missing children up to the index are made.
 		public Transform GetChild(int index)
