@@ -105,8 +105,10 @@ namespace GameServer
 			var form = ParseForm(raw);
 			lock (Players)
 			{
+				object[] answer = Answer(api, raw, form);
+				// Listed once answered, so whoever sees the request sees what it changed.
 				lock (Requests) Requests.Add(new KeyValuePair<string, F>(api, form));
-				return Encode(Answer(api, raw, form));
+				return Encode(answer);
 			}
 		}
 

@@ -16,6 +16,7 @@ namespace Talrora.Tests
 	public static class Game
 	{
 		static GameServer.Server server;
+		static string dataFolder;
 
 		public static GameServer.Server Server
 		{
@@ -38,9 +39,11 @@ namespace Talrora.Tests
 		{
 			Server.NewPlayerTutorial = tutorial;
 			Host.Server = Server.BaseAddress;
-			Host.DataFolder = Path.Combine(Path.GetTempPath(), "talrora-tests", Guid.NewGuid().ToString("N"));
+			string previous = dataFolder;
+			Host.DataFolder = dataFolder = Path.Combine(Path.GetTempPath(), "talrora-tests", Guid.NewGuid().ToString("N"));
 			Host.Print = s => { };
 			Start();
+			if (Directory.Exists(previous)) Directory.Delete(previous, true);   // the last boot's device
 			Assert.True(Host.RunUntilScene(until), "did not reach " + until + ", stopped in " + Application.loadedLevelName);
 		}
 

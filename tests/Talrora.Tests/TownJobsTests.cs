@@ -51,7 +51,6 @@ namespace Talrora.Tests
 		{
 			TalroraRequestManager.SharedInstance.ForceRequestAsync();
 			Assert.True(Host.Run(() => Mine(api, mark).Count > 0, 600), api + " not sent");
-			lock (Game.Server.Players) { }
 			var last = Mine(api, mark).Last();
 			mark = last.index + 1;
 			Game.Frames();
