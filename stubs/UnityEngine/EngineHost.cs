@@ -28,7 +28,7 @@ namespace UnityEngine
 		// What the engine sends every live script on an application event, e.g. ("OnApplicationPause", false) on resume.
 		public static void SendToAll(string message, object arg) { foreach (MonoBehaviour b in Engine.LiveBehaviours()) Engine.Send(b, message, arg); }
 
-		/// <summary>The data folder (caches, PlayerPrefs, key chain, save data); the host sets it.</summary>
+		/// <summary>The data folder (caches, PlayerPrefs, save data); the host sets it.</summary>
 		public static string DataFolder;
 		/// <summary>Host name -> base address, set by the host: a URL for such a host goes to that address instead.</summary>
 		public static readonly Dictionary<string, string> Addresses = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
