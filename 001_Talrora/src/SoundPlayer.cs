@@ -103,9 +103,10 @@ public class SoundPlayer : MonoBehaviour {
     // BGM再生停止
     public void StopBGM()
     {
-        // Destroys every child, but only at the end of the frame, so IsPlaying still sees them
-        // until then.
+        // Destroys every child, but only at the end of the frame, so each is deactivated first
+        // and IsPlaying skips it until then.
         foreach (Transform obj in this.gameObject.transform) {
+            obj.gameObject.active = false;
             Object.Destroy(obj.gameObject);
         }
     }
@@ -137,7 +138,7 @@ public class SoundPlayer : MonoBehaviour {
         foreach (Transform trans in this.gameObject.transform)
         {
             var soundObj = trans.gameObject.GetComponent<SoundObject>();
-            if (soundObj == null) {
+            if (soundObj == null || !trans.gameObject.active) {
                 continue;
             }
 
