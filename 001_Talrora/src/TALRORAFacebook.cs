@@ -434,8 +434,8 @@ public class TALRORAFacebook
 		{
 			Talrora.Net.ServerResultCode nErrResCode = req.Response.ResultCode;
 			// The server reports this id as already linked elsewhere. The error is cleared and the
-			// player is asked whether to move the link. Either answer lets the Update sequence go
-			// on.
+			// player is asked whether to move the link. Declining ends the Update sequence as an
+			// error, so the account is not saved as linked.
 			if( nErrResCode == Talrora.Net.ServerResultCode.ERROR_TWFB_OTHER_REGISTER)
 			{
 				// エラー解除
@@ -458,6 +458,9 @@ public class TALRORAFacebook
 				
 				if( bUpdateAccount ){
 					yield return StartCoroutine( Req_UpdateAccount() );
+				}
+				else{
+					bError = true;
 				}
 			}
 			else if( nErrResCode == Talrora.Net.ServerResultCode.ERROR_TWFB_NOT_REGISTER )
@@ -588,6 +591,7 @@ public class TALRORAFacebook
 			
 			gameFriendList.addFriendInfoByFacebook( playerId, playerName, townLevel, accountId, displayName );
 		}
+		bError = false;
 	}
 	
 	IEnumerator Req_Register()
@@ -733,7 +737,12 @@ public class TALRORAFacebook
 		Hashtable parameters = new Hashtable();
 		parameters["message"] = message;
 		// The whole image file is read into memory and sent as one multipart field. A missing file
-		// throws here, before any request is sent.
+		// is recorded as an error here, before any request is sent.
+		if ( File.Exists( filePath ) == false )
+		{
+			bError = true;
+			yield break;
+		}
 		byte[] uploadImage = File.ReadAllBytes( filePath );
 		parameters["upload_image.png"] = uploadImage;
 
