@@ -393,6 +393,9 @@ public class TALRORATwitter : MonoBehaviour
 				if (bUpdateAccount) {
 					yield return StartCoroutine(Req_UpdateAccount());
 				}
+				else {
+					bError = true;
+				}
 			}
 			else if (resultCode == ServerResultCode.ERROR_TWFB_NOT_REGISTER) {
 				yield break;
@@ -611,6 +614,11 @@ public class TALRORATwitter : MonoBehaviour
 
 		Hashtable parameters = new Hashtable();
 		parameters["status"] = message;
+
+		if (string.IsNullOrEmpty(filePath) || !System.IO.File.Exists(filePath)) {
+			bError = true;
+			yield break;
+		}
 
 		byte[] uploadImage = System.IO.File.ReadAllBytes(filePath);
 
