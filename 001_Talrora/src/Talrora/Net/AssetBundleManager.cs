@@ -247,12 +247,16 @@ public class AssetBundleManager : AbstractAssetManager {
 		// This path is already loading or loaded. Wait until the bundle is stored rather than
 		// loading it twice.
 		if ( cacheAll.ContainsKey( path ) ) {
-			while( cacheAll[path] == null ) {
+			while( cacheAll.ContainsKey( path ) && cacheAll[path] == null ) {
 				yield return null;
 			}
 			
 			if ( didLoad != null ) {
-				didLoad( cacheAll[path].mainAsset, false );
+				if ( !cacheAll.ContainsKey( path ) ) {
+					didLoad( null, true );
+				} else {
+					didLoad( cacheAll[path].mainAsset, false );
+				}
 			}
 			yield break;
 		}
@@ -264,10 +268,24 @@ public class AssetBundleManager : AbstractAssetManager {
 		
 		//byte[] で読み込んだ場合はAssetBundle.CreateFromMemoryを使用する。
 		//この方がメモリーを圧迫しないらしい。
-		var datas = System.IO.File.ReadAllBytes( path );
-		var request = AssetBundle.CreateFromMemory( datas );
-		while ( !request.isDone ) {
+		AssetBundleCreateRequest request = null;
+		try {
+			var datas = System.IO.File.ReadAllBytes( path );
+			request = AssetBundle.CreateFromMemory( datas );
+		} catch ( System.Exception ) {
+			request = null;
+		}
+		while ( request != null && !request.isDone ) {
 			yield return null;
+		}
+
+		if ( request == null || request.assetBundle == null ) {
+			cacheAll.Remove( path );
+			bLoading = false;
+			if ( didLoad != null ) {
+				didLoad( null, true );
+			}
+			yield break;
 		}
 
 		cacheAll[path] = request.assetBundle;
@@ -287,7 +305,7 @@ public class AssetBundleManager : AbstractAssetManager {
 	
 	public IEnumerator ClearCacheAll() {
 		// Waits until no load is in flight before unloading.
-		while( bLoading ) {
+		while( bLoading || cacheAll.ContainsValue( null ) ) {
 			yield return null;
 		}
 		
