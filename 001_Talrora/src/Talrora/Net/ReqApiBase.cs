@@ -637,6 +637,10 @@ namespace Talrora.Net
 					break;
 					
 				default:
+					IsConnecting = false;
+					if (didLoad != null)
+						didLoad(IsError, Response);
+					finishProc();
 					break;
 				}
 			}
