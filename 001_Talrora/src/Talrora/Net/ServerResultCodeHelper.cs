@@ -540,8 +540,6 @@ namespace Talrora.Net {
             "CONNECTION_ERROR_00A",
             "CONNECTION_ERROR_00A",
             "CONNECTION_ERROR_00A",
-            "CONNECTION_ERROR_00A",
-            "CONNECTION_ERROR_00A",
             "CONNECTION_ERROR_009",
             "CONNECTION_ERROR_009",
             "CONNECTION_ERROR_009",
