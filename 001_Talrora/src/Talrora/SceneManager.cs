@@ -53,9 +53,12 @@ namespace Talrora
             public void LoadActiveGameObject()
             {
                 // SaveActiveGameObjectでリストに入れたゲームオブジェクトをオンにして、リストをクリアする
-                foreach( GameObject child in actives)
+                if (actives != null)
                 {
-                    child.active = true;
+                    foreach( GameObject child in actives)
+                    {
+                        child.active = true;
+                    }
                 }
                 // Dropping the list releases the references to the restored objects.
                 actives = null;
