@@ -107,7 +107,9 @@ public class Airship : MonoBehaviour
 		yield return StartCoroutine( CharaOpen( 0, "00600000" ));
 		yield return StartCoroutine( CharaOpen( 1, "00600001" ));
 	
-		yield return StartCoroutine( AirshipTakeoff());
+		if( charaObject[0] != null && charaObject[1] != null ) {
+			yield return StartCoroutine( AirshipTakeoff());
+		}
 
 		// IsDisableNews is passed on both the normal and the skip path.
 		Hashtable opt = new Hashtable();
@@ -328,10 +330,10 @@ public class Airship : MonoBehaviour
 		bool bWait = true;
 		TalroraApp.SharedInstance.CharaAssetManager.Load (path + Talrora.ClientDefine.AssetBundleExtension, (bundle, IsError) =>
 		{
-			// On a failed load this returns before clearing the flag, so the loop below never ends
-			// and the later steps never run.
+			// On a failed load the flag is cleared and no instance is made.
 			if (IsError || bundle == null)
 			{
+				bWait = false;
 				return;
 			}
 
@@ -347,6 +349,10 @@ public class Airship : MonoBehaviour
 
 		while( bWait ) {
 			yield return null;
+		}
+
+		if( charaObject[index] == null ) {
+			yield break;
 		}
 
 		// Waits one more frame after the instance is made before its layer is set.
