@@ -24,7 +24,7 @@ public class CameraController : MonoBehaviour
 	/// <summary>
 	/// Map bounds as (left, bottom, right, top), in the same units as the camera's local position.
 	/// </summary>
-	public static Vector4 clip = new Vector4(-700, 700, 700, 700);
+	public static Vector4 clip = new Vector4(-700, -700, 700, 700);
 
 	// ワールド切り替えの時に引き継ぐ情報
 	static Dictionary<int, SavedCamInfo> lastCam = new Dictionary<int, SavedCamInfo>();
