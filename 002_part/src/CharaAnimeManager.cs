@@ -224,6 +224,8 @@ public class CharaAnimeManager : MonoBehaviour
 
 	public void SetSpeed(float speed)
 	{
+		if (animes == null)
+			return;
 		foreach (Transform anime in animes)
 		{
 			Animation a = anime.animation;
