@@ -56,13 +56,19 @@ public class FriendHistory : MonoBehaviour
     void OnDestroy()
     {
         // Records the newest send time so the next visit marks only later entries as new.
-        SaveDataManager.SaveData.lastGetFriendHistoryTime = GameDataManager.FriendTapPlayerList.GetLastSendTime();
+        if (GameDataManager.FriendTapPlayerList != null)
+        {
+            SaveDataManager.SaveData.lastGetFriendHistoryTime = GameDataManager.FriendTapPlayerList.GetLastSendTime();
+        }
         SaveDataManager.Save();
     }
 
     void OnClickBack()
     {
-        SaveDataManager.SaveData.lastGetFriendHistoryTime = GameDataManager.FriendTapPlayerList.GetLastSendTime();
+        if (GameDataManager.FriendTapPlayerList != null)
+        {
+            SaveDataManager.SaveData.lastGetFriendHistoryTime = GameDataManager.FriendTapPlayerList.GetLastSendTime();
+        }
         MainMenuController.ReturnMainMenu();
         Destroy(this.gameObject);
     }
