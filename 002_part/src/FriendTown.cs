@@ -61,9 +61,8 @@ public class FriendTown : MonoBehaviour {
 		// experience 250 gives 150/200 = 0.75 and "75%".
 		float next	= (float)(info.next_exp	-	info.base_exp);
 		float exp	= (float)(info.experience	-	info.base_exp);
-		// A zero span between next and base gives a non-finite ratio, and Clamp does not map NaN
-		// into range.
-		float per	= Mathf.Clamp( exp/next, 0.00f, 0.99f );// バー上実質100%がないので0.99にしている
+		// A zero span between next and base, as at the level cap, is shown as a full bar.
+		float per	= ( next > 0.0f ) ? Mathf.Clamp( exp/next, 0.00f, 0.99f ) : 0.99f;// バー上実質100%がないので0.99にしている
 
 		inf = (UISysFontLabel)transform.Find("Friend_info/Label/Label_expper").GetComponent<UISysFontLabel>();
 		inf.Text = ((int)(100*per)).ToString()+"%";
