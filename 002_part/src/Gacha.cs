@@ -670,7 +670,7 @@ public class Gacha : UnityEngine.MonoBehaviour
 	
 	private System.Collections.IEnumerator WaitSeFinished(UnityEngine.AudioSource source)
 	{
-		while (true == source.isPlaying)
+		while (null != source && true == source.isPlaying)
 		{
 			yield return null;
 		}
