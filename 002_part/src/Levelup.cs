@@ -30,7 +30,7 @@ public class Levelup : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// The back button stays disabled until the roof-decoration atlas callback re-enables it;
-		// if that load fails, the button is never enabled from Start.
+		// the callback re-enables it whether or not that load succeeds.
 		backButtonCollider.enabled = false;
 		LoadChara();//キャラ
 		// Atlas
@@ -66,6 +66,7 @@ public class Levelup : MonoBehaviour {
             {
                 if (isError || bundle == null)
                 {
+                    backButtonCollider.enabled = true;
                     return;
                 }
 
