@@ -226,9 +226,13 @@ public class Loading : MonoBehaviour {
 		// Shadows the field bEnd; only this method's wait uses it.
 		bool bEnd = false;
 		TalroraApp.SharedInstance.LocalizeAssetManager.Load("Localization" + ClientDefine.AssetBundleExtension, delegate(Object bundle, bool IsError) {
-			// On failure bEnd stays false and this coroutine waits forever, so the scene never
-			// changes.
+			// On failure bEnd stays false; the popup's retry stops this coroutine and restarts the
+			// whole sequence.
 			if(bundle == null || IsError) {
+				PopUpWindowFactory.CreateOk(Localization.instance.Get("CONNECTION_ERROR_003") + "\n(" + ((int)AbstractDownloader.ResultCode.ErrorUnknown).ToString() + ")", () => {
+					StopAllCoroutines();
+					StartCoroutine(StartDownload());
+				}, false);
 				
 			} else {
 				Localization localizeControllerG = GameObject.FindObjectOfType(typeof(Localization)) as Localization;
