@@ -122,11 +122,10 @@ public class MainMenuController : MonoBehaviour {
 	{
 		CameraController.bFlag = false;
 		cockpitGo.SetActiveRecursively( false );
-		// The gift window is stored in marketGo, so a later GoMarket may re-enable it instead of
-		// building the market.
-		marketGo = Instantiate(PresentReceivePrefab) as GameObject;
-		marketGo.transform.parent = base.gameObject.transform;
-		marketGo.transform.localPosition = new Vector3(0f, 0f, 900.0f);
+		// The gift window is held locally, so marketGo keeps referring to the market only.
+		GameObject presentGo = Instantiate(PresentReceivePrefab) as GameObject;
+		presentGo.transform.parent = base.gameObject.transform;
+		presentGo.transform.localPosition = new Vector3(0f, 0f, 900.0f);
 	}
     // -------------------
     // クエストボタンを押した.
