@@ -291,11 +291,12 @@ public class MainQuest : MonoBehaviour
         int index = int.Parse(cmd0);
 
 	    bool bWaiting = true;
-		// On a load error the callback returns before clearing bWaiting, so playback waits here
-		// indefinitely.
+		// On a load error the callback clears bWaiting without creating a character, so playback
+		// goes on.
 		TalroraApp.SharedInstance.CharaAssetManager.Load(cmd1 + Talrora.ClientDefine.AssetBundleExtension, delegate(Object bundle, bool IsError) {
             if(IsError || bundle == null)
             {
+                bWaiting = false;
                 return;
             }
 
