@@ -56,6 +56,7 @@ public class Maintenance : MonoBehaviour
 		yield return StartCoroutine(Req(req));
 		if(this.bError){
 			UICamera.allowInput = true;
+			this.DidEndDialog();
 			yield break;
 		}
 		
