@@ -80,13 +80,14 @@ public class Market : MonoBehaviour
         // The game camera stays off while the shop is open and is turned back on in Destroy().
         cameraGame.active = false;
         // Input stays blocked until the atlas bundle has loaded and the first list exists. If the
-        // load fails, input is not re-enabled here.
+        // load fails, input is re-enabled without a list.
         UICamera.allowInput = false;
 
         TalroraApp.SharedInstance.MapAssetManager.Load("Thm_Building_Atlas" + ClientDefine.AssetBundleExtension, (bundle, IsError) =>
         {
             if (IsError || bundle == null)
             {
+                UICamera.allowInput = true;
                 return;
             }
             // The thumbnails in MarketItem.Init read this atlas, so it must exist before
