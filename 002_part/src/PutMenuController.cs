@@ -596,6 +596,7 @@ public class PutMenuController : MonoBehaviour
 			item.gridX = itemGrid.x;
 			item.gridY = itemGrid.y;
 			item.rotate = bRotateFlag;
+			Vector3 coinPos = itemModel != null ? itemModel.transform.localPosition : Map.GridToWorld(itemGrid) + itemOffset;
 			// Items with a build time start under construction (state 1) with an end time. XP is
 			// only awarded when placement is immediate.
 			if (itemInfo.BuildTime > 0) {
@@ -603,7 +604,7 @@ public class PutMenuController : MonoBehaviour
 				SoundPlayer.PlaySE(SoundPlayer.SE.CONSTRUCTION);
 				GameDataManager.AddMoney(-coinPrice);
 				GameDataManager.AddTicket(-ticketPrice);
-				Map.sharedInstance.GetCoinXP(itemModel.transform.localPosition, -coinPrice, 0);
+				Map.sharedInstance.GetCoinXP(coinPos, -coinPrice, 0);
 				item.startTime = (uint)MCSystem.GetUnixTimeServerTime();
 				item.endTime = item.startTime + itemInfo.BuildTime;
 				item.state = 1;
@@ -613,7 +614,7 @@ public class PutMenuController : MonoBehaviour
 				GameDataManager.AddMoney(-coinPrice);
 				GameDataManager.AddTicket(-ticketPrice);
 				GameDataManager.AddTownExp((uint)buildXP);
-				Map.sharedInstance.GetCoinXP(itemModel.transform.localPosition, -coinPrice, buildXP);
+				Map.sharedInstance.GetCoinXP(coinPos, -coinPrice, buildXP);
 				if (itemInfo.Type == MapObjectInfo.Type.Planter) {
 					item.state = 5;
 				}
@@ -680,7 +681,7 @@ public class PutMenuController : MonoBehaviour
 			//	消費
 			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
 			GameDataManager.AddTownExp((uint)itemInfo.BuildXP);
-			Map.sharedInstance.GetCoinXP(itemModel.transform.localPosition, 0, itemInfo.BuildXP);
+			Map.sharedInstance.GetCoinXP(itemModel != null ? itemModel.transform.localPosition : Map.GridToWorld(itemGrid) + itemOffset, 0, itemInfo.BuildXP);
 			if (itemInfo.Type == MapObjectInfo.Type.Planter) {
 				item.state = 5;
 			}
