@@ -82,6 +82,7 @@ public class ReLogin : MonoBehaviour
         if (reqHelper.FailedReq != null)
         {
             StopCoroutine("BarScale");
+            TalroraRequestManager.SharedInstance.IsForceIgnoreServerError = false;
             yield break;
         }
 
