@@ -13,6 +13,9 @@ public class RoofObject : MonoBehaviour {
 	// 3Dモデル.
 	private	GameObject	roofModel	= null;
 
+	// 奥の3Dモデル.
+	private	GameObject	backRoofModel	= null;
+
 	// ロード中.
 	private	bool	bLoading	= false;
 
@@ -55,6 +58,10 @@ public class RoofObject : MonoBehaviour {
 			{
 				Destroy(roofModel);
 			}
+			if(backRoofModel != null)
+			{
+				Destroy(backRoofModel);
+			}
 
 			// 読み込みパスを行う.
 			string	roofId	= GetFilePath(itemID);
@@ -79,6 +86,7 @@ public class RoofObject : MonoBehaviour {
 				
 				// 生成して、データの内容で更新する.
                 GameObject g = (GameObject)Instantiate(bundle);
+				roofModel = g;
 
 				// 親の設定を行う.
 				g.transform.parent = mapObject.transform;
@@ -94,6 +102,7 @@ public class RoofObject : MonoBehaviour {
 				// A second copy of the same bundle goes under the building's "Roof" child, pushed
 				// back by +5 in Z.
 				GameObject otherRoofModel	= (GameObject)Instantiate(bundle);
+				backRoofModel	= otherRoofModel;
 
 				// Throws if the building's second child has no "Roof" child.
 				otherRoofModel.transform.parent	= mapObject.transform.GetChild(1).Find("Roof");
