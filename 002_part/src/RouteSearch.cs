@@ -79,11 +79,19 @@ public static class RouteSearch {
 	public static IEnumerator Exec(Context context) {
 		// A context is queued only once. The coroutine ends when the worker dequeues it, whether
 		// or not a route was found, so callers check bError.
-		if (!contextQueue.Contains(context)) {
-			contextQueue.Enqueue(context);
+		lock (contextQueue) {
+			if (!contextQueue.Contains(context)) {
+				contextQueue.Enqueue(context);
+			}
 		}
-		while (contextQueue.Contains(context)) {
+		while (IsQueued(context)) {
 			yield return null;
+		}
+	}
+
+	private static bool IsQueued(Context c) {
+		lock (contextQueue) {
+			return contextQueue.Contains(c);
 		}
 	}
 
@@ -100,14 +108,14 @@ public static class RouteSearch {
 	/// </summary>
 	/// <param name="c"></param>
 	public static void RemoveQueue(Context c) {
-		contextQueue.Remove(c);
+		lock (contextQueue) { contextQueue.Remove(c); }
 	}
 
 	/// <summary>
 	/// 処理キューをクリアする。
 	/// </summary>
 	public static void ClearQueue() {
-		contextQueue.Clear();
+		lock (contextQueue) { contextQueue.Clear(); }
 	}
 
 	/// <summary>
@@ -130,15 +138,16 @@ public static class RouteSearch {
 			} else {
 				// The context stays at the head of the queue while it is processed, so isSearching
 				// and Exec treat it as pending until it is done.
-				currentContext = contextQueue[0];
+				lock (contextQueue) { currentContext = contextQueue.Count > 0 ? contextQueue[0] : null; }
+				if (currentContext == null) { continue; }
 
 				SetIndex(currentContext);
 				if (bShouldStop == false && currentContext.bError == false) {
 					SetRoute(currentContext);
 				}
 
+				lock (contextQueue) { contextQueue.Remove(currentContext); }
 				currentContext = null;
-				contextQueue.Dequeue();
 			}
 		}
 	}
