@@ -326,8 +326,10 @@ public class Scene_News : MonoBehaviour
 						  	}
 						  	else
 						  	{
-						  		// On a server error, input stays disabled and the web view stays
-						  		// hidden here.
+						  		// On a server error, input and the web view are restored here.
+						  		UICamera.allowInput = true;
+						  		webViewObject.SetVisibility(true);
+						  		webViewObject.SetVisibilityButton(false);
 						  		bBackBlocked = false;
 						  	}
 						 }),1000);
@@ -351,6 +353,9 @@ public class Scene_News : MonoBehaviour
 						  	}
 						  	else
 						  	{
+						  		UICamera.allowInput = true;
+						  		webViewObject.SetVisibility(true);
+						  		webViewObject.SetVisibilityButton(false);
 						  		bBackBlocked = false;
 						  	}
 						 }),1000);
