@@ -48,10 +48,11 @@ public class StorageBox : SubWindow {
 
     ResetPositionInit();
 
-    // Input stays blocked until the atlas loads; on a load error it is never turned back on.
+    // Input stays blocked until the atlas loads; on a load error it is turned back on.
     TalroraApp.SharedInstance.MapAssetManager.Load("Thm_Building_Atlas" + Talrora.ClientDefine.AssetBundleExtension, (bundle, IsError) => {
       if (IsError || bundle == null) {
         // 処理中断
+        UICamera.allowInput = true;
         return;
       }
 
