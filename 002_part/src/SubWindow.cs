@@ -54,7 +54,7 @@ public abstract class SubWindow : MonoBehaviour
 	{
 		// Clears the shared instance so the static helpers below return early once the panel is
 		// gone.
-		instance = null;
+		if (instance == this) instance = null;
 	}
 	
 	// ----------------------------------------------------------------------
