@@ -58,7 +58,11 @@ public class SubWindowBuilding : SubWindow
 		gameObject.SetActiveRecursively(false);
 		UICamera.allowInput = false;
 		TalroraApp.SharedInstance.MapAssetManager.Load("Thm_Building_Atlas" + ClientDefine.AssetBundleExtension, (UnityEngine.Object bundle, bool IsError) => {
-			if (IsError == true || bundle == null) return;
+			if (IsError == true || bundle == null) {
+				gameObject.SetActiveRecursively(true);
+				UICamera.allowInput = true;
+				return;
+			}
 			
 			GameObject go = Instantiate(bundle) as GameObject;
 			go.transform.parent = transform;
