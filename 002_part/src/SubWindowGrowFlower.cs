@@ -63,7 +63,10 @@ public class SubWindowGrowFlower : SubWindow
 		// サムネイルの読み込み
 		UICamera.allowInput = false;
 		TalroraApp.SharedInstance.MapAssetManager.Load("Thm_Gardening_Atlas" + ClientDefine.AssetBundleExtension, (UnityEngine.Object bundle, bool IsError) => {
-			if (IsError == true || bundle == null) return;
+			if (IsError == true || bundle == null) {
+				UICamera.allowInput = true;
+				return;
+			}
 			
 			GameObject go = Instantiate(bundle) as GameObject;
 			go.transform.parent = transform;
