@@ -38,7 +38,7 @@ public class SubWindowHouse : SubWindow
 		
 		// サムネイルの読み込み
 		TalroraApp.SharedInstance.MapAssetManager.Load("Thm_RoofDeco_Atlas" + ClientDefine.AssetBundleExtension, (UnityEngine.Object bundle, bool IsError) => {
-			if (IsError == true || bundle == null) return;
+			if (IsError == true || bundle == null) { UICamera.allowInput = true; return; }
 			
 			thmAtlas = Instantiate(bundle) as GameObject;
 			thmAtlas.transform.parent = transform;
