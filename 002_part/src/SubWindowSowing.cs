@@ -24,11 +24,11 @@ public class SubWindowSowing : SubWindow
 	void Start()
 	{
 		// Input stays blocked until the atlas bundle has loaded and the list is built; on a load
-		// error it is never re-enabled here.
+		// error it is re-enabled without building the list.
 		UICamera.allowInput = false;
 		
 		TalroraApp.SharedInstance.MapAssetManager.Load("Thm_Gardening_Atlas"+ ClientDefine.AssetBundleExtension, (bundle, IsError) => {
-			if (IsError || bundle == null) return;
+			if (IsError || bundle == null) { UICamera.allowInput = true; return; }
 			
 			// Item thumbnails read this atlas in SubWindowSowingItem.Init, so it must exist before
 			// any item is created.
