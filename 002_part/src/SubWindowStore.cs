@@ -87,6 +87,7 @@ public class SubWindowStore : SubWindow
 			var application = TalroraApp.SharedInstance;
 			application.MapAssetManager.Load("Thm_Building_Atlas" + ClientDefine.AssetBundleExtension, (UnityEngine.Object bundle, bool IsError) => {
 				if (IsError || (bundle == null)) {
+					UICamera.allowInput = true;
 					return;
 				}
 
