@@ -191,6 +191,7 @@ public class TutorialCompletion : MonoBehaviour
 			yield break;
 		}
 		Destroy(messageObject);
+		messageObject = null;
 	}
 	/// <summary>
 	/// Requires CmdWindowOpen to have run; messageObject must exist and have a Label child.
