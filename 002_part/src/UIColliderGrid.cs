@@ -109,9 +109,9 @@ public class UIColliderGrid : UIGrid
                 {
                     x += width;
 
-                    // The wrap happens after the item that pushes add_line past maxPerLine. A
+                    // The wrap happens after the item that brings add_line to maxPerLine. A
                     // maxPerLine of 0 never wraps.
-                    if (++add_line > maxPerLine && maxPerLine > 0)
+                    if (++add_line >= maxPerLine && maxPerLine > 0)
                     {
                         add_line = 0;
                         x = panel != null && panel.clipping == UIDrawCall.Clipping.SoftClip ? panel.clipSoftness.x : 0f;
@@ -125,7 +125,7 @@ public class UIColliderGrid : UIGrid
                 {
                     y -= height;
 
-                    if (++add_line > maxPerLine && maxPerLine > 0)
+                    if (++add_line >= maxPerLine && maxPerLine > 0)
                     {
                         add_line = 0;
                         y = panel != null && panel.clipping == UIDrawCall.Clipping.SoftClip ? -panel.clipSoftness.y : 0f;
