@@ -39,6 +39,8 @@ namespace Talrora.Tests
 			Assert.Equal(ServerDefine.OBJECT_STATUS_GROW, ServerResultCode.ERROR_MEM_SESSION_ID.ToType());
 			Assert.Equal(ServerDefine.OBJECT_STATUS_SET, ServerResultCode.ERR_MONEY_00.ToType());
 			Assert.Equal(ServerDefine.UNLOCK_TYPE_PRETTY_5, ServerResultCode.ERR_GACHA_UPDATE.ToType());
+			// the pop-up text's key, for a code late in the table
+			Assert.Equal("CONNECTION_ERROR_00D", ServerResultCode.ERR_NG_WORD.ToDescriptionKey());
 		}
 
 		[Fact]
@@ -90,6 +92,34 @@ namespace Talrora.Tests
 			int perSecond = (int)System.Math.Round(1 / EngineHost.FrameTime);
 			Assert.InRange(outAt - start, perSecond / 2, perSecond / 2 + 1);
 			Assert.InRange(inAt - outAt, perSecond / 4, perSecond / 4 + 1);
+		}
+
+		[Fact]
+		public void MusicStoppedAndStartedInOneFrameKeepsPlaying()
+		{
+			Game.Boot();
+			var player = SoundPlayer.SharedInstance;
+			player.PlayBGM(SoundPlayer.BGM.Kitty_Town);
+			Game.Frames(2);
+			player.StopBGM();
+			player.PlayBGM(SoundPlayer.BGM.Kitty_Town);
+			Game.Frames(2);
+			Assert.Single(player.GetComponentsInChildren<SoundObject>());
+		}
+
+		[Fact]
+		public void MissingBundleLoadsAsAnErrorEachTimeAndTheCachesStillClear()
+		{
+			Game.Boot();
+			var answers = new System.Collections.Generic.List<bool>();
+			for (int i = 0; i < 2; i++)
+				TalroraApp.SharedInstance.MapAssetManager.Load("NoSuchBundle" + ClientDefine.AssetBundleExtension, (bundle, isError) => answers.Add(bundle == null && isError));
+			Assert.True(Host.Run(() => answers.Count == 2, 100));
+			Assert.All(answers, Assert.True);
+			bool cleared = false;
+			System.Collections.IEnumerator Clear() { yield return TalroraApp.SharedInstance.StartCoroutine(TalroraApp.SharedInstance.ClearAllCache()); cleared = true; }
+			MCCoroutineObject.ExecCoroutine(Clear());
+			Assert.True(Host.Run(() => cleared, 100));
 		}
 	}
 }

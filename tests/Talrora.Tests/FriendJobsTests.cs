@@ -330,6 +330,28 @@ namespace Talrora.Tests
 		}
 
 		[Fact]
+		public void TwitterAccountLinkedToAnotherPlayerStaysThereOnNoAndIsNotSavedAsLinked()
+		{
+			Game.NewPlayer("Mia");
+			string me = "8" + Game.Player.Id;
+			var holder = new GameServer.Player { Id = 100000 + Game.Player.Id, Sns = { ["twitter"] = me } };
+			lock (Game.Server.Players) Game.Server.Players[holder.Id] = holder;
+			try
+			{
+				SignInTwitter(me, "9001");
+				GoFriendList();
+				Host.LastPopUp = null;
+				Game.Tap("Scene_FriendList", "FriendList", "OnClickTwitter");
+				Assert.True(Host.Run(() => Host.LastPopUp == "FRIENDLIST_013", 300));
+				Game.Tap("Scene_FriendList", "PopUpWindowYesNo", "DidTapNo");
+				Assert.True(Host.Run(() => Game.Find<TALRORATwitter>() == null && UICamera.allowInput, 300));
+			}
+			finally { Twitter.Account = null; }
+			Assert.Equal(me, holder.Sns["twitter"]);
+			Assert.Null(SaveDataManager.SaveData.snsAccountInfo.twitterId);
+		}
+
+		[Fact]
 		public void TwitterSearchDropsTwitterFriendsNoLongerFoundAndKeepsTheRestAcrossARestart()
 		{
 			Game.NewPlayer("Nora");

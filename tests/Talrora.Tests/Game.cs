@@ -86,6 +86,13 @@ namespace Talrora.Tests
 
 		public static void Frames(int n = 30) => Host.Run(() => false, n);
 
+		/// <summary>A downloaded bundle's file goes missing (its version mark stays, so it is not fetched again).</summary>
+		public static void LoseBundle(Talrora.Net.AssetBundleManager manager, string name)
+		{
+			manager.ClearCache(name + ClientDefine.AssetBundleExtension);
+			File.Delete(manager.LocalDataDirectory + "/" + MD5Hash.ComputeHash(name + ClientDefine.AssetBundleExtension));
+		}
+
 		public static T Find<T>() where T : Component => (T)UnityEngine.Object.FindObjectOfType(typeof(T));
 
 		public static GameServer.Player Player => Server.Players[Talrora.Net.ReqApiBase.CurrentPlayerID];

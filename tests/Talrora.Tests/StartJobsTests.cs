@@ -380,6 +380,15 @@ namespace Talrora.Tests
 		}
 
 		[Fact]
+		public void MissingLocalizationBundleShowsTheErrorInsteadOfWaitingForever()
+		{
+			Game.Boot();
+			Game.LoseBundle(TalroraApp.SharedInstance.LocalizeAssetManager, "Localization");
+			Assert.StartsWith("CONNECTION_ERROR_003\n(", PopUpAfter(Game.Start));
+			Assert.Equal("Scene_Loading", Application.loadedLevelName);
+		}
+
+		[Fact]
 		public void FailedVersionDownloadShowsTheErrorAndRetriesFromTheOtherHost()
 		{
 			Game.Boot("Scene_Loading");

@@ -148,6 +148,15 @@ namespace Talrora.Tests
 		}
 
 		[Fact]
+		public void MarketWhoseThumbnailAtlasIsMissingStillTakesInput()
+		{
+			Game.NewPlayer();
+			Game.LoseBundle(TalroraApp.SharedInstance.MapAssetManager, "Thm_Building_Atlas");
+			Tap("MainMenuController", "OnClickMarket");
+			Assert.True(Host.Run(() => Game.Find<Market>() != null && UICamera.allowInput, 100));
+		}
+
+		[Fact]
 		public void J10_MarketBuysAndPlacesWithTickets()
 		{
 			Game.NewPlayer();
