@@ -1,12 +1,12 @@
 namespace Talrora.Net
 {
-    // tweet_lv_bonus
-    public class ReqTweetLvBonus : ReqApiBase
+    // start_up_present
+    public class ReqStartUpPresent : ReqApiBase
     {
         /// <summary>
-        /// Initializes a new instance of the <see cref="Talrora.Net.ReqTweetLvBonus"/> class.
+        /// Initializes a new instance of the <see cref="Talrora.Net.ReqStartUpPresent"/> class.
         /// </summary>
-        public ReqTweetLvBonus () {
+        public ReqStartUpPresent () {
         }
     
         /// <summary>
@@ -15,7 +15,7 @@ namespace Talrora.Net
         /// <value>The name of the API.</value>
         public override string ApiName {
             get {
-                return "tweet_lv_bonus";
+                return "start_up_present";
             }
         }
     
@@ -30,8 +30,8 @@ namespace Talrora.Net
         }
     
     
-        /// Gets or sets the town_lv.
-        public short town_lv {get; set;}
+        /// Gets or sets the present_code.
+        public string present_code {get; set;}
 
     
         /// <summary>
@@ -42,9 +42,7 @@ namespace Talrora.Net
             if (!base.IsValid ()) {
                 return false;
             }
-            // The lower bound of 1 rejects a town level of zero or below. For example, town_lv 0
-            // makes IsValid return false.
-            if (!IsValid_short(town_lv, true, 1, short.MaxValue)) {
+            if (!IsValid_string(present_code, true)) {
                 return false;
             }
             return true;
@@ -59,8 +57,9 @@ namespace Talrora.Net
             builder.Append(base.ToPostData ());
             
             if(builder.Length > 0) builder.Append("&");
-            // With a base string of "a=1" and town_lv 5, the result is "a=1&town_lv=5".
-            builder.Append("town_lv=" + town_lv);
+            // The code is URL-escaped because it is free text and may contain "&" or "=", which
+            // would otherwise split the form field.
+            builder.Append("present_code=" + EscapeURL(present_code));
             return builder.ToString();
         }
 
@@ -69,11 +68,11 @@ namespace Talrora.Net
         /// </summary>
         public override object[] Pack()
         {
-            // The single town_lv slot sits right after the base slots, in the same position Unpack
-            // reads it from.
             System.Collections.Generic.List<object> list = new System.Collections.Generic.List<object>();
             list.AddRange(base.Pack ());
-            list.Add(town_lv); // [int]town_lv
+            // The string goes into the packed array as a string, but Unpack expects to find it as
+            // UTF-8 bytes.
+            list.Add(present_code); // [string]present_code
             return list.ToArray();
         }
     
@@ -83,37 +82,15 @@ namespace Talrora.Net
         public override void Unpack(object[] obj, ref int count)
         {
             base.Unpack (obj, ref count);
-            // The value is narrowed to short, and Convert throws if it is outside the short range.
-            town_lv = System.Convert.ToInt16(obj[count++]); // [int]town_lv
-        }
-    }
-
-    // tweet_time_bonus
-    public class ReqTweetTimeBonus : ReqApiBase
-    {
-        /// <summary>
-        /// Initializes a new instance of the <see cref="Talrora.Net.ReqTweetTimeBonus"/> class.
-        /// </summary>
-        public ReqTweetTimeBonus () {
-        }
-    
-        /// <summary>
-        /// Gets the name of the API.
-        /// </summary>
-        /// <value>The name of the API.</value>
-        public override string ApiName {
-            get {
-                return "tweet_time_bonus";
-            }
-        }
-    
-        /// <summary>
-        /// Gets a value indicating whether this instance is sync.
-        /// </summary>
-        /// <value><c>true</c> if this instance is sync; otherwise, <c>false</c>.</value>
-        public override bool IsSync {
-            get {
-                return true;
+            // Only a byte[] slot is decoded as UTF-8. Any other value, including null, becomes
+            // string.Empty.
+            if(obj[count] is byte[]) {
+                present_code = System.Text.Encoding.UTF8.GetString((byte[])(obj[count++])); // [string]present_code
+            } else {
+                present_code = string.Empty;
+                // The slot is still consumed so that count stays aligned with Pack's layout for
+                // any fields read after this one.
+                count++;
             }
         }
     }
