@@ -47,12 +47,12 @@ public class FriendTown : MonoBehaviour {
 		// ターゲットプレイヤーの情報を取得.
 		playerInfo	= (roc_friend_player_info)Talrora.Net.Cache.TalroraNetCache.SharedInstance.Get(ServerClassCode.roc_friend_player_info);
 		// プレイヤー名
-		UISysFontLabel inf = (UISysFontLabel)transform.Find("Friend_info/Label/Label_name").GetComponent<UISysFontLabel>();
+		UISysFontLabel inf = transform.Find("Friend_info/Label/Label_name").GetComponent<UISysFontLabel>();
 		inf.Text = playerInfo.player_name;
 		inf.FontName = "";
 		
 		// 町のレベル
-		inf = (UISysFontLabel)transform.Find("Friend_info/Label/Label_lv").GetComponent<UISysFontLabel>();
+		inf = transform.Find("Friend_info/Label/Label_lv").GetComponent<UISysFontLabel>();
 		inf.Text = playerInfo.town_level.ToString();
 
 		// 経験値バーを調整する.
@@ -64,7 +64,7 @@ public class FriendTown : MonoBehaviour {
 		// A zero span between next and base, as at the level cap, is shown as a full bar.
 		float per	= ( next > 0.0f ) ? Mathf.Clamp( exp/next, 0.00f, 0.99f ) : 0.99f;// バー上実質100%がないので0.99にしている
 
-		inf = (UISysFontLabel)transform.Find("Friend_info/Label/Label_expper").GetComponent<UISysFontLabel>();
+		inf = transform.Find("Friend_info/Label/Label_expper").GetComponent<UISysFontLabel>();
 		inf.Text = ((int)(100*per)).ToString()+"%";
 		
 		UISlider	barSlider	= transform.Find( "Friend_info/board/exp_bar" ).GetComponent<UISlider>();

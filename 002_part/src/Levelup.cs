@@ -45,7 +45,7 @@ public class Levelup : MonoBehaviour {
 
 				// The instantiated atlas object is kept alive so list items can keep referencing
 				// its UIAtlas; each list item waits on this property and never times out.
-				GameObject atlasGo = (GameObject)Instantiate(bundle) as GameObject;//メモリ
+				GameObject atlasGo = Instantiate(bundle) as GameObject;//メモリ
 				ItemThumbnailAtlas = atlasGo.GetComponent<UIAtlas>();
 			});
 		TalroraApp.SharedInstance.MapAssetManager.Load(
@@ -57,7 +57,7 @@ public class Levelup : MonoBehaviour {
 					return;
 				}
 
-				GameObject atlasGo = (GameObject)Instantiate(bundle) as GameObject;//メモリ
+				GameObject atlasGo = Instantiate(bundle) as GameObject;//メモリ
 				GardeningThumbnailAtlas = atlasGo.GetComponent<UIAtlas>();
 			});
         TalroraApp.SharedInstance.MapAssetManager.Load(
@@ -70,7 +70,7 @@ public class Levelup : MonoBehaviour {
                     return;
                 }
 
-                GameObject atlasGo = (GameObject)Instantiate(bundle) as GameObject;//メモリ
+                GameObject atlasGo = Instantiate(bundle) as GameObject;//メモリ
                 RoofDecoThumbnailAtlas = atlasGo.GetComponent<UIAtlas>();
 				// Only the roof-decoration load re-enables the back button, so leaving can happen
 				// before the building or seed atlases arrive.
@@ -201,7 +201,7 @@ public class Levelup : MonoBehaviour {
 				}
 			}
 
-			GameObject levelItemGo = (GameObject)Instantiate(levelUpListPrefab) as GameObject;
+			GameObject levelItemGo = Instantiate(levelUpListPrefab) as GameObject;
 			
 			// アイテム情報ラベル付ける
 			LevelupListItem slrItem = levelItemGo.GetComponent<LevelupListItem>();
@@ -220,7 +220,7 @@ public class Levelup : MonoBehaviour {
 		{
 			return;
 		}
-		GameObject levelItemGo = (GameObject)Instantiate(levelUpListPrefab) as GameObject;
+		GameObject levelItemGo = Instantiate(levelUpListPrefab) as GameObject;
 		
 		// アイテム情報ラベル付ける
 		LevelupListItem slrItem = levelItemGo.GetComponent<LevelupListItem>();
@@ -534,7 +534,7 @@ public class Levelup : MonoBehaviour {
 		// 背面の戻るボタンは無効化
 		backButtonCollider.enabled = false;
 		
-		GameObject dialogGo = (GameObject)Instantiate(contributionPrefab) as GameObject;
+		GameObject dialogGo = Instantiate(contributionPrefab) as GameObject;
 		SnsContributionDialog slDialog = dialogGo.GetComponent<SnsContributionDialog>();
 		slDialog.Init(type, (dialogError) =>
 		              {
@@ -624,7 +624,7 @@ public class Levelup : MonoBehaviour {
 	}
 
 	private void MakePostSendDialog(System.Action callback) {
-		GameObject dialogGo = (GameObject)Instantiate(snsPostSendPrefab) as GameObject;
+		GameObject dialogGo = Instantiate(snsPostSendPrefab) as GameObject;
 		// The dialog is parented to this screen, so it is destroyed along with the screen.
 		dialogGo.transform.parent = transform;
 
