@@ -196,7 +196,7 @@ public class MapObject : MonoBehaviour
 			
 			StartCoroutine( LoadBaseModel( templateData.File, true ) );
 
-		} else if ( id == 0x108000 ) {
+		} else if ( id == (int)ServerDefine.OBJECT_AIRSHIP_ID ) {
 
 			StartCoroutine( LoadBaseModel( templateData.File, true ) );
 			mapIcon = BallonManager.CreateAirship( gameObject.transform, new Vector3( 0f, 128f, -20f ), gameObject, "SelectObject" );
@@ -519,7 +519,7 @@ public class MapObject : MonoBehaviour
 			{
 				Destroy( mapIcon );
 			}
-		} else if ( id == 0x108000 ) {
+		} else if ( id == (int)ServerDefine.OBJECT_AIRSHIP_ID ) {
 
 			WorldSelect.SetMode( WorldSelect.Mode.Airship );
 			Map.WorldSelectOpen( null );
@@ -557,7 +557,7 @@ public class MapObject : MonoBehaviour
 			state = MapObjectPutList.State.ShopSale;
 		} else if ( itemInfo.Type == MapObjectInfo.Type.Planter ) {
 			state = MapObjectPutList.State.WaitFlower;
-		} else if ( id == 0x108000 ) {
+		} else if ( id == (int)ServerDefine.OBJECT_AIRSHIP_ID ) {
 			state = MapObjectPutList.State.None;
 		} else {
 			state = MapObjectPutList.State.None;
