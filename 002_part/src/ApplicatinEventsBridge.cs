@@ -90,7 +90,7 @@ public class ApplicatinEventsBridge : MonoBehaviour
 		long sec = 0;
 		for (int i = 0; i < items.Length; i++)
 		{
-			if (items[i].state != 6)
+			if (items[i].state != (int)MapObjectPutList.State.GrowFlower)
 			{
 				continue;
 			}
@@ -119,7 +119,7 @@ public class ApplicatinEventsBridge : MonoBehaviour
 		long sec = 0;
 		for (int i = 0; i < items.Length; i++)
 		{
-			if (items[i].state != 1)
+			if (items[i].state != (int)MapObjectPutList.State.Building)
 			{
 				continue;
 			}

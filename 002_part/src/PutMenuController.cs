@@ -607,7 +607,7 @@ public class PutMenuController : MonoBehaviour
 				Map.sharedInstance.GetCoinXP(coinPos, -coinPrice, 0);
 				item.startTime = (uint)MCSystem.GetUnixTimeServerTime();
 				item.endTime = item.startTime + itemInfo.BuildTime;
-				item.state = 1;
+				item.state = (int)MapObjectPutList.State.Building;
 			} else {
 				//	消費
 				SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
@@ -616,7 +616,7 @@ public class PutMenuController : MonoBehaviour
 				GameDataManager.AddTownExp((uint)buildXP);
 				Map.sharedInstance.GetCoinXP(coinPos, -coinPrice, buildXP);
 				if (itemInfo.Type == MapObjectInfo.Type.Planter) {
-					item.state = 5;
+					item.state = (int)MapObjectPutList.State.WaitFlower;
 				}
 			}
 			MapObjectPutList.AddItem(item);
@@ -676,14 +676,14 @@ public class PutMenuController : MonoBehaviour
 			SoundPlayer.PlaySE(SoundPlayer.SE.CONSTRUCTION);
 			item.startTime = (uint)MCSystem.GetUnixTimeServerTime();
 			item.endTime = item.startTime + itemInfo.BuildTime;
-			item.state = 1;
+			item.state = (int)MapObjectPutList.State.Building;
 		} else {
 			//	消費
 			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
 			GameDataManager.AddTownExp((uint)itemInfo.BuildXP);
 			Map.sharedInstance.GetCoinXP(itemModel != null ? itemModel.transform.localPosition : Map.GridToWorld(itemGrid) + itemOffset, 0, itemInfo.BuildXP);
 			if (itemInfo.Type == MapObjectInfo.Type.Planter) {
-				item.state = 5;
+				item.state = (int)MapObjectPutList.State.WaitFlower;
 			}
 		}
 		MapObjectPutList.AddItem(item);

@@ -68,10 +68,10 @@ public class StorageBoxMultiBox : MonoBehaviour {
     if (info.back_flag == 1) {
       SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
       PopUpWindowFactory.CreateOkLocalize("CONSTRUCTION_004", null);
-    } else if (item.state == 1) {
+    } else if (item.state == (int)MapObjectPutList.State.Building) {
       SoundPlayer.PlaySE(SoundPlayer.SE.SYS_CANCEL);
       PopUpWindowFactory.CreateOkLocalize("CONSTRUCTION_005", null);
-    } else if (item.state == 4) {
+    } else if (item.state == (int)MapObjectPutList.State.ShopSales) {
       SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
       PopUpWindowFactory.CreateYesNoLocalize(
         "CONSTRUCTION_006",
@@ -82,7 +82,7 @@ public class StorageBoxMultiBox : MonoBehaviour {
           StoreBoxStockNo(item, noAction);
         }
       );
-    } else if (item.state == 6) {
+    } else if (item.state == (int)MapObjectPutList.State.GrowFlower) {
       SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
       PopUpWindowFactory.CreateYesNoLocalize(
         "CONSTRUCTION_007",
@@ -93,7 +93,7 @@ public class StorageBoxMultiBox : MonoBehaviour {
           StoreBoxStockNo(item, noAction);
         }
       );
-    } else if (item.state == 7) {
+    } else if (item.state == (int)MapObjectPutList.State.BlowFlower) {
       SoundPlayer.PlaySE(SoundPlayer.SE.SYS_SELECT);
       PopUpWindowFactory.CreateYesNoLocalize(
         "CONSTRUCTION_007",
