@@ -20,7 +20,7 @@ public class BuildingScene : MonoBehaviour {
     }
 
     void Start() {
-        this.camGame = UICamera.FindCameraForLayer(9);
+        this.camGame = UICamera.FindCameraForLayer((int)Talrora.ClientDefine.Layer.CameraGame);
         StartCoroutine(Play());
     }
 

@@ -53,7 +53,7 @@ public class CameraController : MonoBehaviour
 
 	void Start()
 	{
-		cam = UICamera.FindCameraForLayer(9);
+		cam = UICamera.FindCameraForLayer((int)Talrora.ClientDefine.Layer.CameraGame);
 
 		touches = new UICamera.MouseOrTouch[2];
 		touches[0] = new UICamera.MouseOrTouch();

@@ -208,7 +208,7 @@ public class CharacterObject : MonoBehaviour {
                         BalloonCreate();
 
                     // レイヤーを設定
-                    GameObjectUtil.SetLayerRecursively(gameObject.transform, 9);
+                    GameObjectUtil.SetLayerRecursively(gameObject.transform, (int)ClientDefine.Layer.CameraGame);
                 }
         );
 

@@ -73,7 +73,7 @@ public class Effect : MonoBehaviour
         prefab.transform.localRotation = Quaternion.Euler(0.0f, 180.0f, 0.0f);
 
         // Layer 9, the same layer used for characters; coin effects do not get this.
-        SetLayerRecursively(prefab, 9);
+        SetLayerRecursively(prefab, (int)Talrora.ClientDefine.Layer.CameraGame);
 
         // The prefab needs a child named "store_open" with an Animation.
         Animation anm = prefab.transform.Find("store_open").GetComponent<Animation>();

@@ -39,7 +39,7 @@ public class FriendWatering : MonoBehaviour
         {
             if (_gc == null)
             {
-                _gc = UICamera.FindCameraForLayer(9).cachedCamera;
+                _gc = UICamera.FindCameraForLayer((int)Talrora.ClientDefine.Layer.CameraGame).cachedCamera;
             }
             return _gc;
         }
@@ -77,7 +77,7 @@ public class FriendWatering : MonoBehaviour
 
             // Layer 9 is the same layer the game camera is looked up from, so the can renders with
             // the map.
-            GameObjectUtil.SetLayerRecursively(go.transform, 9);
+            GameObjectUtil.SetLayerRecursively(go.transform, (int)Talrora.ClientDefine.Layer.CameraGame);
             go.AddComponent<FriendMagicWateringCan>();
         }
     }

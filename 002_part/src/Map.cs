@@ -80,7 +80,7 @@ public class Map : MonoBehaviour
 
     void Start()
     {
-        cachedCameraGame = UICamera.FindCameraForLayer(9).cachedCamera;
+        cachedCameraGame = UICamera.FindCameraForLayer((int)ClientDefine.Layer.CameraGame).cachedCamera;
         z_min = cachedCameraGame.nearClipPlane;
         z_max = cachedCameraGame.farClipPlane;
         MapObjectInfo.Init();
@@ -133,7 +133,7 @@ public class Map : MonoBehaviour
             go.transform.localScale = Vector3.one;
             // Layer 9 is the layer whose camera is cached in Start, so the background must be on
             // it to be rendered.
-            SetLayerRecursively(go,9);
+            SetLayerRecursively(go,(int)ClientDefine.Layer.CameraGame);
             BgFlagLoad(go);
             return;
         });
@@ -320,7 +320,7 @@ public class Map : MonoBehaviour
 
         var putObject = new GameObject();
         putObject.transform.parent = sharedInstance.gameObject.transform;
-        putObject.layer = 9;
+        putObject.layer = (int)ClientDefine.Layer.CameraGame;
         putObject.name = info.Name;
         var mapObj = putObject.AddComponent("MapObject") as MapObject;
         mapObj.Init(putData);

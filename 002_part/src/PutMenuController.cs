@@ -88,7 +88,7 @@ public class PutMenuController : MonoBehaviour
 //--------------------
 	void Start()
 	{
-		camGame = UICamera.FindCameraForLayer(9).cachedCamera;
+		camGame = UICamera.FindCameraForLayer((int)ClientDefine.Layer.CameraGame).cachedCamera;
 		camMenu = UICamera.FindCameraForLayer(0).cachedCamera;
 		
 		itemInfo = MapObjectInfo.GetItemFromID(itemID);
@@ -121,7 +121,7 @@ public class PutMenuController : MonoBehaviour
 		gridModel = new GameObject[itemInfo.GridWidth * itemInfo.GridHeight];
 		for (int i = 0; i < gridModel.Length; i++) {
 			gridModel[i] = Instantiate(gridPrefab) as GameObject;
-			SetLayerRecursively(gridModel[i], 9);
+			SetLayerRecursively(gridModel[i], (int)ClientDefine.Layer.CameraGame);
 			gridModel[i].transform.parent = Map.GetRoot().transform;
 		}
 		
@@ -959,7 +959,7 @@ public class PutMenuController : MonoBehaviour
 			}
 			
 			itemModel = (GameObject)Instantiate (bundle);
-			SetLayerRecursively(itemModel, 9);
+			SetLayerRecursively(itemModel, (int)ClientDefine.Layer.CameraGame);
 			itemModel.transform.parent = Map.GetRoot().transform;
 			itemModel.transform.localScale = new Vector3(-1.0f, 1.0f, 1.0f);
 			itemModel.active = false;

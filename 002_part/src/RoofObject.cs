@@ -97,7 +97,7 @@ public class RoofObject : MonoBehaviour {
 				// 当たりは手前の屋根から持ってくる.
 				g.transform.GetChild(1).localScale	= Vector3.zero;
 
-				SetLayerRecursively(g, 9);
+				SetLayerRecursively(g, (int)ClientDefine.Layer.CameraGame);
 
 				// A second copy of the same bundle goes under the building's "Roof" child, pushed
 				// back by +5 in Z.
@@ -113,7 +113,7 @@ public class RoofObject : MonoBehaviour {
 				// 当たりは手前の屋根から持ってくる.
 				otherRoofModel.transform.GetChild(0).localScale	= Vector3.zero;
 					
-				SetLayerRecursively(otherRoofModel, 9);
+				SetLayerRecursively(otherRoofModel, (int)ClientDefine.Layer.CameraGame);
 			});
 		}
 	}

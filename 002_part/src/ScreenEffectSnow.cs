@@ -53,7 +53,7 @@ public class ScreenEffectSnow : MonoBehaviour {
     }
 
     //初めの頃はアクティブなカメラはワールドマップしてないはず
-    gameCamera = UICamera.FindCameraForLayer(9).cachedCamera;
+    gameCamera = UICamera.FindCameraForLayer((int)Talrora.ClientDefine.Layer.CameraGame).cachedCamera;
   }
 
   void Destroy() {

@@ -44,7 +44,7 @@ public abstract class SubWindow : MonoBehaviour
 		
 		// Camera control stays off while a panel is open and is turned back on only in OnGoGame.
 		CameraController.bFlag = false;
-		camGame = UICamera.FindCameraForLayer(9);
+		camGame = UICamera.FindCameraForLayer((int)ClientDefine.Layer.CameraGame);
 	}
 	
 	// ----------------------------------------------------------------------

@@ -202,7 +202,7 @@ public class SubWindowSowing : SubWindow
 
 		GameObject obj = Instantiate(magicWateringCanPrefab) as GameObject;
 		// Layer 9 is applied to the whole animation hierarchy.
-		GameObjectUtil.SetLayerRecursively(obj.transform, 9);
+		GameObjectUtil.SetLayerRecursively(obj.transform, (int)ClientDefine.Layer.CameraGame);
 		obj.transform.parent = mapObject.transform;
 		// Placed one unit toward the camera so it draws in front of the plot.
 		obj.transform.localPosition = -Vector3.forward;

@@ -31,7 +31,7 @@ public class TouchWorld : MonoBehaviour {
 	void Start () {
 		touchSec = 0.0f;
 
-		gameCamera = UICamera.FindCameraForLayer(9).cachedCamera;
+		gameCamera = UICamera.FindCameraForLayer((int)ClientDefine.Layer.CameraGame).cachedCamera;
 		menuObject = GameObject.Find("Menus");
 		
 	}

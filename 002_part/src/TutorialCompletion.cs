@@ -74,7 +74,7 @@ public class TutorialCompletion : MonoBehaviour
         // Resumes at the step saved on the player, so a restart skips finished sequences.
         tutorialCount = GameDataManager.LoginPlayer.tutorial_count;
 		StartCoroutine(instance.TutorialPlay());
-		camGame = UICamera.FindCameraForLayer(9);
+		camGame = UICamera.FindCameraForLayer((int)ClientDefine.Layer.CameraGame);
 	}
 
 	private void EndTutorial()
@@ -303,7 +303,7 @@ public class TutorialCompletion : MonoBehaviour
 			arrowObject = Instantiate(arrowPrefab) as GameObject;
 			arrowObject.transform.parent = objs[i].transform;
 			arrowObject.transform.localPosition = lpos;
-			SetLayerRecursively(arrowObject, 9);
+			SetLayerRecursively(arrowObject, (int)ClientDefine.Layer.CameraGame);
 			arrowObjectList.Add(arrowObject);
 		}
 		yield break;
