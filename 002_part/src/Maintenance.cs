@@ -31,8 +31,8 @@ public class Maintenance : MonoBehaviour
 	public static void Create(Action endPopupDelegate = null)
 	{
 		GameObject obj = new GameObject("Maintenance");
-		Maintenance uid = obj.AddComponent<Maintenance>();
-		uid.EndPopupDelegate = endPopupDelegate;
+		Maintenance maintenance = obj.AddComponent<Maintenance>();
+		maintenance.EndPopupDelegate = endPopupDelegate;
 	}
 	
 	/// <summary>
