@@ -351,6 +351,13 @@ public class PutMenuController : MonoBehaviour
 //--------------------
 //	private メソッド
 //--------------------
+	// Where the coin and XP effect shows: the preview model, or its grid cell while the model
+	// is still loading or failed to load.
+	Vector3 CoinPosition()
+	{
+		return itemModel != null ? itemModel.transform.localPosition : Map.GridToWorld(itemGrid) + itemOffset;
+	}
+
 	void LateUpdate()
 	{
 
@@ -596,7 +603,6 @@ public class PutMenuController : MonoBehaviour
 			item.gridX = itemGrid.x;
 			item.gridY = itemGrid.y;
 			item.rotate = bRotateFlag;
-			Vector3 coinPos = itemModel != null ? itemModel.transform.localPosition : Map.GridToWorld(itemGrid) + itemOffset;
 			// Items with a build time start under construction (state 1) with an end time. XP is
 			// only awarded when placement is immediate.
 			if (itemInfo.BuildTime > 0) {
@@ -604,7 +610,7 @@ public class PutMenuController : MonoBehaviour
 				SoundPlayer.PlaySE(SoundPlayer.SE.CONSTRUCTION);
 				GameDataManager.AddMoney(-coinPrice);
 				GameDataManager.AddTicket(-ticketPrice);
-				Map.sharedInstance.GetCoinXP(coinPos, -coinPrice, 0);
+				Map.sharedInstance.GetCoinXP(CoinPosition(), -coinPrice, 0);
 				item.startTime = (uint)MCSystem.GetUnixTimeServerTime();
 				item.endTime = item.startTime + itemInfo.BuildTime;
 				item.state = (int)MapObjectPutList.State.Building;
@@ -614,7 +620,7 @@ public class PutMenuController : MonoBehaviour
 				GameDataManager.AddMoney(-coinPrice);
 				GameDataManager.AddTicket(-ticketPrice);
 				GameDataManager.AddTownExp((uint)buildXP);
-				Map.sharedInstance.GetCoinXP(coinPos, -coinPrice, buildXP);
+				Map.sharedInstance.GetCoinXP(CoinPosition(), -coinPrice, buildXP);
 				if (itemInfo.Type == MapObjectInfo.Type.Planter) {
 					item.state = (int)MapObjectPutList.State.WaitFlower;
 				}
@@ -681,7 +687,7 @@ public class PutMenuController : MonoBehaviour
 			//	消費
 			SoundPlayer.PlaySE(SoundPlayer.SE.SYS_KETTEI);
 			GameDataManager.AddTownExp((uint)itemInfo.BuildXP);
-			Map.sharedInstance.GetCoinXP(itemModel != null ? itemModel.transform.localPosition : Map.GridToWorld(itemGrid) + itemOffset, 0, itemInfo.BuildXP);
+			Map.sharedInstance.GetCoinXP(CoinPosition(), 0, itemInfo.BuildXP);
 			if (itemInfo.Type == MapObjectInfo.Type.Planter) {
 				item.state = (int)MapObjectPutList.State.WaitFlower;
 			}
