@@ -38,7 +38,8 @@ namespace Talrora.Tests
 			Assert.Equal(ServerDefine.UNLOCK_TYPE_PRETTY_2, ServerResultCode.ERROR_VER_GACHA.ToType());
 			Assert.Equal(ServerDefine.OBJECT_STATUS_GROW, ServerResultCode.ERROR_MEM_SESSION_ID.ToType());
 			Assert.Equal(ServerDefine.OBJECT_STATUS_SET, ServerResultCode.ERR_MONEY_00.ToType());
-			Assert.Equal(ServerDefine.UNLOCK_TYPE_PRETTY_5, ServerResultCode.ERR_GACHA_UPDATE.ToType());
+			Assert.Equal(ServerDefine.UNLOCK_TYPE_PRETTY_5, ServerResultCode.ERROR_ANDROID_TICKET_END.ToType());
+			Assert.Equal(ServerDefine.OBJECT_STATUS_SET, ServerResultCode.ERR_GET_PRESENT_CODE_00.ToType());
 			// the pop-up text's key, for a code late in the table
 			Assert.Equal("CONNECTION_ERROR_00D", ServerResultCode.ERR_NG_WORD.ToDescriptionKey());
 		}
