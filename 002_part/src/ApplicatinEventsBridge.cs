@@ -29,8 +29,7 @@ public class ApplicatinEventsBridge : MonoBehaviour
 	
 	void Start()
 	{
-		// The flag is read once here. Option writes the preference, but it takes effect here only
-		// on the next Start.
+		// The saved flag is read once a launch; Option sets isDisable too when it changes it.
 		isDisable = PlayerPrefs.GetInt("NortificationDisable");
 	}
 	

@@ -137,8 +137,9 @@ public class Option : MonoBehaviour
 	{
 		int plus = (bChecked ? 0 : 1);
 		
-		// This is written immediately, but ApplicatinEventsBridge reads it only in its Start.
+		// Saved for the next launch, and handed to ApplicatinEventsBridge for this one.
 		PlayerPrefs.SetInt("NortificationDisable", plus);
+		ApplicatinEventsBridge.isDisable = plus;
 		PlayerPrefs.Save();
 		
 		labelLocalNotif.Text = Localization.instance.Get(plus == 1 ? "OPTION_006" : "OPTION_005");

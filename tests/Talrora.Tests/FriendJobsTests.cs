@@ -264,6 +264,9 @@ namespace Talrora.Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("NortificationDisable"));
 			Assert.Equal(1, PlayerPrefs.GetInt("PushNotifDisable"));
 			Assert.Equal(0f, NGUITools.soundVolume);
+			lock (PluginCalls.Calls) PluginCalls.Calls.Clear();
+			EngineHost.SendToAll("OnApplicationPause", true);   // in the same launch
+			lock (PluginCalls.Calls) Assert.DoesNotContain(PluginCalls.Calls, c => c.Contains("ScheduleNotification("));
 			Game.Tap("Scene_Option", "Option", "OnBack");
 			Assert.True(Host.RunUntilScene("Scene_Title"));
 		}
