@@ -90,12 +90,13 @@ public class Scene_News : MonoBehaviour
 			
 			case "WebViewClose":
 			{
-				// This close path does not write lastShowNews, so IsShowNews can still return true
-				// later the same day. Only End() records the show.
+				// The page's own close records the show in lastShowNews, as End() does.
 				Destroy(webViewObject);
 				if (Fade.SharedInstance != null)
 				{
 					Fade.SharedInstance.Out(0.5f, ()=>{
+						SaveDataManager.SaveData.lastShowNews = (int)MCSystem.GetUnixTimeServerTime();
+						SaveDataManager.Save();
 						TalroraApp.SharedInstance.SceneManager.GoToScene("Scene_GameMain");
 					} );		
 				}
@@ -203,8 +204,8 @@ public class Scene_News : MonoBehaviour
 		if (Fade.SharedInstance != null)
 		{
 			Fade.SharedInstance.Out(0.5f, ()=>{
-				// Only this exit records lastShowNews, so it is the value IsShowNews compares
-				// against.
+				// This exit, like the page's own close, records lastShowNews, the value IsShowNews
+				// compares against.
 				SaveDataManager.SaveData.lastShowNews = (int)MCSystem.GetUnixTimeServerTime();
 				SaveDataManager.Save();
 				TalroraApp.SharedInstance.SceneManager.GoToScene("Scene_GameMain");

@@ -237,6 +237,19 @@ namespace Talrora.Tests
 			Assert.DoesNotContain("scene loaded: Scene_News", trace.Skip(trace.LastIndexOf("scene loaded: Scene_Title")));
 		}
 
+		[Fact]
+		public void NewsClosedByItsOwnPageRecordsTheShow()
+		{
+			Game.NewPlayer("Alice", tutorial: 0);
+			Game.Player.Tutorial = 7;
+			LogInAgain();
+			Assert.True(Host.RunUntilScene("Scene_News"));
+			Game.Frames(30);
+			GameObject.Find("WebViewObject").GetComponent<WebViewObject>().Callback("WebViewClose");
+			Assert.True(Host.RunUntilScene("Scene_GameMain"));
+			Assert.InRange((long)SaveDataManager.SaveData.lastShowNews, GameServer.Server.Now - 60, GameServer.Server.Now + 60);
+		}
+
 		// ---- J43-J45 ----
 
 		[Fact]
