@@ -35,6 +35,7 @@ public class MarketItemPurchase : MonoBehaviour {
 		labelMoney.Text = "";
 		UISprite	spThumbnail	= goThumbnail.GetComponent<UISprite>();
 		spThumbnail.spriteName	= "ticket_Free";
+		originColor	= spThumbnail.color;
 		goNew.SetActiveRecursively(false);
 		DispNoPurchase( bPurchase );
 
