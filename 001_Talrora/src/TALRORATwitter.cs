@@ -495,6 +495,7 @@ public class TALRORATwitter : MonoBehaviour
 			
 			gameFriendList.addFriendInfoByTwitter(playerId, playerName, townLevel, accountId, displayName);
 		}
+		bError = false;
 	}
 
 	private IEnumerator Req_Register()
