@@ -414,14 +414,11 @@ public class FriendList : MonoBehaviour {
 		req.count = randomPlayerIdCount;
 
 		yield return StartCoroutine(Req(req));
-		if (bError) {
-			yield break;
+		if (!bError) {
+			rocRandomPlayerIdList = Net.Cache.TalroraNetCache.SharedInstance.Get(Net.ServerClassCode.roc_player_list) as Net.roc_player_list;
 		}
-		
-		rocRandomPlayerIdList = Net.Cache.TalroraNetCache.SharedInstance.Get(Net.ServerClassCode.roc_player_list) as Net.roc_player_list;
 
-		// Called on error as well as success because the early exit skips it only on error;
-		// goToRandomPlayerTown checks isError itself.
+		// Called on error as well as success; goToRandomPlayerTown checks isError itself.
 		if (null != didConnectionCompletedDelegate) {
 			didConnectionCompletedDelegate();
 		}
