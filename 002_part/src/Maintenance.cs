@@ -62,9 +62,10 @@ public class Maintenance : MonoBehaviour
 		
 		roc_maintenance_info maintenanceInfo = TalroraNetCache.SharedInstance.Get(ServerClassCode.roc_maintenance_info) as roc_maintenance_info;
 		
-		// With no cached maintenance info no popup is shown and this object stays in the scene.
+		// With no cached maintenance info no popup is shown and the dialog ends at once.
 		if (maintenanceInfo == null) {
 			UICamera.allowInput = true;
+			this.DidEndDialog();
 			yield break;
 		}
 		
