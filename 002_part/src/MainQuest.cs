@@ -292,7 +292,7 @@ public class MainQuest : MonoBehaviour
 
 	    bool bWaiting = true;
 		// On a load error the callback clears bWaiting without creating a character, so playback
-		// goes on.
+		// goes on and the later steps for this character are skipped.
 		TalroraApp.SharedInstance.CharaAssetManager.Load(cmd1 + Talrora.ClientDefine.AssetBundleExtension, delegate(Object bundle, bool IsError) {
             if(IsError || bundle == null)
             {
@@ -323,6 +323,7 @@ public class MainQuest : MonoBehaviour
     private IEnumerator FunctionCharaMove(string cmd0, string cmd1, string cmd2, string cmd3)
     {
         int index = int.Parse(cmd0);
+        if (charaObject[index] == null) yield break;
 
         // Motion runs from the current position to (ex, ey) in a straight line.
         float sx = charaObject[index].transform.localPosition.x;
@@ -353,6 +354,7 @@ public class MainQuest : MonoBehaviour
     private void FunctionCharaAnime(string cmd0, string cmd1)
     {
         int index = int.Parse(cmd0);
+        if (charaObject[index] == null) return;
 
     	// 再生停止
 		foreach(Transform child in charaObject[index].transform)
@@ -378,6 +380,7 @@ public class MainQuest : MonoBehaviour
     private IEnumerator FunctionCharaAnimeSync(string cmd0, string cmd1)
     {
         int index = int.Parse(cmd0);
+        if (charaObject[index] == null) yield break;
 
     	// 再生停止
     	Animation anm = null;
