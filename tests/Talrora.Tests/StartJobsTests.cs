@@ -210,14 +210,20 @@ namespace Talrora.Tests
 			Assert.NotNull(Talrora.GameDataManager.QuestList);
 		}
 
-		[Fact]
-		public void J08_NewsOpensOnceADayAndItsShareButtonsGiveNoBonusWhileSnsIsNotLoggedIn()
+		/// <summary>A new player, past the tutorial, logs in again on the same device: the day's news opens.</summary>
+		void OpenNews()
 		{
 			Game.NewPlayer("Alice", tutorial: 0);
 			Game.Player.Tutorial = 7;
 			LogInAgain();
 			Assert.True(Host.RunUntilScene("Scene_News"));
 			Game.Frames(30);
+		}
+
+		[Fact]
+		public void J08_NewsOpensOnceADayAndItsShareButtonsGiveNoBonusWhileSnsIsNotLoggedIn()
+		{
+			OpenNews();
 			Assert.Equal("http://appinfo.news-host.example/9/android/", GameObject.Find("WebViewObject").GetComponent<WebViewObject>().Url);
 			Assert.True(Sent("get_tweet_time_text"));
 			Game.Tap("Scene_News", "Scene_News", "OnClickTwitter");
@@ -240,11 +246,7 @@ namespace Talrora.Tests
 		[Fact]
 		public void NewsClosedByItsOwnPageRecordsTheShow()
 		{
-			Game.NewPlayer("Alice", tutorial: 0);
-			Game.Player.Tutorial = 7;
-			LogInAgain();
-			Assert.True(Host.RunUntilScene("Scene_News"));
-			Game.Frames(30);
+			OpenNews();
 			GameObject.Find("WebViewObject").GetComponent<WebViewObject>().Callback("WebViewClose");
 			Assert.True(Host.RunUntilScene("Scene_GameMain"));
 			Assert.InRange((long)SaveDataManager.SaveData.lastShowNews, GameServer.Server.Now - 60, GameServer.Server.Now + 60);
