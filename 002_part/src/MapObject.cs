@@ -222,9 +222,12 @@ public class MapObject : MonoBehaviour
 		}
 		loadingFlag = true;
 		loadingCount++;
-		// After 16 loads, each further load waits one extra frame.
+		// After 16 loads, each further load waits one extra frame; OnDisable hands the flag back
+		// if the object goes during it.
 		if ( loadingCount > 16 ) {
+			waitingLoadFrame = true;
 			yield return null;
+			waitingLoadFrame = false;
 		}
 
 		if ( modelGo != null ) {
@@ -270,9 +273,9 @@ public class MapObject : MonoBehaviour
 					SetActiveName( modelGo, GetBaseModelPath() );
 				}
 			}
-			// A house first hides every child ("null" matches none), then shows the right one once
-			// the roof has loaded.
-			if ( itemInfo.Type == MapObjectInfo.Type.House ) {
+			// A house's own model (not the construction scaffold) first hides every child ("null"
+			// matches none), then shows the right one once the roof has loaded.
+			if ( activeFlag && itemInfo.Type == MapObjectInfo.Type.House ) {
 				SetActiveName( modelGo, "null" );
 				LoadRoofModel( modelGo, (int)putData.decorationId );
 			}
@@ -347,6 +350,20 @@ public class MapObject : MonoBehaviour
 
 	static public bool loadingFlag = false;
 	static public int loadingCount = 0;
+	private bool waitingLoadFrame;
+
+	/// <summary>
+	/// Disabling or destroying stops LoadBaseModel; one stopped in its extra frame would keep
+	/// loadingFlag and block every later load, so the flag is freed and the model reloads on enable.
+	/// </summary>
+	void OnDisable()
+	{
+		if ( waitingLoadFrame ) {
+			waitingLoadFrame = false;
+			loadingFlag = false;
+			reloadFlag = true;
+		}
+	}
 
 	/// <summary>
 	/// Advances state once endTime has passed; returns true only when a state changed.

@@ -130,6 +130,36 @@ namespace Talrora.Tests
 			Assert.True(Host.Run(() => Game.Find<CharacterObjectGuest>().State != CharaData.State.InShop, 60), "the guest stayed in the shop");
 		}
 
+		/// <summary>Stores every map object still waiting for its model but the last, in the frame in which the seventeenth load waits
+		/// (its LateUpdate runs after the map objects', as it is made after them).</summary>
+		class StoreWaitingObjects : MonoBehaviour
+		{
+			public static MapObject kept;
+			void LateUpdate()
+			{
+				if (kept != null || MapObject.loadingCount <= 16) return;
+				var waiting = Enumerable.Range(0, 20).Select(i => At(70 + 2 * i, 80)).Where(o => o.modelGo == null).ToList();
+				kept = waiting.Last();
+				foreach (var o in waiting.Take(waiting.Count - 1)) Map.RemoveObject(o);
+				Destroy(gameObject);
+			}
+		}
+
+		[Fact]
+		public void J09_AnObjectStoredWhileItWaitsAnExtraFrameToLoadDoesNotStopTheOthersLoading()
+		{
+			Game.NewPlayer();
+			lock (Game.Server.Players)
+				for (int i = 0; i < 20; i++) Game.Player.Placed.Add(new GameServer.Placed { Id = Object, Pos = (70 + 2 * i) << 12 | 80, Status = 2 });
+			Game.Start();
+			Game.Tap("Scene_Title", "Title", "OnClickStart");
+			Assert.True(Host.Run(() => Map.GetCell(70, 80)?.mapObject != null, 3000), "the town was not built");
+			StoreWaitingObjects.kept = null;
+			new GameObject("player").AddComponent<StoreWaitingObjects>();
+			Assert.True(Host.Run(() => StoreWaitingObjects.kept != null, 3000), "no seventeenth load in one frame");
+			Assert.True(Host.Run(() => StoreWaitingObjects.kept.modelGo != null, 60), "the last object's model never loaded");
+		}
+
 		[Fact]
 		public void J10_MarketBuysAndPlacesWithCoins()
 		{
@@ -253,6 +283,23 @@ namespace Talrora.Tests
 			Assert.Equal(5u, GameDataManager.TownInfo.experience);
 			Assert.Equal(5, Game.Player.Exp);
 			Assert.Equal(2, Game.Player.Placed.Single(o => o.Id == Shop).Status);
+		}
+
+		[Fact]
+		public void J13_HouseUnderConstructionShowsTheScaffoldAndGetsItsRoofWhenBuilt()
+		{
+			Game.NewPlayer();
+			lock (Game.Server.Players) { Game.Player.Placed.RemoveAll(o => o.Id == House); Game.Player.Level = 3; Game.Player.Money = 2000; }
+			Game.Start();
+			Game.Tap("Scene_Title", "Title", "OnClickStart");
+			Game.ToTownMap();
+			var house = Buy(0x140001, 90, 90, "SelectTabHouse");
+			Sent("buy_object");
+			Assert.Equal(MapObjectPutList.State.Building, house.state);
+			Assert.All(house.modelGo.GetComponentsInChildren<Transform>(true), t => Assert.True(t.gameObject.active && t.name != "Roof", t.name));
+			Later(61);
+			Sent("end_set_object");
+			Assert.Contains(house.modelGo.GetComponentsInChildren<Transform>(true), t => t.name == "Roof");
 		}
 
 		[Fact]
